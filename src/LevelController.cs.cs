@@ -1,0 +1,1343 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+using Pathfinding;
+public class LevelController : MonoBehaviour
+{
+	[SerializeField] private float _diggyIntroSpeed = 4f;
+	[SerializeField] private float _diggyLanternRange = 13.76f;
+	[SerializeField] private Transform _audioListener;
+	[SerializeField] private Transform _playerPrefab;
+	[SerializeField] private Transform _spawnPoint;
+	[SerializeField] private Transform _respawnPoint;
+	[SerializeField] private MainGates _mainGates;
+	[SerializeField] private Transform _exit;
+	[SerializeField] private Camera _mainCamera;
+	[SerializeField] private SplineController _flyoverController;
+	[SerializeField] private Camera _flyoverCamera;
+	[SerializeField] private Transform _flyoverEndPoint;
+	[SerializeField] private Color _ambiantColour;
+	[SerializeField] private Material _skybox;
+	[SerializeField] private Collectable _completedMap;
+	[SerializeField] private AudioClip _desecratedSound;
+	[SerializeField] private AudioClip _completedSound;
+	[SerializeField] private AudioClip _gameOverSound;
+	[SerializeField] private float _delayMusic;
+	[SerializeField] private bool _converationThenFlyover;
+	[SerializeField] private bool _delayIntroTillAfterFlyover = true;
+	[SerializeField] private ConversationController[] _conversations;
+	[SerializeField] private bool _leaveGateOpen;
+	[SerializeField] private bool _TorchesOffUponDesecration;
+	[SerializeField] private TorchLight[] _torches;
+	[SerializeField] private bool _startDesecrated;
+	[SerializeField] private Show3DBook _bonusBook;
+	[SerializeField] private AudioClip _bonusLockedSound;
+	[SerializeField] private string[] _tullyTips;
+	private string[] _squence = new string[] 
+	{
+		"up",
+		"up",
+		"down",
+		"down",
+		"left",
+		"right",
+		"left",
+		"right",
+		"crouch",
+		"action"
+	};
+	private bool _collectedRequiredTreasure;
+	private Transform _ragDoll;
+	private Transform _deathCamera;
+	private Transform _killer;
+	private Menu _menu;
+	private WeatherController _weatherController;
+	private MusicController _musicController;
+	private SecretTreasureController _secretTreasureController;
+	private bool _newTimeRecord;
+	private CameraFade _cameraFade;
+	private BossController _bossController;
+	private ZoomZoneController _zoomZoneController;
+	private SoundEffectController _soundEffectController;
+	private static int _deathCount;
+	private static bool _dead;
+	private static bool _levelStarted;
+	private static bool _levelCompleted;
+	private static bool _isMenuDisplayed;
+	private static bool _isBookDisplayed;
+	private static NNConstraint _walkableConstraint;
+	private static long _timeInSeconds;
+	private static bool _isPaused;
+	private static SafeZone[] _safeZones;
+	private int _currentConversation;
+	private bool _bonusLevelUnlocked;
+	private int _currentCheatIndex;
+	private bool _axisInUse;
+	private static Transform _player = null;
+	public string[] TullyTips
+	{
+		get
+		{
+			return _tullyTips;
+		}
+	}
+	public static bool IsPaused
+	{
+		get
+		{
+			return _isPaused;
+		}
+	}
+	public static bool IsCompleted
+	{
+		get
+		{
+			return _levelCompleted;
+		}
+	}
+	public bool MainGatesClosing
+	{
+		get
+		{
+			// This returns whether the gates are open, despite the property name.
+			return _mainGates.IsOpen;
+		}
+	}
+	public Camera MainCamera
+	{
+		get
+		{
+			return _mainCamera;
+		}
+	}
+	public Camera FlyoverCamera
+	{
+		get
+		{
+			return _flyoverCamera;
+		}
+	}
+	public bool NewTimeRecord
+	{
+		get
+		{
+			return _newTimeRecord;
+		}
+	}
+	public SplineController FlyoverController
+	{
+		get
+		{
+			return _flyoverController;
+		}
+	}
+	public static bool Started
+	{
+		get
+		{
+			return _levelStarted;
+		}
+	}
+	public Color AmbiantColour
+	{
+		get
+		{
+			return _ambiantColour;
+		}
+	}
+	public static bool IsPlayerDead
+	{
+		get
+		{
+			return _dead;
+		}
+	}
+	public static bool IsMenuDisplayed
+	{
+		get
+		{
+			return _isMenuDisplayed;
+		}
+		set
+		{
+			_isMenuDisplayed = value;
+		}
+	}
+	public static bool IsBookDisplayed
+	{
+		get
+		{
+			return _isBookDisplayed;
+		}
+		set
+		{
+			_isBookDisplayed = value;
+		}
+	}
+	public bool IsLevelCompleted
+	{
+		get
+		{
+			return _levelCompleted;
+		}
+	}
+	public bool CollectedRequiredTreasure
+	{
+		get
+		{
+			return _collectedRequiredTreasure;
+		}
+		set
+		{
+			_collectedRequiredTreasure = value;
+		}
+	}
+	public int DeathCount
+	{
+		get
+		{
+			return _deathCount;
+		}
+	}
+	public long TimeInSeconds
+	{
+		get
+		{
+			return _timeInSeconds;
+		}
+	}
+	public bool InZoomZone
+	{
+		get
+		{
+			return _zoomZoneController.InZone;
+		}
+	}
+	public SecretTreasureController SecretTreasureController
+	{
+		get
+		{
+			return _secretTreasureController;
+		}
+	}
+	public int BossLives
+	{
+		get
+		{
+			if (_bossController == null)
+			{
+				return 0;
+			}
+			return _bossController.Lives;
+		}
+	}
+	public bool BossRecharging
+	{
+		get
+		{
+			if (_bossController == null)
+			{
+				return false;
+			}
+			return _bossController.IsRecharging;
+		}
+	}
+
+	public void StartIntro()
+	{
+		if (!_levelStarted)
+		{
+			Pause(true);
+			if (_delayIntroTillAfterFlyover)
+			{
+				_flyoverCamera.enabled = false;
+				_mainCamera.enabled = true;
+				_weatherController.Rain.parent = _mainCamera.transform;
+				_weatherController.LightningLight.parent = _mainCamera.transform;
+			}
+			if (_conversations != null && _conversations.Length > 0)
+			{
+				ConversationController[] conversations = _conversations;
+				for (int i = 0; i < conversations.Length; i++)
+				{
+					ConversationController conversationController = conversations[i];
+					conversationController.ConversationComplete += new ConversationController.EventHandler(ConversationFinished);
+				}
+				_conversations[_currentConversation].Go();
+				_musicController.ReduceVolume();
+			}
+			else if (Vector3.Distance(_spawnPoint.position, _respawnPoint.position) > 1f)
+			{
+				DiggyAutoPilot();
+			}
+			else if (_leaveGateOpen)
+			{
+				StartGame();
+			}
+			else
+			{
+				CloseGates();
+			}
+		}
+	}
+	private void DiggyAutoPilot()
+	{
+		_weatherController.ThunderAndLightning = true;
+		DiggyAIPath component = _player.GetComponent<DiggyAIPath>();
+		component.target = _respawnPoint;
+		if (Application.loadedLevelName != "Bonus")
+		{
+			component.canMove = true;
+		}
+		component.canSearch = true;
+		component.speed = _diggyIntroSpeed;
+		_player.GetComponent<DiggyController>().AutoPilot = true;
+		// The animation speed scales with the intro speed and is clamped to 0..1, so a speed of 4
+		// gives 0.4 and anything of 10 or more gives 1.
+		_player.GetComponent<DiggyController>().AutoPilotAnimationSpeed = Mathf.Clamp01(_diggyIntroSpeed/10f);
+	}
+	private void ConversationFinished()
+	{
+		// After the last conversation, the player is walked in. Earlier ones chain to the next
+		// conversation in array order.
+		if (_currentConversation >= _conversations.Length - 1)
+		{
+			_player.GetComponent<DiggyCamera>().enabled = true;
+			DiggyAutoPilot();
+			if (_converationThenFlyover)
+			{
+				_flyoverController.Pause = false;
+				_musicController.NormalVolume();
+			}
+		}
+		else
+		{
+			_currentConversation++;
+			_conversations[_currentConversation].Go();
+		}
+	}
+	public void StartGame()
+	{
+		// Guarded so StartGame can be reached from both skipping and the gates closing without
+		// starting the timer twice.
+		if (!_levelStarted)
+		{
+			_weatherController.ThunderAndLightning = true;
+			_player.GetComponent<DiggyController>().AutoPilot = false;
+			Pause(false);
+			// The timer ticks once a second but skips ticks while paused, so TimeInSeconds counts
+			// whole unpaused seconds.
+			InvokeRepeating("IncrementTime", 1f, 1f);
+			_levelStarted = true;
+			_mainGates.collider.enabled = !_leaveGateOpen;
+			EnableSafeZones();
+			_soundEffectController.enabled = true;
+			if (_startDesecrated)
+			{
+				Desecration();
+			}
+			if (!_converationThenFlyover)
+			{
+				_musicController.NormalVolume();
+			}
+			// The gate collider was just toggled, so the pathfinding graph under it is rebuilt to
+			// match.
+			AstarPath.active.UpdateGraphs(_mainGates.collider.bounds);
+		}
+	}
+	private IEnumerator WaitForGatesToClose()
+	{
+		while (_mainGates.IsOpen)
+		{
+			yield return null;
+		}
+		StartGame();
+		yield break;
+	}
+	public void CloseGates()
+	{
+		if (!_delayIntroTillAfterFlyover)
+		{
+			_flyoverCamera.enabled = false;
+			_mainCamera.enabled = true;
+			_weatherController.Rain.parent = _mainCamera.transform;
+			_weatherController.LightningLight.parent = _mainCamera.transform;
+		}
+		_mainGates.CloseGates(true);
+		StartCoroutine(WaitForGatesToClose());
+	}
+	public void StartRain()
+	{
+		_weatherController.StartRain();
+	}
+	public void MapPieceFound()
+	{
+		bool flag = true;
+		// The secret treasure is enabled only once every required piece is collected. An empty
+		// list counts as complete.
+		foreach (Collectable current in _secretTreasureController.RequiredMapPieces)
+		{
+			if (!current.Collected)
+			{
+				flag = false;
+				break;
+			}
+		}
+		_secretTreasureController.Enabled = flag;
+		if (flag)
+		{
+			// With more than one piece, the separate pieces are marked uncollected and replaced by
+			// the single completed map. A level with exactly one piece keeps that piece collected.
+			if (_secretTreasureController.RequiredMapPieces.Count > 1)
+			{
+				foreach (Collectable current2 in _secretTreasureController.RequiredMapPieces)
+				{
+					current2.Collected = false;
+				}
+				_completedMap.Collected = true;
+				Camera.mainCamera.GetComponent<Notification>().ShowNotifcation("map complete, follow it", "to find the lost key", 4f);
+			}
+			else
+			{
+				Camera.mainCamera.GetComponent<Notification>().ShowNotifcation("map found, follow it", "to find the lost key", 4f);
+			}
+		}
+	}
+	private void Awake()
+	{
+		RenderSettings.ambientLight = _ambiantColour;
+		RenderSettings.skybox = _skybox;
+	}
+	private void Start()
+	{
+		_cameraFade = _mainCamera.GetComponent<CameraFade>();
+		_cameraFade.SetScreenOverlayColor(Color.black);
+		_cameraFade.StartFade(Color.clear, 3f);
+		_menu = base.transform.GetComponent<Menu>();
+		GameObject gameObject = GameObject.FindGameObjectWithTag("BossController");
+		if (gameObject != null)
+		{
+			_bossController = gameObject.GetComponent<BossController>();
+		}
+		_weatherController = base.transform.GetComponent<WeatherController>();
+		_secretTreasureController = base.transform.GetComponentInChildren<SecretTreasureController>();
+		_musicController = GameObject.FindGameObjectWithTag("Music").GetComponent<MusicController>();
+		_zoomZoneController = base.transform.GetComponent<ZoomZoneController>();
+		_soundEffectController = base.transform.GetComponent<SoundEffectController>();
+		ApplyMusicVolume();
+		ApplyEffectsVolume();
+		ApplySpeechVolume();
+		ApplyGraveDepthsAndShadows();
+		AllocateRandomCollectablesAndSetupMapPieces();
+		// Static state outlives the scene, so it is reset on every level load before anything
+		// reads it.
+		_isMenuDisplayed = false;
+		_deathCount = 0;
+		_dead = false;
+		_levelStarted = false;
+		_levelCompleted = false;
+		_isPaused = false;
+		_timeInSeconds = 0L;
+		_safeZones = GetSafeZones();
+		_walkableConstraint = new NNConstraint();
+		_walkableConstraint.constrainWalkability = true;
+		_walkableConstraint.walkable = true;
+		_walkableConstraint.constrainDistance = false;
+		// The player must exist before StartIntro, BonusLevelStuff or Pause touch _player.
+		SpawnPlayer(this._spawnPoint);
+		if (this._delayIntroTillAfterFlyover)
+		{
+			// The flyover ends at the main camera's placed pose, so the handover to gameplay has
+			// no jump.
+			this._flyoverEndPoint.position = this._mainCamera.transform.position;
+			this._flyoverEndPoint.rotation = this._mainCamera.transform.rotation;
+		}
+		if (Application.loadedLevelName == "Bonus")
+		{
+			this.BonusLevelStuff();
+		}
+		this._mainCamera.enabled = false;
+		this._flyoverController.StartFlyover(this._delayIntroTillAfterFlyover, this._converationThenFlyover);
+		if (!this._delayIntroTillAfterFlyover)
+		{
+			this.StartIntro();
+		}
+		this._musicController.Play(this._delayMusic);
+		// The game stays paused until StartGame unpauses it.
+		LevelController.Pause(true);
+	}
+	private void BonusLevelStuff()
+	{
+		int num = 0;
+		foreach (LevelProgress current in GameController.LevelProgresses)
+		{
+			if (current.SecretTreasureCollected)
+			{
+				num++;
+			}
+		}
+		// Bonus unlocks when at least 18 levels report their secret treasure collected. The locked
+		// message shows 18 minus that count, for example 15 collected gives "3 more lost keys".
+		this._bonusLevelUnlocked = (num >= 18);
+		if (this._bonusLevelUnlocked)
+		{
+			this._flyoverController.Duration = 15f;
+			this._mainGates.animation.Play();
+			this._mainGates.GetComponent<AudioSource>().Play();
+			// These two points are appended to the flyover spline only when the bonus level is
+			// unlocked, extending the 15 second flyover.
+			GameObject gameObject = new GameObject("1");
+			gameObject.transform.parent = this._flyoverController.SplineRoot.transform;
+			gameObject.transform.localPosition = new Vector3(-37.90961f, 6.134674f, 30.70918f);
+			gameObject.transform.localRotation = Quaternion.Euler(0f, 90f, 0f);
+			GameObject gameObject2 = new GameObject("2");
+			gameObject2.transform.parent = this._flyoverController.SplineRoot.transform;
+			gameObject2.transform.localPosition = new Vector3(-37.90961f, 10.53459f, 30.70918f);
+			gameObject2.transform.localRotation = Quaternion.Euler(0f, 90f, 0f);
+			_player.GetComponent<AIPath>().canMove = true;
+			return;
+		}
+		this._flyoverController.Duration = 0f;
+		_player.GetComponent<DiggyCamera>().enabled = false;
+		// When the bonus level is locked, the intro walk target is moved 100 units away on the x
+		// axis, and the level exits to the selector after the book is shown.
+		this._respawnPoint.position = _player.transform.position + new Vector3(-100f, 0f, 0f);
+		this._bonusBook.Parent = this._mainCamera.transform;
+		base.StartCoroutine(this.ExitBonusLevel(18 - num));
+	}
+	private IEnumerator ExitBonusLevel(int keysNeeded)
+	{
+		yield return new WaitForSeconds(1f);
+		this._mainCamera.GetComponent<Notification>().ShowNotifcation(string.Concat(new object[]
+		{
+			keysNeeded,
+			" more lost key",
+			(keysNeeded > 1) ? "s" : string.Empty,
+			" needed"
+		}), 2f, this._bonusLockedSound);
+		yield return new WaitForSeconds(2f);
+		this._bonusBook.Trigger();
+		while (!this._bonusBook.Shown)
+		{
+			yield return new WaitForSeconds(1f);
+		}
+		_player.GetComponent<AIPath>().canMove = true;
+		this._cameraFade.StartFade(Color.black, 4f);
+		while (this._cameraFade.GetScreenOverlayColor() != Color.black)
+		{
+			yield return new WaitForSeconds(1f);
+		}
+		Application.LoadLevel("LevelSelector");
+		yield break;
+	}
+	private IEnumerator RestartBossLevel()
+	{
+		yield return new WaitForSeconds(4f);
+		this._cameraFade.StartFade(Color.black, 4f);
+		while (this._cameraFade.GetScreenOverlayColor() != Color.black)
+		{
+			yield return new WaitForSeconds(1f);
+		}
+		Application.LoadLevel("18. Pentergram");
+		yield break;
+	}
+	private void IncrementTime()
+	{
+		if (!LevelController.IsPaused)
+		{
+			LevelController._timeInSeconds += 1L;
+		}
+	}
+	private void HideBooks()
+	{
+		UnityEngine.Object[] array = UnityEngine.Object.FindObjectsOfType(typeof(ShowBook));
+		for (int i = 0; i < array.Length; i++)
+		{
+			Object @object = array[i];
+			ShowBook showBook = @object as ShowBook;
+			if (showBook != null && showBook.Visible)
+			{
+				showBook.Visible = false;
+			}
+		}
+	}
+	private void Update()
+	{
+		// The cursor is shown only while the menu is up, or always in the editor.
+		Screen.showCursor = (_isMenuDisplayed || UnityEngine.Application.isEditor);
+		if (Input.GetKeyDown(KeyCode.F11))
+		{
+			GameController.DisplayHUD = !GameController.DisplayHUD;
+		}
+		CheatCheck();
+		if (!_levelStarted)
+		{
+			if (Input.GetButtonDown("Back") || Input.GetButtonDown("Action") || Input.GetButtonDown("Accept"))
+			{
+				base.StartCoroutine(SkipFlyoverAndIntro());
+			}
+		}
+		else if (!_isMenuDisplayed && !_levelCompleted && Input.GetButtonDown("Menu") && !LevelController.IsPaused)
+		{
+			this.HideBooks();
+			_isMenuDisplayed = true;
+			_menu.ShowMenu(true);
+			LevelController.Pause(true);
+			Input.ResetInputAxes();
+		}
+		if (_player != null)
+		{
+			_audioListener.position = _player.position;
+		}
+	}
+	private void CheatCheck()
+	{
+		// The toggle fires on the next frame after the last input in the sequence is matched, and
+		// only once the level has started. The index then restarts at 0.
+		if (_levelStarted && _currentCheatIndex >= _squence.Length)
+		{
+			GameController.Invincible = !GameController.Invincible;
+			_mainCamera.GetComponent<Notification>().ShowNotifcation(new string[]
+			{
+				"god mode:" + 
+				((!GameController.Invincible) ? "off" : "on")
+			}, 1f, true, this._desecratedSound);
+			_currentCheatIndex = 0;
+			return;
+		}
+		// _axisInUse latches on each stick direction until both axes return exactly to 0, so one
+		// held push counts as a single step.
+		if (Input.GetAxisRaw("Vertical") < -0.5f && !_axisInUse)
+		{
+			_axisInUse = true;
+			if (_squence[_currentCheatIndex] == "down")
+			{
+				_currentCheatIndex++;
+				return;
+			}
+			_currentCheatIndex = 0;
+			return;
+		}
+		else if (Input.GetAxisRaw("Vertical") > 0.5f && !_axisInUse)
+		{
+			_axisInUse = true;
+			if (_squence[_currentCheatIndex] == "up")
+			{
+				_currentCheatIndex++;
+				return;
+			}
+			_currentCheatIndex = 0;
+			return;
+		}
+		else if (Input.GetAxisRaw("Horizontal") < -0.5f && !_axisInUse)
+		{
+			_axisInUse = true;
+			if (_squence[_currentCheatIndex] == "left")
+			{
+				_currentCheatIndex++;
+				return;
+			}
+			_currentCheatIndex = 0;
+			return;
+		}
+		else
+		{
+			if (Input.GetAxisRaw("Horizontal") > 0.5f && !_axisInUse)
+			{
+				_axisInUse = true;
+				if (_squence[_currentCheatIndex] == "right")
+				{
+					_currentCheatIndex++;
+				}
+				else
+				{
+					_currentCheatIndex = 0;
+				}
+			}
+			else if (Input.GetAxisRaw("Horizontal") == 0f && Input.GetAxisRaw("Vertical") == 0f)
+			{
+				_axisInUse = false;
+			}
+			// Buttons are only considered while the stick is neutral. Any wrong input resets
+			// progress to the start of the sequence.
+			if (!_axisInUse && Input.anyKeyDown)
+			{
+				if (Input.GetButton("Action"))
+				{
+					if (_squence[_currentCheatIndex] == "action")
+					{
+						_currentCheatIndex++;
+					}
+					else
+					{
+						_currentCheatIndex = 0;
+					}
+				}
+				else if (Input.GetButton("Look"))
+				{
+					if (_squence[_currentCheatIndex] == "look")
+					{
+						_currentCheatIndex++;
+					}
+					else
+					{
+						_currentCheatIndex = 0;
+					}
+				}
+				else if (Input.GetButton("Inventory"))
+				{
+					if (_squence[_currentCheatIndex] == "inventory")
+					{
+						_currentCheatIndex++;
+					}
+					else
+					{
+						_currentCheatIndex = 0;
+					}
+				}
+				else if (Input.GetButton("Crouch"))
+				{
+					if (_squence[_currentCheatIndex] == "crouch")
+					{
+						_currentCheatIndex++;
+					}
+					else
+					{
+						_currentCheatIndex = 0;
+					}
+				}
+			}
+			return;
+		}
+	}
+	private IEnumerator SkipFlyoverAndIntro()
+	{
+		// Skipping is refused on a locked bonus level so its exit sequence cannot be bypassed.
+		if (Application.loadedLevelName != "Bonus" || _bonusLevelUnlocked)
+		{
+			_player.GetComponent<DiggyAIPath>().Cancel();
+			_flyoverCamera.GetComponent<SplineController>().Cancel();
+			this._cameraFade.StartFade(Color.black, 1f);
+			while (this._cameraFade.GetScreenOverlayColor() != Color.black)
+			{
+				yield return null;
+			}
+			if (this._conversations != null && this._conversations.Length > 0)
+			{
+				this._conversations[this._currentConversation].Skip();
+			}
+			_player.position = this._respawnPoint.position;
+			_player.rotation = this._respawnPoint.rotation;
+			_player.GetComponent<DiggyController>().UpdateMoveDirection();
+			this._mainCamera.transform.position = this._flyoverEndPoint.position;
+			this._mainGates.CloseGates(false);
+			this._cameraFade.StartFade(Color.clear, 1f);
+			this._flyoverCamera.enabled = false;
+			this._mainCamera.enabled = true;
+			ConversationController[] array = this._conversations;
+			for (int i = 0; i < array.Length; i++)
+			{
+				ConversationController conversationController = array[i];
+				if (conversationController.Other != null && conversationController.DestroyOnFinish)
+				{
+					UnityEngine.Object.Destroy(conversationController.Other.gameObject);
+				}
+			}
+			// The rain keeps its local offset when it is reparented to the main camera, so it
+			// stays positioned the same relative to the view.
+			Vector3 localRainPosition = this._weatherController.Rain.localPosition;
+			Quaternion localRainRotation = this._weatherController.Rain.localRotation;
+			this._weatherController.Rain.parent = this._mainCamera.transform;
+			this._weatherController.Rain.localPosition = localRainPosition;
+			this._weatherController.Rain.localRotation = localRainRotation;
+			this._weatherController.LightningLight.parent = this._mainCamera.transform;
+			this._delayMusic = 0f;
+			this.StartGame();
+		}
+		yield break;
+	}
+	private void LateUpdate()
+	{
+		if (!this._menu.Visible)
+		{
+			// The menu flag is cleared on button release, a frame after the menu hides, so the
+			// same press does not reopen it.
+			if (Input.GetButtonUp("Back") || Input.GetButtonUp("Menu"))
+			{
+				_isMenuDisplayed = false;
+			}
+		}
+	}
+	/// <summary>
+	/// A second death report while a ragdoll still exists is ignored, so the death count rises once
+	/// per life.
+	/// </summary>
+	public void Died(Transform player, Transform killer, Transform lantern, Transform ragDoll, AudioClip deathSound, Transform deathCamera)
+	{
+		if (_ragDoll != null)
+		{
+			Debug.Log("Already ragdoll");
+		}
+		if (_player != null && player != null && _ragDoll == null)
+		{
+			_ragDoll = (Transform)Instantiate(ragDoll, player.position, player.rotation);
+			UnityEngine.Camera.mainCamera.audio.PlayOneShot(deathSound, 1f);
+			Destroy(lantern.gameObject);
+			Destroy(player.gameObject);
+			if (_weatherController.IsFoggy)
+			{
+				_ragDoll.GetComponentInChildren<ShadowVolumeSource>().ShadowColor = new Color(0f, 0f, 0f, _weatherController.ShadowStrengthInFog);
+			}
+			_killer = killer;
+			_deathCamera = deathCamera;
+			base.StartCoroutine(DeathFadeOut());
+			_deathCount++;
+		}
+	}
+	public void LevelComplete(LevelProgress progress)
+	{
+		GameObject.FindGameObjectWithTag("EnemyController").GetComponent<EnemyController>().SleepAllEnemies();
+		_levelCompleted = true;
+		GameController.SaveLevel(progress);
+	}
+	public void ExitLevel()
+	{
+		Application.LoadLevel("LevelSelector");
+	}
+	public LevelProgress GetLevelProgress()
+	{
+		LevelProgress result = new LevelProgress();
+		result.HasSecretTreasure = _secretTreasureController.HasSecretTreasure;
+		foreach (LevelProgress current in GameController.LevelProgresses)
+		{
+			if (current.SceneName == Application.loadedLevelName)
+			{
+				result = current;
+			}
+		}
+		int num = 0;
+		int num2 = 0;
+		int num3 = 0;
+		GameObject[] array = GameObject.FindGameObjectsWithTag("Grave");
+		for (int i = 0; i < array.Length; i++)
+		{
+			GameObject gameObject = array[i];
+			GraveProperties component = gameObject.GetComponent<GraveProperties>();
+			if (component.HasBeenDug && component.Type != GraveType.Conductor)
+			{
+				num3++;
+			}
+			foreach (Collectable current2 in component.Contents)
+			{
+				if (current2.Type == Collectable.CollectableType.Treasure)
+				{
+					num++;
+					if (current2.Collected)
+					{
+						num2++;
+					}
+				}
+			}
+		}
+		// The bonus level has no graves with treasure, so it is recorded as one of one collected.
+		if (Application.loadedLevelName == "Bonus")
+		{
+			num = 1;
+			num2 = 1;
+		}
+		result.SceneName = Application.loadedLevelName;
+		result.GravesTotal = array.Length;
+		result.GravesDug = num3;
+		result.TreasureTotal = num;
+		result.TreasureCollected = num2;
+		// Once the secret treasure has been recorded as collected, it is never cleared by a later
+		// run.
+		if (!result.SecretTreasureCollected)
+		{
+			result.SecretTreasureCollected = _secretTreasureController.TreasureCollected;
+		}
+		result.TimesDied = _deathCount;
+		result.TimeLast = _timeInSeconds;
+		int id = GameController.Difficulty.ID;
+		switch (id)
+		{
+		case 0:
+			result.CompletedEasy = true;
+			// A stored best time of 0 means none has been recorded yet, so any finish time
+			// replaces it.
+			if (result.TimeBestEasy == 0L || _timeInSeconds < result.TimeBestEasy)
+			{
+				_newTimeRecord = true;
+				result.TimeBestEasy = _timeInSeconds;
+			}
+			break;
+		case 1:
+			result.CompletedMedium = true;
+			if (result.TimeBestMedium == 0L || _timeInSeconds < result.TimeBestMedium)
+			{
+				_newTimeRecord = true;
+				result.TimeBestMedium = _timeInSeconds;
+			}
+			break;
+		case 2:
+			result.CompletedHard = true;
+			if (result.TimeBestHard == 0L || _timeInSeconds < result.TimeBestHard)
+			{
+				_newTimeRecord = true;
+				result.TimeBestHard = _timeInSeconds;
+			}
+			break;
+		}
+		return result;
+	}
+	private IEnumerator DeathFadeOut()
+	{
+		yield return new WaitForSeconds(2f);
+		// The death camera is placed half a unit above the pathfinding node nearest the ragdoll,
+		// so it sits on walkable ground rather than inside geometry.
+		Node n = (Node)AstarPath.active.GetNearest(_ragDoll.position);
+		Vector3 position = (Vector3)n.position;
+		position.y += 0.5f;
+		Transform deathCamera = (Transform)Instantiate(_deathCamera, position, this._ragDoll.rotation);
+		if (this._ragDoll != null)
+		{
+			UnityEngine.Object.Destroy(this._ragDoll.gameObject);
+		}
+		deathCamera.LookAt(this._killer);
+		// Lives come from the difficulty setting. On the last death there is no respawn: the
+		// game-over menu stays up with _dead set.
+		if (_deathCount >= GameController.Difficulty.Lives)
+		{
+			this._musicController.Stop();
+			UnityEngine.Camera.mainCamera.audio.PlayOneShot(this._gameOverSound);
+			LevelController._dead = true;
+			LevelController._isMenuDisplayed = true;
+			this._menu.ShowMenu(true);
+		}
+		else
+		{
+			base.transform.GetComponent<SoundEffectController>().PlayRandomSound();
+			yield return new WaitForSeconds(2f);
+			this._cameraFade.StartFade(Color.black, 3f);
+			while (this._cameraFade.GetScreenOverlayColor() != Color.black)
+			{
+				yield return null;
+			}
+			// The ragdoll was already destroyed above. The null check keeps this second pass
+			// harmless.
+			if (this._ragDoll != null)
+			{
+				UnityEngine.Object.Destroy(this._ragDoll.gameObject);
+			}
+			if (deathCamera != null)
+			{
+				UnityEngine.Object.Destroy(deathCamera.gameObject);
+			}
+			// Respawning uses _respawnPoint, not the initial spawn point, so the player reappears
+			// where the intro walk ends.
+			this.SpawnPlayer(this._respawnPoint);
+			this._cameraFade.StartFade(Color.clear, 3f);
+		}
+		yield break;
+	}
+	public static void Pause(bool pause)
+	{
+		// Repeated calls with the same value do nothing, so enemies are not disabled or enabled
+		// twice.
+		if (_isPaused != pause)
+		{
+			_isPaused = pause;
+			if (_player != null)
+			{
+				_player.GetComponent<DiggyController>().IsControllable = !pause;
+			}
+			if (pause)
+			{
+				GameObject.FindGameObjectWithTag("EnemyController").GetComponent<EnemyController>().DisableAllEnemies();
+			}
+			else
+			{
+				GameObject.FindGameObjectWithTag("EnemyController").GetComponent<EnemyController>().EnableAllEnemies();
+			}
+		}
+	}
+	public static void ApplyMusicVolume()
+	{
+		ApplyMusicVolume(false);
+	}
+	public static void ApplyMusicVolume(bool half)
+	{
+		GameObject gameObject = GameObject.FindGameObjectWithTag("Music");
+		if (gameObject != null)
+		{
+			// The stored volume is on a 0..10 scale, with a default of 3. For example, 3 gives
+			// 0.3, or 0.15 when halved.
+			gameObject.GetComponent<AudioSource>().volume = (float)PlayerPrefs.GetInt("MusicVolume", 3) / (float)(half ? 20 : 10);
+		}
+		else
+		{
+			Debug.LogWarning("No music source found");
+		}
+	}
+	public static void ApplySpeechVolume()
+	{
+		GameObject gameObject = GameObject.FindGameObjectWithTag("Dialogue");
+		if (gameObject != null)
+		{
+			gameObject.GetComponent<AudioSource>().volume = (float)PlayerPrefs.GetInt("SpeechVolume", 10) / 10f;
+		}
+		else if (Application.loadedLevelName != "Intro")
+		{
+			Debug.LogWarning("No dialogue source found");
+		}
+	}
+	public static void ApplyEffectsVolume()
+	{
+		UnityEngine.Object[] array = UnityEngine.Object.FindSceneObjectsOfType(typeof(AudioSource));
+		for (int i = 0; i < array.Length; i++)
+		{
+			Object @object = array[i];
+			AudioSource audioSource = @object as AudioSource;
+			// Music, dialogue and rain sources are excluded, since they have their own volume
+			// handling.
+			if (audioSource != null && audioSource.transform.tag != "Music" && audioSource.transform.tag != "Dialogue" && audioSource.transform.tag != "Rain")
+			{
+				audioSource.volume = (float)PlayerPrefs.GetInt("EffectsVolume", 6) / 10f;
+			}
+		}
+	}
+	private void ApplyGraveDepthsAndShadows()
+	{
+		UnityEngine.Object[] array = GameObject.FindGameObjectsWithTag("Grave");
+		for (int i = 0; i < array.Length; i++)
+		{
+			Object @object = array[i];
+			GraveProperties component = (@object as GameObject).GetComponent<GraveProperties>();
+			// Depth is scaled by the difficulty and truncated to an int. For example, 5 * 1.5
+			// gives 7. This is applied once per level load.
+			component.Depth = (int)((float)component.Depth * GameController.Difficulty.GraveDepthMultipler);
+			if (GameController.CollectedGoldenShovel)
+			{
+				component.PercentPerDig *= 2;
+			}
+			if (_weatherController.IsFoggy && component.LookingLight != null)
+			{
+				component.LookingLight.GetComponent<ShadowVolumeSource>().ShadowColor = new Color(0f, 0f, 0f, _weatherController.ShadowStrengthInFog);
+			}
+		}
+		if (_secretTreasureController.HasSecretTreasure)
+		{
+			_secretTreasureController.GraveProperties.Depth = (int)((float)_secretTreasureController.GraveProperties.Depth * GameController.Difficulty.GraveDepthMultipler);
+			if (GameController.CollectedGoldenShovel)
+			{
+				_secretTreasureController.GraveProperties.PercentPerDig *= 2;
+			}
+		}
+	}
+	public static void ApplyEffectsVolume(Transform obj)
+	{
+		AudioSource[] components = obj.GetComponents<AudioSource>();
+		for (int i = 0; i < components.Length; i++)
+		{
+			AudioSource audioSource = components[i];
+			audioSource.volume = (float)PlayerPrefs.GetInt("EffectsVolume", 6) / 10f;
+		}
+	}
+	public static Vector3 GetRandomWalkablePointInMaxDistance(Vector3 position, Transform anchor, float maxDistance)
+	{
+		if (AstarPath.active != null)
+		{
+			// This relies on _walkableConstraint, which Start builds. Calling it before any
+			// LevelController has started passes a null constraint.
+			Node node = AstarPath.active.GetNearest(position, _walkableConstraint).node;
+			GridGraph gridGraph = (GridGraph)AstarPath.active.graphs[node.graphIndex];
+			NNConstraint nNConstraint = new NNConstraint();
+			nNConstraint.constrainWalkability = true;
+			nNConstraint.walkable = true;
+			nNConstraint.constrainArea = true;
+			nNConstraint.area = node.area;
+			// Area 0 is treated as no usable region, and the caller's own position is returned
+			// unchanged. Otherwise the result is kept in the same connected area as the start
+			// node, so it stays reachable from there.
+			if (node.area != 0)
+			{
+				// The offset is taken from a square of side 2 * maxDistance around the anchor, not
+				// a circle. For example, with maxDistance 5 the offset can reach (5, 0, 5), which
+				// is about 7.07 away.
+				float @float = Random.Range(-maxDistance, maxDistance);
+				float float2 = Random.Range(-maxDistance, maxDistance);
+				Node node2 = gridGraph.GetNearestForce(anchor.position + new Vector3(@float, 0f, float2), nNConstraint).node;
+				if (node2 != null)
+				{
+					return (Vector3)node2.position;
+				}
+				Debug.LogWarning("This shouldn't be null");
+			}
+			else
+			{
+				Debug.LogWarning("Current area is coming back as zero");
+			}
+		}
+		return position;
+	}
+	public static Vector3 GetRandomWalkablePoint(Vector3 position, int minimumDistance)
+	{
+		if (AstarPath.active != null)
+		{
+			Node node = AstarPath.active.GetNearest(position, _walkableConstraint).node;
+			if (node.area != 0)
+			{
+				// This picks any graph at random. If the pick is not a grid graph, the first grid
+				// graph in the list is used instead, so levels with mixed graph types still get a
+				// point.
+				GridGraph gridGraph = AstarPath.active.graphs[Random.Range(0, AstarPath.active.graphs.Length)] as GridGraph;
+				if (gridGraph == null)
+				{
+					for (int i = 0; i < AstarPath.active.graphs.Length; i++)
+					{
+						if (AstarPath.active.graphs[i].GetType() == typeof(GridGraph))
+						{
+							gridGraph = (AstarPath.active.graphs[i] as GridGraph);
+							break;
+						}
+					}
+				}
+				if (gridGraph == null)
+				{
+					Debug.LogError("No grid graphs found");
+					return Vector3.zero;
+				}
+				// The node is drawn uniformly from every grid node, walkable or not, and then
+				// snapped to the nearest walkable node through _walkableConstraint.
+				Vector3 position2 = (Vector3)gridGraph.nodes[Random.Range(0, gridGraph.nodes.Length)].position;
+				Node node2 = gridGraph.GetNearestForce(position2, _walkableConstraint).node;
+				int num = 0;
+				// The random node is redrawn while it lies closer than minimumDistance to
+				// position, at most 10 times. A minimumDistance of 0 or less skips the check
+				// entirely. After 10 failures the last drawn node is still returned.
+				while (minimumDistance > 0 && Vector3.Distance((Vector3)node2.position, position) < (float)minimumDistance && num < 10)
+				{
+					Debug.LogWarning("Spawn point too close, finding another");
+					position2 = (Vector3)gridGraph.nodes[Random.Range(0, gridGraph.nodes.Length)].position;
+					node2 = gridGraph.GetNearestForce(position2, _walkableConstraint).node;
+					num++;
+				}
+				if (num >= 10)
+				{
+					Debug.LogWarning("ERROR: Gave up trying to find a far enough away point, something wrong? Area: " + node.area);
+				}
+				if (node2 != null)
+				{
+					return (Vector3)node2.position;
+				}
+				Debug.LogWarning("This shouldn't be null");
+			}
+			else
+			{
+				Debug.LogWarning("Current area is coming back as zero");
+			}
+		}
+		return position;
+	}
+	private void AllocateRandomCollectablesAndSetupMapPieces()
+	{
+		GameObject[] array = GameObject.FindGameObjectsWithTag("Collectable");
+		GameObject[] array2 = GameObject.FindGameObjectsWithTag("Grave");
+		List<Collectable> list = new List<Collectable>();
+		GameObject[] array3 = array;
+		for (int i = 0; i < array3.Length; i++)
+		{
+			GameObject gameObject = array3[i];
+			Collectable component = gameObject.GetComponent<Collectable>();
+			if (!component.IsFixed)
+			{
+				// Every non-fixed collectable goes into a random grave. Several can land in the
+				// same grave, and some graves may get none.
+				array2[Random.Range(0, array2.Length)].GetComponent<GraveProperties>().Contents.Add(component);
+			}
+			// The assembled map is kept out of the required pieces, so collecting it never counts
+			// toward completing the map.
+			if (component.Type == Collectable.CollectableType.MapPiece && (this._completedMap == null || this._completedMap != component))
+			{
+				list.Add(component);
+			}
+		}
+		this._secretTreasureController.RequiredMapPieces = list;
+	}
+	public void CheckIfAllRequiredTreasureIsCollected()
+	{
+		// The flag makes the notice and the gate opening happen only once per level.
+		if (!_collectedRequiredTreasure && this.IsAllRequiredTreasureCollected())
+		{
+			_collectedRequiredTreasure = true;
+			Camera.main.GetComponent<Notification>().ShowNotifcation("all required items collected.", "the gates are now open!", 3f, _completedSound);
+			GameObject gameObject = GameObject.FindGameObjectWithTag("Gates");
+			gameObject.GetComponent<MainGates>().OpenGates(true);
+			gameObject.collider.enabled = false;
+			this._exit.collider.enabled = true;
+		}
+	}
+	public void GraveDug(Transform grave)
+	{
+		if (_bossController != null)
+		{
+			// Charge is called before the tombs are counted so its result can be subtracted from
+			// the boss lives below. Only tombs that have not been dug are counted as remaining
+			// chances.
+			bool num = _bossController.Charge(grave);
+			int num2 = 0;
+			GameObject[] array = GameObject.FindGameObjectsWithTag("Grave");
+			GameObject[] array2 = array;
+			for (int i = 0; i < array2.Length; i++)
+			{
+				GameObject gameObject = array2[i];
+				GraveProperties component = gameObject.GetComponent<GraveProperties>();
+				if (component.Type == GraveType.Tomb && !component.HasBeenDug)
+				{
+					num2++;
+				}
+			}
+			// Game over when the lives the boss still has, less one if this dig consumed a charge,
+			// exceed the undug tombs left. For example, 3 lives with a charge and 1 undug tomb
+			// gives 3 - 1 = 2 > 1, so the level pauses and reloads after the notice.
+			if (BossLives - (num ? 1 : 0) > num2)
+			{
+				Pause(true);
+				Camera.mainCamera.GetComponent<Notification>().ShowNotifcation(new string[]
+				{
+					"Not enough graves left",
+					"to complete the level"
+				}, 5f, true, _gameOverSound);
+				StartCoroutine(RestartBossLevel());
+			}
+		}
+	}
+	private bool IsAllRequiredTreasureCollected()
+	{
+		// Levels that leave the gate open never report completion here, so the gate-opening notice
+		// is never shown on them.
+		if (_leaveGateOpen)
+		{
+			return false;
+		}
+		bool result = false;
+		GameObject[] array = GameObject.FindGameObjectsWithTag("Collectable");
+		for (int i = 0; i < array.Length; i++)
+		{
+			GameObject gameObject = array[i];
+			// The result becomes true only if at least one collectable exists. A scene with no
+			// collectables never opens the gates this way.
+			result = true;
+			Collectable component = gameObject.GetComponent<Collectable>();
+			if (component.Needed && !component.Collected)
+			{
+				return false;
+			}
+		}
+		return result;
+	}
+	private void SpawnPlayer(Transform spawnPoint)
+	{
+		if (_playerPrefab != null)
+		{
+			_player = (Transform)Instantiate(this._playerPrefab, spawnPoint.position, spawnPoint.rotation);
+			_player.GetComponent<DiggyController>().UpdateMoveDirection();
+			Lantern component = _player.GetComponent<DigGrave>().Lantern.GetComponent<Lantern>();
+			if (this._weatherController.IsFoggy)
+			{
+				component.ShadowCaster.ShadowColor = new Color(0f, 0f, 0f, this._weatherController.ShadowStrengthInFog);
+			}
+			component.Light.range = this._diggyLanternRange;
+			ApplyEffectsVolume(_player);
+			return;
+		}
+		Debug.LogError("Player prefab property not set");
+	}
+	private void EnableSafeZones()
+	{
+		GameObject[] array = GameObject.FindGameObjectsWithTag("SafeZone");
+		GameObject[] array2 = array;
+		for (int i = 0; i < array2.Length; i++)
+		{
+			GameObject gameObject = array2[i];
+			if (gameObject.GetComponent<SafeZone>().Enabled)
+			{
+				// Only enabled safe zones block movement, and the graph is updated over each
+				// collider's bounds.
+				gameObject.collider.enabled = true;
+				AstarPath.active.UpdateGraphs(gameObject.collider.bounds);
+			}
+		}
+	}
+	public void Desecration()
+	{
+		_mainCamera.GetComponent<Notification>().ShowNotifcation("Cemetery desecrated!", 2f, _desecratedSound);
+		GameObject.FindGameObjectWithTag("EnemyController").GetComponent<EnemyController>().WakeUpAllEnemies();
+		_player.GetComponent<DigGrave>().Lantern.GetComponent<Lantern>().Flicker(3f);
+		if (_TorchesOffUponDesecration && _torches.Length > 0)
+		{
+			TorchLight[] torches = _torches;
+			for (int i = 0; i < torches.Length; i++)
+			{
+				TorchLight torchLight = torches[i];
+				torchLight.Dieing = true;
+			}
+			UnityEngine.Object[] array = GameObject.FindGameObjectsWithTag("Grave");
+			for (int i = 0; i < array.Length; i++)
+			{
+				Object @object = array[i];
+				GraveProperties component = (@object as GameObject).GetComponent<GraveProperties>();
+				if (component.Type == GraveType.StoneCoffin)
+				{
+					component.LookingLight.GetComponent<Light>().intensity = 8f;
+				}
+				else
+				{
+					component.LookingLight.GetComponent<Light>().intensity = 4f;
+				}
+			}
+		}
+	}
+	public void PlayMusic(bool force)
+	{
+		_musicController.PlayMusic(force);
+	}
+	private SafeZone[] GetSafeZones()
+	{
+		GameObject[] array = GameObject.FindGameObjectsWithTag("SafeZone");
+		SafeZone[] array2 = new SafeZone[array.Length];
+		for (int i = 0; i < array.Length; i++)
+		{
+			GameObject gameObject = array[i];
+			array2[i] = gameObject.GetComponent<SafeZone>();
+		}
+		return array2;
+	}
+	public static bool IsPositionInSafeZone(Vector3 position)
+	{
+		SafeZone[] array = LevelController._safeZones;
+		for (int i = 0; i < array.Length; i++)
+		{
+			SafeZone safeZone = array[i];
+			if (safeZone.Enabled)
+			{
+				// _safeZones is filled in Start, so this must not run before a level has started.
+				if (safeZone.Area.collider.bounds.Contains(position))
+				{
+					return true;
+				}
+			}
+		}
+		return false;
+	}
+	private void OnApplicationQuit()
+	{
+		if (!UnityEngine.Application.isWebPlayer && !UnityEngine.Application.isEditor)
+		{
+			// Outside the editor and the web player, normal quitting is cancelled and the process
+			// is ended directly.
+			Application.CancelQuit();
+			System.Diagnostics.Process.GetCurrentProcess().Kill();
+		}
+	}
+}
