@@ -139,7 +139,7 @@ public class BossController : MonoBehaviour
 		{
 			_monsterTarget.position = grave.collider.bounds.center;
 			MonsterAI monsterAI = _monster.GetComponent<MonsterAI>();
-			if (monsterAI.State == MonsterAI.EnemyState.Chasing)
+			if (monsterAI.State == MonsterAI.EnemyState.Following)
 				monsterAI.SetTarget(_monsterTarget);
 			
 			return true;

@@ -45,7 +45,7 @@ public class Conductor : MonoBehaviour
 			_lightningBolt.Begin ();
 			_enemyController.BossController.AddLife();
 			MonsterAI monsterAI = _enemyController.BossController.Monster.GetComponent<MonsterAI>();
-			if (monsterAI.State == MonsterAI.ActivityState.Attacking)
+			if (monsterAI.State == MonsterAI.EnemyState.Following)
 			{
 				monsterAI.Recharge();
 			}

@@ -451,7 +451,7 @@ public class DigGrave : MonoBehaviour
 			}
 			if(collectable.Type == Collectable.CollectableType.Key ||
 			   collectable.Type == Collectable.CollectableType.MapPiece ||
-			   collectable.Type == Collectable.CollectableType.Normal ||
+			   collectable.Type == Collectable.CollectableType.Treasure ||
 			   collectable.Needed)
 			{
 				keyFound = true;
@@ -475,7 +475,7 @@ public class DigGrave : MonoBehaviour
 				_levelController.GraveDug(grave);
 		}
 		
-		if(props.TriggerMusic != TriggerMusic.None)
+		if(props.TriggerMusic != TriggerMusic.No)
 		{
 			_levelController.PlayMusic(props.TriggerMusic == TriggerMusic.Always);	
 		}

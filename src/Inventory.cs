@@ -169,7 +169,7 @@ public class Inventory : MonoBehaviour
 			{
 				// Progress counts only the Treasure type, whatever the Needed flag, so the
 				// Progress figure can differ from the Items Needed list.
-				if(treasure.Type == CollectableTypes.Treasure)
+				if(treasure.Type == Collectable.CollectableType.Treasure)
 				{
 					needed++;
 					if(treasure.Collected)

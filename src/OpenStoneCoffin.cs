@@ -145,7 +145,7 @@ public class OpenStoneCoffin : MonoBehaviour
                 _levelController.MapPieceFound();
             }
 
-            if (collectable.Type == Collectable.CollectableType.Key || collectable.Type == Collectable.CollectableType.MapPiece || collectable.Type == Collectable.CollectableType.Tresure || collectable.Needed)
+            if (collectable.Type == Collectable.CollectableType.Key || collectable.Type == Collectable.CollectableType.MapPiece || collectable.Type == Collectable.CollectableType.Treasure || collectable.Needed)
             {
                 notifyItemFound = true;
             }

@@ -1,0 +1,9 @@
+// The host's scenes: "LevelSelector".
+using UnityEngine;
+
+public static partial class Scenes
+{
+    private static void LevelSelector()
+    {
+    }
+}
