@@ -6,8 +6,8 @@ using UnityEngine;
 
 /// <summary>
 /// Reads lines from standard input: a button or key name presses it for one frame, "Horizontal 1" holds an
-/// axis, "hold Action 3" holds a button for 3 s, "wait 2" runs 2 s of frames, "click Label" clicks a drawn
-/// button. After each line it prints the text on the screen.
+/// axis, "hold Action 3" holds a button for 3 s (the screen is printed before it is let go), "wait 2" runs 2 s
+/// of frames, "click Label" clicks a drawn button. After each line it prints the text on the screen.
 /// </summary>
 public static class Program
 {
@@ -54,6 +54,7 @@ public static class Program
         {
             Input.Hold(words[1]);
             PlayerLoop.Run(Number(words[2]));
+            Print();
             Input.Release(words[1]);
             PlayerLoop.Frame();
         }

@@ -159,7 +159,7 @@ public class BossController : MonoBehaviour
 		// The spawn height is the pre-fall height, not the ragdoll's, so the monster is not placed
 		// inside or above the ground.
 		Vector3 pos = new Vector3(_ragdoll.Find ("Armature/Spine1").position.x, _monsterSpawnHeight, _ragdoll.Find ("Armature/Spine1").position.z);
-		_monster = (Transform)Instantiate(_monsterPrefab, pos, Quaternion.Euler(_uprightRotation.x, _ragdoll.Find ("Armature/Spine1").rotation.y, _uprightRotation.z));
+		_monster = (Transform)Instantiate(_monsterPrefab, pos, Quaternion.Euler(_uprightRotation.eulerAngles.x, _ragdoll.Find ("Armature/Spine1").rotation.eulerAngles.y, _uprightRotation.eulerAngles.z));
 		
 		LevelController.ApplyEffectsVolume(_monster);
 		

@@ -2,7 +2,7 @@
  * Draws a tinted 1x1 texture over the whole screen above all other GUI and moves its color toward
  * a target at a fixed rate per second. StartFade turns the color difference and duration into a
  * per-second delta. Each OnGUI call then steps the current color by delta times frame time, until
- * the alpha gap is smaller than one step, when it snaps to the target and zeroes the delta. Cancel
+ * the alpha gap is no larger than one step (a fade of the color alone at once), when it snaps to the target and zeroes the delta. Cancel
  * freezes the overlay at whatever color it has reached.
  */
 using UnityEngine;
@@ -52,13 +52,13 @@ public class CameraFade : MonoBehaviour {
 	{		
 		// Recomputed from the two colors on every GUI call, so IsFading reflects the state as of
 		// the most recent OnGUI.
-		m_fading = (m_CurrentScreenOverlayColor != m_TargetScreenOverlayColor);
+		m_fading = !m_CurrentScreenOverlayColor.Equals(m_TargetScreenOverlayColor);
 		
 		if (m_fading)
 		{
 			// If the texture's current alpha is almost the same as the target, we can just make them the same (prevents asymptotic behavior from Lerp)
 			// We also need to make sure we reset the delta to zero so we stop changing the alpha
-			if( Mathf.Abs(m_CurrentScreenOverlayColor.a - m_TargetScreenOverlayColor.a) < Mathf.Abs(m_DeltaColor.a) * Time.deltaTime)
+			if( Mathf.Abs(m_CurrentScreenOverlayColor.a - m_TargetScreenOverlayColor.a) <= Mathf.Abs(m_DeltaColor.a) * Time.deltaTime)
 			{ 
 				// The current color is reset to the target and the delta set to zero so Lerping will not be performed anymore	
 				m_CurrentScreenOverlayColor = m_TargetScreenOverlayColor;

@@ -211,8 +211,8 @@ public class ConversationController : MonoBehaviour {
 	/// </summary>
 	public void Skip () {
 		_show = false;
-		_audioSource.Stop ();
-		_audioSource.pan = 0.0f;
+		if (_audioSource != null) _audioSource.Stop ();
+		if (_audioSource != null) _audioSource.pan = 0.0f;
 		if (_camera != null) {
 			if (_camera.transform.tag != "MainCamera" && _camera.transform.tag != "FlyoverCamera") {
 				_camera.enabled = false;
@@ -274,7 +274,7 @@ public class ConversationController : MonoBehaviour {
 		} else {
 			_show = false;
 			_conversationComplete = true;
-			_audioSource.pan = 0.0f;
+			if (_audioSource != null) _audioSource.pan = 0.0f;
 			if (!_waitForFinalAnimation) {
 				if (_camera != null) {
 					if (_camera.transform.tag != "MainCamera" && _camera.transform.tag != "FlyoverCamera") {

@@ -13,7 +13,7 @@ public class DifficultyLevelController : MonoBehaviour
 		
 		_levels[0] = new DifficultyLevel(0, "Easy",   5, false, 0.75f, false);
 		_levels[1] = new DifficultyLevel(1, "Normal", 3, false, 1f,    false);
-		_levels[2] = new DifficultyLevel(2, "Hard",   0, true,  1.5f,  true);
+		_levels[2] = new DifficultyLevel(2, "Hard",   1, true,  1.5f,  true);
 	}
 	/// <summary>
 	/// Built lazily on first use; an index outside 0 to 2 throws.

@@ -123,7 +123,7 @@ public class DigGrave : MonoBehaviour
 			// The ground animation speed is the inverse of the number of digs; depth 100 with 10
 			// per dig gives 0.1, so the clip plays over ten seconds.
 			_groundAnimation.animation[_groundAnimation.clip.name].speed = 
-				1f / (properties.Depth / properties.PercentPerDig);
+				1f / (properties.Depth / (float)properties.PercentPerDig);
 			
 			_diggingMeter.Progress = properties.Depth - properties.PercentDug;
 			// The first dig also toggles the cover's renderer, enables the hole collider and
@@ -188,9 +188,9 @@ public class DigGrave : MonoBehaviour
 			{
 				_diggingParticles.Play();		
 			}
-			// The ground darkens as digging proceeds; on Normal with PercentDug 50, endColour is
-			// (100 - 50) / 255 + 0.196, about 0.392.
-			float endColour = ((100f * GameController.Difficulty.GraveDepthMultipler - 
+			// The ground darkens as digging proceeds; a grave of depth 100 with PercentDug 50 gives
+			// an endColour of (100 - 50) / 255 + 0.196, about 0.392.
+			float endColour = ((properties.Depth - 
 			                    properties.PercentDug) / 255f) + _groundEndColour;
 			_groundMaterial.color = new Color(endColour, endColour, endColour);
 			break;

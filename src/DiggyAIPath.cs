@@ -4,7 +4,8 @@ using Pathfinding;
 public class DiggyAIPath : AIPath
 {
 	/// <summary>
-	/// On arrival the agent stops moving and searching for paths, and the level's gates close.
+	/// On arrival the agent stops moving and searching for paths, and the level's gates close (unless
+	/// the level leaves them open).
 	/// </summary>
 	public override void OnTargetReached ()
 	{

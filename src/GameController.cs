@@ -98,7 +98,7 @@ public class GameController {
 	
 	public static bool CollectedGoldenShovel {
 		get { return Instance._progress.GoldenShovel; }
-		set { Instance._progress.GoldenShovel = value; }
+		set { Instance._progress.GoldenShovel = value; Save(); }
 	}
 	
 	public static int LastNumberOfCompletedLevels {

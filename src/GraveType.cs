@@ -1,7 +1,7 @@
 /*
  * The kinds of grave a GraveProperties can be. Interact picks the action for Grave, StoneCoffin and
  * Conductor, DigGrave treats Conductor and SecretTreasure apart, and the boss level counts the
- * undug Tomb graves.
+ * undug ones of type Grave.
  */
 
 /// <summary>
@@ -12,6 +12,5 @@ public enum GraveType
     Grave,
     StoneCoffin,
     Conductor,
-    SecretTreasure,
-    Tomb
+    SecretTreasure
 }

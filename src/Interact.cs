@@ -249,7 +249,7 @@ public class Interact : MonoBehaviour
                 _fader.Cancel();
                 _fader.StartFade(Color.clear, _fadeTime);
                 StartCoroutine(FadingFromBlackToHeadstone());
-                break;
+                yield break;
             }
             if (!_fader.IsFading)
             {

@@ -347,7 +347,7 @@ public class LevelController : MonoBehaviour
 	}
 	private IEnumerator WaitForGatesToClose()
 	{
-		while (_mainGates.IsOpen)
+		while (_mainGates.IsOpen && !_leaveGateOpen)
 		{
 			yield return null;
 		}
@@ -363,7 +363,7 @@ public class LevelController : MonoBehaviour
 			_weatherController.Rain.parent = _mainCamera.transform;
 			_weatherController.LightningLight.parent = _mainCamera.transform;
 		}
-		_mainGates.CloseGates(true);
+		if (!_leaveGateOpen) _mainGates.CloseGates(true);
 		StartCoroutine(WaitForGatesToClose());
 	}
 	public void StartRain()
@@ -593,9 +593,11 @@ public class LevelController : MonoBehaviour
 	private void CheatCheck()
 	{
 		// The toggle fires on the next frame after the last input in the sequence is matched, and
-		// only once the level has started. The index then restarts at 0.
-		if (_levelStarted && _currentCheatIndex >= _squence.Length)
+		// only once the level has started (until then the matched sequence waits here). The index
+		// then restarts at 0.
+		if (_currentCheatIndex >= _squence.Length)
 		{
+			if (!_levelStarted) return;
 			GameController.Invincible = !GameController.Invincible;
 			_mainCamera.GetComponent<Notification>().ShowNotifcation(new string[]
 			{
@@ -730,7 +732,7 @@ public class LevelController : MonoBehaviour
 			_player.rotation = this._respawnPoint.rotation;
 			_player.GetComponent<DiggyController>().UpdateMoveDirection();
 			this._mainCamera.transform.position = this._flyoverEndPoint.position;
-			this._mainGates.CloseGates(false);
+			if (!_leaveGateOpen) this._mainGates.CloseGates(false);
 			this._cameraFade.StartFade(Color.clear, 1f);
 			this._flyoverCamera.enabled = false;
 			this._mainCamera.enabled = true;
@@ -807,7 +809,6 @@ public class LevelController : MonoBehaviour
 	public LevelProgress GetLevelProgress()
 	{
 		LevelProgress result = new LevelProgress();
-		result.HasSecretTreasure = _secretTreasureController.HasSecretTreasure;
 		foreach (LevelProgress current in GameController.LevelProgresses)
 		{
 			if (current.SceneName == Application.loadedLevelName)
@@ -815,6 +816,7 @@ public class LevelController : MonoBehaviour
 				result = current;
 			}
 		}
+		result.HasSecretTreasure = _secretTreasureController.HasSecretTreasure;
 		int num = 0;
 		int num2 = 0;
 		int num3 = 0;
@@ -823,7 +825,7 @@ public class LevelController : MonoBehaviour
 		{
 			GameObject gameObject = array[i];
 			GraveProperties component = gameObject.GetComponent<GraveProperties>();
-			if (component.HasBeenDug && component.Type != GraveType.Conductor)
+			if (component.HasBeenDug)
 			{
 				num3++;
 			}
@@ -1181,8 +1183,8 @@ public class LevelController : MonoBehaviour
 	{
 		if (_bossController != null)
 		{
-			// Charge is called before the tombs are counted so its result can be subtracted from
-			// the boss lives below. Only tombs that have not been dug are counted as remaining
+			// Charge is called before the graves are counted so its result can be subtracted from
+			// the boss lives below. Only graves that have not been dug are counted as remaining
 			// chances.
 			bool num = _bossController.Charge(grave);
 			int num2 = 0;
@@ -1192,13 +1194,13 @@ public class LevelController : MonoBehaviour
 			{
 				GameObject gameObject = array2[i];
 				GraveProperties component = gameObject.GetComponent<GraveProperties>();
-				if (component.Type == GraveType.Tomb && !component.HasBeenDug)
+				if (component.Type == GraveType.Grave && !component.HasBeenDug)
 				{
 					num2++;
 				}
 			}
 			// Game over when the lives the boss still has, less one if this dig consumed a charge,
-			// exceed the undug tombs left. For example, 3 lives with a charge and 1 undug tomb
+			// exceed the undug graves left. For example, 3 lives with a charge and 1 undug grave
 			// gives 3 - 1 = 2 > 1, so the level pauses and reloads after the notice.
 			if (BossLives - (num ? 1 : 0) > num2)
 			{

@@ -370,10 +370,10 @@ public class LevelSelector : MonoBehaviour, IDifficultySelectorCaller {
 	}
 	
 	private IEnumerator GoBackToIntro() {			
-		// Waits for both the screen to reach black and the sound to fade. Volume drops at 1 per
+		// Waits for both the screen to reach black and the music to fade. Volume drops at 1 per
 		// second, so it reaches zero in about one second.
-		while(_cameraFade.GetScreenOverlayColor() != Color.black || _audioSource.volume > 0) {
-			_audioSource.volume -= Time.deltaTime;
+		while(_cameraFade.GetScreenOverlayColor() != Color.black || _music.volume > 0) {
+			_music.volume -= Time.deltaTime;
 			yield return null;
 		}
 		Application.LoadLevel("Intro");

@@ -74,7 +74,8 @@ public class LightningBolt : MonoBehaviour
     {
         _enabled = true;
         // Passing false skips the interval wait, so the first strike begins on the next coroutine
-        // step.
+        // step; the strike chain already waiting is dropped so that only one chain runs.
+        StopAllCoroutines();
         StartCoroutine(FireLightning(false));
     }
 

@@ -45,7 +45,7 @@ public class MonsterAI : MonoBehaviour {
     set { _state = value; }
   }
 
-  void Start() {
+  void Awake() {
     _follow = transform.GetComponent<AIPath>();
     _audioSource = Camera.mainCamera.GetComponent<AudioSource>();
     _localAudioSource = transform.GetComponent<AudioSource>();

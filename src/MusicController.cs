@@ -165,7 +165,8 @@ public class MusicController : MonoBehaviour
     /// </summary>
     public void ReduceVolume()
     {
-        StartCoroutine(FadeOut());
+        StopCoroutine("FadeIn");
+        StartCoroutine("FadeOut");
     }
 
     /// <summary>
@@ -173,7 +174,8 @@ public class MusicController : MonoBehaviour
     /// </summary>
     public void NormalVolume()
     {
-        StartCoroutine(FadeIn());
+        StopCoroutine("FadeOut");
+        StartCoroutine("FadeIn");
     }
 
     /// <summary>

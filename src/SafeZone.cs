@@ -146,7 +146,7 @@ public class SafeZone : MonoBehaviour
             _player = GameObject.FindGameObjectWithTag("Player");
         }
 
-        if (!_lit && _player != null)
+        if ((!_lit || _startedLighting) && _player != null)
         {
             // Target uses the player's own height so only the turn around the vertical axis
             // counts.

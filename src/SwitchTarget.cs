@@ -93,6 +93,9 @@ public class SwitchTarget : MonoBehaviour
         // A MusicController on the object tagged "Music" must exist when the scene starts, because
         // the lookup is used without checks.
         _musicController = GameObject.FindGameObjectWithTag("Music").GetComponent<MusicController>();
+        if (_on)
+            _animation.Play(_OnAnimation.name);
+        _updatePathfinding = _on;
     }
 
     /// <summary>

@@ -81,7 +81,9 @@ public class TransparencyController : MonoBehaviour
                     else if (to != null && !to.IsTransparent)
                     {
                         // Only an object with a TransparencyObject that is still opaque gets faded
-                        // and tracked.
+                        // and tracked; the one tracked before is restored.
+                        if (_hitLast != null && _hitLast.GetComponent<TransparencyObject>() != null)
+                            _hitLast.GetComponent<TransparencyObject>().MakeVisible(_shader);
                         _hitLast = hit.collider.transform;
                         to.MakeTransparent(_shader);
                     }

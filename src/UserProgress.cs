@@ -36,7 +36,7 @@ public class UserProgress {
       var stream = new FileStream(path, FileMode.Open);
       try {
         up = serializer.Deserialize(stream) as UserProgress;
-      } catch (System.FormatException fe) {
+      } catch (System.InvalidOperationException fe) {
         Debug.LogError("Format Exception when trying to load in progress: " + fe.InnerException.ToString());
       } finally {
         // Closing in finally keeps a failed parse from holding the file open for a later Save.

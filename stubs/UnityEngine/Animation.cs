@@ -172,7 +172,8 @@ namespace UnityEngine
 
         private void Settle()
         {
-            if (!_enabled || Time.time <= _anchor)
+            // A state played this frame plays at least until the next; a speed set every frame does not hold it.
+            if (!_enabled || (Time.time <= _anchor && _time <= 0f))
             {
                 return;
             }

@@ -7,7 +7,7 @@ using System.Reflection;
 namespace UnityEngine
 {
     /// <summary>
-    /// Runs frames: Awake, Start, Update, coroutines, Invoke, LateUpdate, OnGUI, end-of-frame coroutines,
+    /// Runs frames: Awake, Start, FixedUpdate (once a frame), Update, coroutines, Invoke, LateUpdate, OnGUI, end-of-frame coroutines,
     /// destruction and scene loads, with messages found by name on the scripts.
     /// </summary>
     public static class PlayerLoop
@@ -56,6 +56,7 @@ namespace UnityEngine
             Application.Reset();
             Screen.Reset();
             GUIRecorder.Reset();
+            Debug.Lines.Clear();
             RenderSettings.Reset();
             QualitySettings.Reset();
         }
@@ -105,6 +106,13 @@ namespace UnityEngine
                 {
                     mb._started = true;
                     Call(mb, "Start", null, false, true);
+                }
+            }
+            foreach (MonoBehaviour mb in Live())
+            {
+                if (mb._started && mb.enabled)
+                {
+                    Call(mb, "FixedUpdate", null, false);
                 }
             }
             foreach (MonoBehaviour mb in Live())

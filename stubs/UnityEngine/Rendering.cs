@@ -168,15 +168,40 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// A mesh without vertices.
+    /// A mesh: only its vertices.
     /// </summary>
     public class Mesh : Object
     {
+        private Vector3[] _vertices = new Vector3[0];
+
         /// <summary>
-        /// Nothing to merge: does nothing.
+        /// A copy of the vertices, as in Unity; set replaces them.
+        /// </summary>
+        public Vector3[] vertices
+        {
+            get { return (Vector3[])_vertices.Clone(); }
+            set { _vertices = value != null ? (Vector3[])value.Clone() : new Vector3[0]; }
+        }
+
+        public int vertexCount
+        {
+            get { return _vertices.Length; }
+        }
+
+        /// <summary>
+        /// Replaces the vertices with those of the meshes, each moved by its matrix when useMatrices.
         /// </summary>
         public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes = true, bool useMatrices = true)
         {
+            List<Vector3> all = new List<Vector3>();
+            foreach (CombineInstance c in combine)
+            {
+                foreach (Vector3 v in c.mesh != null ? c.mesh._vertices : new Vector3[0])
+                {
+                    all.Add(useMatrices ? c.transform.MultiplyPoint3x4(v) : v);
+                }
+            }
+            _vertices = all.ToArray();
         }
     }
 

@@ -1,0 +1,304 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// J37 conversations, J39-J41 the pub, lab and ending cutscenes, J42 the bonus finale, J43 weather and lights,
+/// J44 scene helpers.
+/// </summary>
+public class CutsceneTests : EngineTest
+{
+    /// <summary>
+    /// A conversation between Diggy (the Player) and Tully, who walks to the door afterwards.
+    /// </summary>
+    private ConversationController Conversation(AudioSource voice, params ConversationLine[] lines)
+    {
+        ConversationController talk = null;
+        PlayerLoop.Build(() =>
+        {
+            new GameObject("Diggy") { tag = "Player" };
+            GameObject tully = new GameObject("Tully");
+            tully.transform.position = new Vector3(2, 0, 5);
+            tully.AddComponent<CharacterController>();
+            tully.AddComponent<Animation>().AddClip(new AnimationClip("Walking", 1), "Walking");
+            Transform door = new GameObject("Door").transform;
+            door.position = new Vector3(8, 0, 5);
+            talk = new GameObject("Talk").AddComponent<ConversationController>()
+                .Set("_camera", new GameObject("Camera").AddComponent<Camera>())
+                .Set("_audioSource", voice)
+                .Set("_other", tully.transform)
+                .Set("_otherMoveTarget", door)
+                .Set("_dialogue", lines);
+        });
+        PlayerLoop.Frame();
+        return talk;
+    }
+
+    private static bool Gone(string name)
+    {
+        return GameObject.Find(name) == null;
+    }
+
+    [Fact]
+    public void ConversationVoicesEachLineByItsSpeakerThenTheOtherWalksOff()
+    {
+        AudioSource voice = new GameObject("Voice").AddComponent<AudioSource>();
+        AudioClip hello = new AudioClip("Hello", 1), evening = new AudioClip("Evening", 1);
+        ConversationController talk = Conversation(voice,
+            new ConversationLine { Text = "Hello, Tully.", Audio = hello, IsDiggy = true },
+            new ConversationLine { Text = "Evening, Diggy.", Audio = evening });
+        int completed = 0;
+        talk.ConversationComplete += () => completed++;
+        talk.Go();
+        PlayerLoop.Run(0.5f);
+        Assert.Equal(("Hello, Tully.", hello, -0.6f), (Screen(), voice.clip, voice.pan));
+        PlayerLoop.Run(1.2f);
+        Assert.Equal(("Evening, Diggy.", evening, 0.6f), (Screen(), voice.clip, voice.pan));
+        PlayerLoop.Run(1);
+        Assert.Equal((1, "", 0f, false), (completed, Screen(), voice.pan, Gone("Tully")));
+        PlayerLoop.Run(5);
+        Assert.True(Gone("Tully"));
+    }
+
+    [Fact]
+    public void ConversationWithoutAudioSourceCompletesAndSkips()
+    {
+        ConversationController talk = Conversation(null, new ConversationLine { Text = "Four words per line" });
+        int completed = 0;
+        talk.ConversationComplete += () => completed++;
+        talk.Go();
+        PlayerLoop.Run(0.2f + 5 * 0.35f + 0.1f);
+        Assert.Equal(1, completed);
+        talk = Conversation(null, new ConversationLine { Text = "Skipped" });
+        talk.Go();
+        talk.Skip();
+        PlayerLoop.Frame();
+        Assert.Equal(("", true), (Screen(), talk.Other == null));
+    }
+
+    /// <summary>
+    /// Runs the scene a second at a time until another loads (at most the seconds given), calling look each second.
+    /// </summary>
+    private static void PlayOut(string scene, float seconds, System.Action look)
+    {
+        for (int i = 0; i < seconds && Application.loadedLevelName == scene; i++)
+        {
+            look();
+            PlayerLoop.Run(1);
+        }
+    }
+
+    [Fact]
+    public void PubChainsItsConversationsThenTheBookFallsAndDiggyReadsIntoTheFirstLevel()
+    {
+        Load("Pub");
+        string seen = "";
+        bool read = false;
+        PlayOut("Pub", 90, () =>
+        {
+            seen += Screen();
+            read |= GameObject.Find("Open Book") != null && GameObject.Find("Diggy").animation.IsPlaying("ReadingBook");
+        });
+        Assert.Contains("[Diggy, Pub 1.1][Tully, Pub 1.2]", seen);
+        Assert.Contains("[Diggy, Pub 14.2]", seen);
+        Assert.True(read);
+        Assert.Equal("01. Digging 101", Application.loadedLevelName);
+    }
+
+    [Fact]
+    public void LabShocksTheMonsterFreeIntoPentergram()
+    {
+        Load("Lab");
+        bool switched = false, frankThrown = false;
+        PlayOut("Lab", 60, () =>
+        {
+            switched |= Object.FindObjectOfType<Switch>().IsOn && Object.FindObjectOfType<LightningBolt>().particleEmitter.particleCount > 0;
+            frankThrown |= Gone("Frank") && GameObject.Find("Frank Ragdoll(Clone)") != null;
+        });
+        Assert.Equal((true, true, "18. Pentergram"), (switched, frankThrown, Application.loadedLevelName));
+    }
+
+    [Fact]
+    public void EndingCutsBetweenCamerasAndDropsTheShovelIntoTheCredits()
+    {
+        Load("LastCutscene");
+        PlayerLoop.Run(5.5f);
+        Assert.True(GameObject.Find("Camera 2").GetComponent<Camera>().enabled);
+        PlayerLoop.Run(5.5f);
+        Assert.Null(GameObject.Find("Shovel").transform.parent);
+        PlayOut("LastCutscene", 30, () => { });
+        Assert.Equal("Credits", Application.loadedLevelName);
+    }
+
+    [Theory]
+    [InlineData("Pub", "Back", "01. Digging 101")]
+    [InlineData("Lab", "Accept", "18. Pentergram")]
+    [InlineData("LastCutscene", "Back", "Credits")]
+    public void CutsceneSkips(string scene, string button, string next)
+    {
+        Load(scene);
+        PlayerLoop.Run(1);
+        Input.Press(button);
+        PlayerLoop.Run(2.5f);
+        Assert.Equal(next, Application.loadedLevelName);
+    }
+
+    [Fact]
+    public void WeatherBringsFogRainLightningFlashesAndThunderAndLightsFlicker()
+    {
+        Color flash = new Color(0.9f, 0.9f, 1f), ambient = new Color(0.1f, 0.1f, 0.2f);
+        AudioClip thunder = new AudioClip("Thunder", 2);
+        AudioSource cameraSound = null;
+        WeatherController weather = null;
+        Light lightning = null, flicker = null, lantern = null, hand = null;
+        PlayerLoop.Build(() =>
+        {
+            GameObject camera = new GameObject("Main Camera");
+            cameraSound = camera.AddComponent<AudioSource>();
+            GameObject rain = new GameObject("Rain");
+            rain.AddComponent<AudioSource>().clip = new AudioClip("Rain", 60);
+            lightning = new GameObject("Lightning").AddComponent<Light>();
+            lightning.gameObject.AddComponent<ShadowVolumeSource>();
+            GameObject level = new GameObject("Level");
+            level.AddComponent<LevelController>().Set("_mainCamera", camera.AddComponent<Camera>())
+                .Set("_ambiantColour", ambient).Set("_skybox", new Material(Shader.Find("RenderFX/Skybox"))).enabled = false;
+            weather = level.AddComponent<WeatherController>().Set("_rain", rain.transform)
+                .Set("_rainEmitter", rain.AddComponent<ParticleEmitter>()).Set("_splashEmitter", level.AddComponent<ParticleEmitter>())
+                .Set("_thunderSound", thunder).Set("_lightningColour", flash).Set("_lightningLight", lightning)
+                .Set("_fog", true).Set("_fogClounds", level.AddComponent<ParticleSystem>());
+            flicker = new GameObject("Flicker").AddComponent<Light>();
+            flicker.gameObject.AddComponent<FlickerLight>();
+            lantern = new GameObject("Lantern").AddComponent<Light>();
+            lantern.gameObject.AddComponent<MeshRenderer>();
+            lantern.gameObject.AddComponent<FlickerLantern>().Set("_light", lantern);
+            hand = new GameObject("Hand lantern").AddComponent<Light>();
+            hand.gameObject.AddComponent<MeshRenderer>();
+            hand.gameObject.AddComponent<Lantern>().Set("_light", hand);
+        });
+        int thunders = 0;
+        weather.Thunder += () => thunders++;
+        PlayerLoop.Frame();
+        Assert.Equal((true, 0.02f, true, true), (RenderSettings.fog, RenderSettings.fogDensity, weather.IsRaining, weather.GetComponent<ParticleSystem>().isPlaying));
+        Assert.Equal((flash, true), (RenderSettings.ambientLight, lightning.enabled));
+        flicker.GetComponent<FlickerLight>().Flicker(2, false);
+        lantern.GetComponent<FlickerLantern>().Flicker(2);
+        hand.GetComponent<Lantern>().Flicker(2);
+        bool flickered = false;
+        for (int i = 0; i < 45; i++)
+        {
+            PlayerLoop.Frame();
+            flickered |= !flicker.enabled && !lantern.enabled && !hand.enabled;
+        }
+        Assert.Equal((ambient, false, 1, thunder), (RenderSettings.ambientLight, lightning.enabled, thunders, cameraSound.lastOneShot));
+        Assert.True(weather.Rain.GetComponent<AudioSource>().isPlaying);
+        PlayerLoop.Run(1);
+        Assert.Equal((true, false, true, true), (flickered, flicker.enabled, lantern.enabled, hand.enabled));
+    }
+
+    /// <summary>
+    /// A bolt from the origin to a target 10 units along x, striking for 0.5 s every 1 s.
+    /// </summary>
+    private static LightningBolt Bolt()
+    {
+        LightningBolt bolt = null;
+        PlayerLoop.Build(() =>
+        {
+            GameObject go = new GameObject("Bolt");
+            go.AddComponent<ParticleEmitter>();
+            go.AddComponent<AudioSource>().clip = new AudioClip("Crackle", 1);
+            bolt = go.AddComponent<LightningBolt>();
+            bolt.MinInterval = bolt.MaxInterval = 1;
+            bolt.MinDuration = bolt.MaxDuration = 0.5f;
+            bolt.zigs = 10;
+            bolt.targets = new[] { new GameObject("Target").transform };
+            bolt.targets[0].position = new Vector3(10, 0, 0);
+            bolt.endLights = new Light[0];
+        });
+        return bolt;
+    }
+
+    [Fact]
+    public void LightningBoltStrikesANoisyArcToItsTarget()
+    {
+        LightningBolt bolt = Bolt();
+        int started = 0, finished = 0;
+        bolt.StartingStriking += () => started++;
+        bolt.FinishedStriking += () => finished++;
+        PlayerLoop.Run(0.2f);
+        Particle[] arc = bolt.particleEmitter.particles;
+        Assert.Equal((10, Vector3.zero, true), (arc.Length, arc[0].position, bolt.audio.isPlaying));
+        Assert.Contains(arc, p => p.position.y != 0 && p.position.x > 0 && p.position.x < 10);
+        PlayerLoop.Run(0.5f);
+        Assert.Equal((1, 1, 0), (started, finished, bolt.particleEmitter.particleCount));
+    }
+
+    [Fact]
+    public void LightningBoltBegunAgainKeepsOneStrikeChain()
+    {
+        LightningBolt bolt = Bolt();
+        int strikes = 0;
+        bolt.StartingStriking += () => strikes++;
+        PlayerLoop.Run(0.7f);
+        bolt.Begin();
+        PlayerLoop.Run(5.5f);
+        Assert.Equal(1 + 4, strikes);
+    }
+
+    [Fact]
+    public void CombineTagsMergesTheTaggedMeshesAndRoutingAddsPenaltyOnBounds()
+    {
+        MeshFilter merged = null;
+        PlayerLoop.Build(() =>
+        {
+            foreach (float x in new[] { 0f, 5f })
+            {
+                GameObject fence = new GameObject("Fence") { tag = "Fences" };
+                fence.transform.position = new Vector3(x, 0, 0);
+                fence.AddComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new[] { Vector3.zero, Vector3.up } };
+            }
+            GameObject combined = new GameObject("Fences");
+            merged = combined.AddComponent<MeshFilter>();
+            combined.AddComponent<MeshRenderer>();
+            combined.AddComponent<CombineTags>().Set("_tag", "Fences");
+            GameObject pathfinder = new GameObject("A*");
+            pathfinder.AddComponent<AstarPath>().graphs = new Pathfinding.NavGraph[] { new Pathfinding.GridGraph { width = 10, depth = 10 } };
+            pathfinder.AddComponent<PathfinderRouting>();
+            GameObject bounds = new GameObject("Bounds") { tag = "Bounds" };
+            bounds.AddComponent<Collider>().bounds = new Bounds(new Vector3(2, 0, 2), new Vector3(2, 2, 2));
+            bounds.layer = 2;
+        });
+        PlayerLoop.Frame();
+        Assert.Equal(new[] { Vector3.zero, Vector3.up, new Vector3(5, 0, 0), new Vector3(5, 1, 0) }, merged.mesh.vertices);
+        Assert.Empty(GameObject.FindGameObjectsWithTag("Fences"));
+        Assert.Equal((400u, 0u), (AstarPath.active.GetNearest(new Vector3(2, 0, 2)).node.penalty, AstarPath.active.GetNearest(new Vector3(-3, 0, -3)).node.penalty));
+    }
+
+    [Fact]
+    public void BonusFinaleAwardsTheGoldenShovelKeptAfterQuittingFromTheSelector()
+    {
+        GameController.CreateNewGame(0);
+        for (int i = 1; i <= 18; i++)
+        {
+            GameController.SaveLevel(new LevelProgress { SceneName = "Level " + i, SecretTreasureCollected = true });
+        }
+        Load("Bonus");
+        Input.Press("Back");
+        PlayerLoop.Run(1);
+        Assert.True(LevelController.Started);
+        GameObject.FindGameObjectWithTag("Player").SendMessage("OnTriggerEnter", GameObject.FindGameObjectWithTag("CutsceneTrigger").GetComponent<Collider>());
+        string seen = "";
+        PlayOut("Bonus", 30, () => seen += Screen());
+        Assert.Contains("the golden shovel.", seen);
+        Assert.Equal(("LevelSelector", true), (Application.loadedLevelName, GameController.CollectedGoldenShovel));
+        GameController.ResumeGame(0);
+        Material gold = new Material(Shader.Find("Gold"));
+        SkinnedMeshRenderer shovel = null;
+        PlayerLoop.Build(() =>
+        {
+            shovel = new GameObject("Shovel").AddComponent<SkinnedMeshRenderer>();
+            shovel.gameObject.AddComponent<ShovelSwapper>().Set("_shovel", shovel).Set("_shovelGold", gold);
+        });
+        PlayerLoop.Frame();
+        Assert.Same(gold, shovel.sharedMaterial);
+        typeof(GameController).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+    }
+}

@@ -1,0 +1,224 @@
+using System;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// J25-J28, J36, J38: the props of the host's plain cemetery ("01. Digging 101"): switches and gates, the stone
+/// coffin, beacons, looking at a headstone, help books, the zoom zone and see-through trees.
+/// </summary>
+public class PropTests : EngineTest
+{
+    public PropTests()
+    {
+        typeof(GameController).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        Load("01. Digging 101");
+        PlayerLoop.Frame();
+        Input.Press("Action");
+        PlayerLoop.Run(2.5f);
+    }
+
+    private static T Field<T>(object target, string name)
+    {
+        for (Type type = target.GetType(); type != null; type = type.BaseType)
+        {
+            FieldInfo f = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            if (f != null)
+            {
+                return (T)f.GetValue(target);
+            }
+        }
+        throw new ArgumentException(name);
+    }
+
+    private static Transform Player
+    {
+        get { return GameObject.FindGameObjectWithTag("Player").transform; }
+    }
+
+    private static T Prop<T>(string name) where T : Component
+    {
+        return GameObject.Find(name).GetComponent<T>();
+    }
+
+    /// <summary>
+    /// Puts Diggy two units west of the object, facing east (toward it), and runs a frame.
+    /// </summary>
+    private static void GoTo(string name, float west = 2f)
+    {
+        Player.position = GameObject.Find(name).transform.position - Vector3.right * west;
+        Player.rotation = Quaternion.LookRotation(Vector3.right);
+        PlayerLoop.Frame();
+    }
+
+    private static void HoldAction(float seconds)
+    {
+        Input.Hold("Action");
+        PlayerLoop.Run(seconds);
+        Input.Release("Action");
+        PlayerLoop.Frame();
+    }
+
+    [Fact]
+    public void ASwitchTogglesItsGateAndThePathfindingFollowsOnceItStops()
+    {
+        GoTo("Switch gate", 0f);
+        Assert.Contains("gate is opened elsewhere", Screen());
+        GoTo("Switch", 0f);
+        HoldAction(0.1f);
+        SwitchTarget gate = Prop<SwitchTarget>("Switch gate");
+        Assert.True(Prop<Switch>("Switch").IsOn && gate.animation.IsPlaying("Open") && gate.audio.clip.name == "Gate opening");
+        Assert.Contains("a gate has opened", Screen());
+        PlayerLoop.Run(2f);
+        Assert.False(Field<bool>(gate, "_updatePathfinding"));
+        HoldAction(0.1f);
+        Assert.True(gate.animation.IsPlaying("Close") && !Prop<Switch>("Switch").IsOn);
+        Assert.Contains("a gate has closed", Screen());
+    }
+
+    [Fact]
+    public void TwoSwitchesOnOpenTheCombinationGateWhichThenJamsThem()
+    {
+        GoTo("Switch 0", 0f);
+        HoldAction(0.6f);
+        Assert.False(Prop<MultiSwitchTarget>("Combination gate").IsOpen);
+        GoTo("Switch 1", 0f);
+        HoldAction(0.6f);
+        Assert.True(Prop<MultiSwitchTarget>("Combination gate").IsOpen);
+        Assert.Contains("a gate has opened", Screen());
+        HoldAction(0.6f);
+        Assert.Contains("the switch is stuck", Screen());
+    }
+
+    [Fact]
+    public void TheCryptGateOpensWithTheKeyFromTheStoneCoffinAndUsesItUp()
+    {
+        GoTo("Crypt gate", 0f);
+        Assert.Contains("gate is locked", Screen());
+        GoTo("Stone coffin");
+        HoldAction(3f);
+        Assert.True(Prop<GraveProperties>("Stone coffin").HasBeenDug);
+        Assert.Contains("Cemetery desecrated!", Screen());
+        Assert.Contains("Crypt key", Screen());
+        Collectable key = Prop<Collectable>("Crypt key");
+        Assert.True(key.Collected);
+        GoTo("Crypt gate", 0f);
+        PlayerLoop.Run(1f);
+        Assert.Contains("Gate unlocked", Screen());
+        Assert.True(Prop<KeyTarget>("Crypt gate").animation.IsPlaying("Open") && !key.Collected);
+    }
+
+    [Fact]
+    public void ALitBeaconMovesTheRespawnPointKeepsItsAreaSafeAndPutsTheOtherOut()
+    {
+        GameController.Difficulty = DifficultyLevelController.GetDifficultyLevel(2);
+        GoTo("Beacon 1");
+        HoldAction(2f);
+        Assert.Contains("beacon lit", Screen());
+        Assert.True(Vector3.Distance(new Vector3(2f, 0f, 25f), GameObject.FindGameObjectWithTag("Respawn").transform.position) < 0.01f);
+        Assert.True(LevelController.IsPositionInSafeZone(Player.position));
+        GoTo("Beacon 2");
+        HoldAction(2f);
+        Assert.True(Prop<SafeZone>("Beacon 2").Enabled && !Prop<SafeZone>("Beacon 1").Enabled);
+        PlayerLoop.Run(11f);
+        Assert.True(GameObject.Find("Beacon 2").GetComponentInChildren<TorchLight>().Dead);
+        Assert.False(Prop<SafeZone>("Beacon 2").Enabled);
+    }
+
+    [Fact]
+    public void LookFadesToTheHeadstoneCameraAndBackOnRelease()
+    {
+        GoTo("Grave 1");
+        Camera main = Camera.main, grave = Prop<GraveProperties>("Grave 1").ViewCamera;
+        Input.Hold("Look");
+        PlayerLoop.Run(1f);
+        Assert.True(grave.enabled && !main.enabled && LevelController.IsPaused);
+        Input.Release("Look");
+        PlayerLoop.Run(1f);
+        Assert.True(!grave.enabled && main.enabled && !LevelController.IsPaused);
+        Assert.Equal(Color.clear, main.GetComponent<CameraFade>().GetScreenOverlayColor());
+    }
+
+    [Fact]
+    public void HelpShowsNearTheSignAndTheBookNearItsStandTurnsPagesAndCloses()
+    {
+        GoTo("Sign", 1f);
+        Assert.Contains("Press action key to continue", Screen());
+        Assert.True(LevelController.IsPaused);
+        Input.Press("Action");
+        PlayerLoop.Frame();
+        Assert.DoesNotContain("Press action key to continue", Screen());
+        GoTo("Book stand", 1f);
+        Show3DBook book = Prop<Show3DBook>("Book stand");
+        Assert.True(book.Visible && LevelController.IsBookDisplayed && LevelController.IsPaused);
+        Input.Press("Action");
+        PlayerLoop.Run(1.5f);
+        Assert.Equal("Help page 2", Field<Transform>(book, "_book").FindChild("Pages").renderer.material.GetTexture("_DecalTex").name);
+        Input.Press("Action");
+        PlayerLoop.Run(1.5f);
+        Assert.True(!book.Visible && book.Shown && !LevelController.IsPaused);
+    }
+
+    [Fact]
+    public void TheCameraPullsBackInTheZoomZoneAndTreesBetweenItAndDiggyFade()
+    {
+        GoTo("Zoom zone", 0f);
+        PlayerLoop.Run(1f);
+        DiggyCamera camera = Player.GetComponent<DiggyCamera>();
+        Assert.Equal((40f, 40f), (camera.Distance, camera.Height));
+        Player.position = new Vector3(-4f, 0f, 0f);
+        PlayerLoop.Run(1f);
+        Assert.Equal((30f, 30f), (camera.Distance, camera.Height));
+        Player.position = new Vector3(-4f, 0f, -14f);
+        PlayerLoop.Run(1f);
+        Assert.InRange(GameObject.Find("Tree 1").renderer.material.color.a, 0.4f, 0.5f);
+        Player.position = new Vector3(-4f, 0f, 0f);
+        PlayerLoop.Run(1f);
+        Assert.Equal(1f, GameObject.Find("Tree 1").renderer.material.color.a);
+    }
+
+    [Fact]
+    public void AGateSetToOpenOnLoadOpens()
+    {
+        GameObject gate = null;
+        PlayerLoop.Build(() => gate = (GameObject)UnityEngine.Object.Instantiate(GameObject.Find("Switch gate")));
+        gate.GetComponent<SwitchTarget>().Set("_on", true);
+        PlayerLoop.Frame();
+        Assert.True(gate.animation.IsPlaying("Open"));
+    }
+
+    [Fact]
+    public void LightingABeaconEndsWithItsAnimationThoughActionIsStillHeld()
+    {
+        GoTo("Beacon 1");
+        Input.Hold("Action");
+        PlayerLoop.Run(3f);
+        Assert.Equal(CharacterState.Idle, DiggyController.State);
+    }
+
+    [Fact]
+    public void LookPressedAgainWhileLeavingTheHeadstoneTurnsBackWithoutShowingTheGame()
+    {
+        GoTo("Grave 1");
+        Input.Hold("Look");
+        PlayerLoop.Run(1f);
+        Input.Release("Look");
+        PlayerLoop.Run(0.15f);
+        Input.Hold("Look");
+        PlayerLoop.Run(0.1f);
+        Assert.False(GameObject.FindGameObjectWithTag("MainCamera").camera.enabled);
+        Assert.True(Prop<GraveProperties>("Grave 1").ViewCamera.enabled);
+    }
+
+    [Fact]
+    public void MovingFromBehindOneTreeStraightBehindTheNextBringsTheFirstBack()
+    {
+        Player.position = new Vector3(-4f, 0f, -14f);
+        Camera.main.transform.position = new Vector3(-34f, 30f, -14f);
+        PlayerLoop.Run(1f);
+        Player.position = new Vector3(-4f, 0f, -12f);
+        PlayerLoop.Run(1f);
+        Assert.Equal(1f, GameObject.Find("Tree 1").renderer.material.color.a);
+        Assert.InRange(GameObject.Find("Tree 2").renderer.material.color.a, 0.4f, 0.5f);
+    }
+}
