@@ -134,7 +134,8 @@ public static partial class Scenes
             .Set("_lightning", lightning);
 
         GameObject monster = EnemyMonster(false);
-        monster.transform.position = new Vector3(30f, 0f, -20f);
+        monster.GetComponent<MonsterAI>().Set("_walkSpeed", 1.5f);
+        monster.transform.position = new Vector3(38f, 0f, -28f);
         monster.GetComponent<CharacterController>().bounds = new Bounds(monster.transform.position + Vector3.up, new Vector3(1.5f, 2f, 1.5f));
 
         CemeteryGrave("Grave 4", new Vector3(14f, 0f, -4f));

@@ -1,9 +1,10 @@
 // The host's scenes: the cemetery's switches, gates, coffins, beacons, headstone camera, book, zoom zone, see-through object.
 // North of the respawn point (x = -4, "Horizontal -1"): a switch (z = 6) for the gate west of it, two switches (z = 10
-// and 13) for the combination gate west of them, a stone coffin (z = 19) holding the key of the locked gate (z = 25);
-// east of that gate ("Vertical 1"): two beacons (x = 4 and 12) and a zoom zone (x = 22). South ("Horizontal 1"): two
-// trees west of the lane (z = -14 and -12) that fade while they hide Diggy, a sign with a help page (z = -20) and a
-// book stand with a 3D book (z = -26). The graves' own cameras and looking lights (Cemetery) serve Look.
+// and 13) for the combination gate west of them, a stone coffin (z = 19) holding the key of the locked gate (z = 25)
+// and a ghost (risen on Hard);
+// east of that gate ("Vertical 1"): two beacons (x = 4 and 12) and a zoom zone (x = 22); west of it ("Vertical -1"): two
+// trees (x = -13 and -18) that fade while they hide Diggy from the camera, a sign with a help page (x = -24) and a
+// book stand with a 3D book (x = -30). The graves' own cameras and looking lights (Cemetery) serve Look.
 using System.Reflection;
 using UnityEngine;
 
@@ -27,7 +28,7 @@ public static partial class Scenes
         PropSwitch<MultiSwitch>("Switch 0", new Vector3(-4f, 0f, 10f), combinationGate).Set("_id", 0);
         PropSwitch<MultiSwitch>("Switch 1", new Vector3(-4f, 0f, 13f), combinationGate).Set("_id", 1);
 
-        // A stone coffin holding the key of the locked gate.
+        // A stone coffin holding the key of the locked gate, and the ghost that rises from it (on Hard).
         Collectable key = CemeteryCollectable("Crypt key", Collectable.CollectableType.Key, false, true);
         GameObject coffin = new GameObject("Stone coffin") { tag = "Grave", layer = 12 };
         coffin.transform.position = new Vector3(-4f, 0f, 19f);
@@ -39,8 +40,16 @@ public static partial class Scenes
         light.gameObject.AddComponent<ShadowVolumeSource>().enabled = false;
         light.gameObject.AddComponent<Bob>().enabled = false;
         CemeteryChild(coffin, "Grave camera", coffin.transform.position + new Vector3(-3f, 2f, 0f)).gameObject.AddComponent<Camera>().enabled = false;
+        Transform ghost = EnemyGhost<LostSoulAI>("Coffin ghost", coffin.transform.position, "Soul idle", "Soul attack")
+            .Set("_target", new GameObject("Coffin ghost target").transform)
+            .Set("_anchor", coffin.transform)
+            .Set("_idleAnimation", new AnimationClip("Soul idle", 1f))
+            .Set("_attackAnimation", new AnimationClip("Soul attack", 1f))
+            .transform;
+        ghost.gameObject.isPrefab = true;
         coffin.AddComponent<GraveProperties>()
             .Set("_contents", new System.Collections.Generic.List<Collectable> { key })
+            .Set("_spawnGhost", ghost)
             .Set("_type", GraveType.StoneCoffin)
             .Set("_lookingSpotlight", light);
         coffin.AddComponent<OpenStoneCoffin>()
@@ -58,10 +67,10 @@ public static partial class Scenes
 
         // A sign whose help shows when Diggy comes near, and a book stand whose 3D book opens the same way.
         Transform sign = new GameObject("Sign").transform;
-        sign.position = new Vector3(-4f, 0f, -20f);
+        sign.position = new Vector3(-24f, 0f, 25f);
         sign.gameObject.AddComponent<ShowBook>()
             .Set("_trigger", sign)
-            .Set("_triggerDistance", 2f)
+            .Set("_triggerDistance", 3f)
             .Set("_background", CemeteryTexture("Help"));
         GameObject book = new GameObject("Help book") { isPrefab = true };
         Animation bookAnimation = book.AddComponent<Animation>();
@@ -69,12 +78,12 @@ public static partial class Scenes
         bookAnimation.AddClip(new AnimationClip("BookGoAway", 1f), "BookGoAway");
         CemeteryChild(book, "Pages", Vector3.zero).gameObject.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Decal"));
         Transform stand = new GameObject("Book stand").transform;
-        stand.position = new Vector3(-4f, 0f, -26f);
+        stand.position = new Vector3(-30f, 0f, 25f);
         stand.gameObject.AddComponent<Show3DBook>()
             .Set("_bookPrefab", book.transform)
             .Set("_triggeredByObject", true)
             .Set("_triggers", new[] { stand })
-            .Set("_triggerDistance", 2f)
+            .Set("_triggerDistance", 3f)
             .Set("_pages", new Texture[] { CemeteryTexture("Help page 1"), CemeteryTexture("Help page 2") })
             .Set("_pageForwardSound", new AudioClip("Page forward", 0.5f))
             .Set("_pageBackwardSound", new AudioClip("Page back", 0.5f))
@@ -91,8 +100,8 @@ public static partial class Scenes
         for (int i = 0; i < 2; i++)
         {
             GameObject tree = new GameObject("Tree " + (i + 1));
-            tree.transform.position = new Vector3(-7f, 0f, -14f + 2f * i);
-            CemeteryCollider(tree, new Vector3(2f, 6f, 2f), false);
+            tree.transform.position = new Vector3(-13f - 5f * i, 0f, 25f);
+            CemeteryCollider(tree, new Vector3(2f, 6f, 6f), false);
             tree.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Diffuse"));
             tree.AddComponent<TransparencyObject>();
         }
@@ -148,7 +157,7 @@ public static partial class Scenes
         GameObject beacon = new GameObject(name) { tag = "SafeZone" };
         beacon.transform.position = position;
         beacon.transform.LookAt(position - Vector3.right);
-        CemeteryCollider(beacon, new Vector3(4f, 4f, 4f), true).bounds = new Bounds(position, new Vector3(4f, 4f, 4f));
+        CemeteryCollider(beacon, new Vector3(6f, 4f, 6f), true).bounds = new Bounds(position, new Vector3(6f, 4f, 6f));
         beacon.AddComponent<AudioSource>().clip = new AudioClip("Beacon fire", 5f);
         Transform area = CemeteryChild(beacon, "Safe area", position);
         area.gameObject.layer = 2;

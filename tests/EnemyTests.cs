@@ -5,7 +5,7 @@ using Xunit;
 
 /// <summary>
 /// J29-J34: the enemies' senses and roster, guards, bride, lost souls, crone and innocents, on a 40x40 grid
-/// around the origin with the player and the enemy controller.
+/// around the origin with the player and the enemy controller; J35: the boss fight in the host's "18. Pentergram".
 /// </summary>
 public class EnemyTests : EngineTest
 {
@@ -15,11 +15,6 @@ public class EnemyTests : EngineTest
     private static void Static(string field, object value)
     {
         typeof(LevelController).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, value);
-    }
-
-    private static T Field<T>(object o, string field)
-    {
-        return (T)o.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
     }
 
     /// <summary>The grid, the enemy controller and the player, as a level has them once it started.</summary>
@@ -306,6 +301,7 @@ public class EnemyTests : EngineTest
         Assert.Same(whimper, innocent.audio.clip);
         Assert.False(guard.GetComponent<Enemy>().InnocentCalling);
     }
+
     private static Transform Monster
     {
         get { return GameObject.FindGameObjectWithTag("Monster").transform; }
@@ -340,18 +336,23 @@ public class EnemyTests : EngineTest
         player.position += new Vector3(-10f, 0f, 0f);
     }
 
+    /// <summary>Raises the weather's thunder, which the boss controller answers with its lightning.</summary>
     private static void Thunder()
     {
         WeatherController weather = GameObject.FindGameObjectWithTag("Level").GetComponent<WeatherController>();
         ((System.Delegate)typeof(WeatherController).GetField("Thunder", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(weather)).DynamicInvoke();
     }
 
+    /// <summary>
+    /// Also shows MonsterAI.Start running after BossController.Start called SetWalkingAnimation (and after the flyover
+    /// turned the main camera off): the boss never heard the thunder and the monster could not charge.
+    /// </summary>
     [Fact]
     public void MonsterFollowsTripsInDugGravesRechargesAndFallsForTheLastTime()
     {
         StartBossLevel();
         Vector3 start = Monster.position;
-        PlayerLoop.Run(2f);
+        PlayerLoop.Run(3f);
         Assert.True(Monster.position.x < start.x - 3f);
 
         string[] graves = { "Grave 4", "Grave 5", "Grave 3", "Grave 2" };
@@ -362,10 +363,10 @@ public class EnemyTests : EngineTest
             Assert.Equal(MonsterAI.EnemyState.Charging, Monster.GetComponent<MonsterAI>().State);
             if (i == 3)
             {
-                PlayerLoop.Run(5f);
+                PlayerLoop.Run(8f);
                 break;
             }
-            for (int frame = 0; frame < 150 && Boss.Ragdoll == null; frame++)
+            for (int frame = 0; frame < 300 && Boss.Ragdoll == null; frame++)
             {
                 PlayerLoop.Frame();
             }
@@ -394,6 +395,10 @@ public class EnemyTests : EngineTest
         Assert.Contains(GameController.LevelProgresses, p => p.SceneName == "18. Pentergram");
     }
 
+    /// <summary>
+    /// The undug graves of type Grave are the monster's remaining chances (LevelController.GraveDug counted Tomb
+    /// graves, which cannot be dug: the first dig then said there were too few).
+    /// </summary>
     [Fact]
     public void TooFewGravesLeftForTheMonsterReloadTheLevel()
     {

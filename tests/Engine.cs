@@ -1,6 +1,7 @@
 // Test helpers: a fresh engine for each test, with its own data folder, and the host's scenes.
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -21,6 +22,24 @@ public abstract class EngineTest : IDisposable
         Application.isEditor = true;
         PlayerLoop.SceneBuilder = Scenes.Build;
         UnityEngine.Random.InitState(1);
+        // The game's settings and progress live in a static singleton: each test starts from a fresh one.
+        typeof(GameController).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+    }
+
+    /// <summary>
+    /// A private field of a game object's script, read as Unity's inspector would.
+    /// </summary>
+    protected static T Field<T>(object target, string name)
+    {
+        for (Type type = target.GetType(); type != null; type = type.BaseType)
+        {
+            FieldInfo f = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            if (f != null)
+            {
+                return (T)f.GetValue(target);
+            }
+        }
+        throw new ArgumentException(name);
     }
 
     /// <summary>

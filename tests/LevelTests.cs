@@ -12,13 +12,6 @@ public class LevelTests : EngineTest
 {
     private const string Level1 = "01. Digging 101";
 
-    public LevelTests()
-    {
-        // The game's settings and progress live in a static singleton: each test starts from a fresh one.
-        typeof(GameController).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        Debug.Lines.Clear();
-    }
-
     private static Transform Player
     {
         get { return GameObject.FindGameObjectWithTag("Player").transform; }
@@ -36,7 +29,7 @@ public class LevelTests : EngineTest
 
     private static void NoErrors()
     {
-        string e = string.Join("\n", Debug.Lines.Where(l => l.StartsWith("Exception") || l.StartsWith("Error"))); if (e != "") throw new Exception(e);
+        Assert.DoesNotContain(Debug.Lines, l => l.StartsWith("Exception") || l.StartsWith("Error"));
     }
 
     /// <summary>

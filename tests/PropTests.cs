@@ -11,25 +11,12 @@ public class PropTests : EngineTest
 {
     public PropTests()
     {
-        typeof(GameController).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         Load("01. Digging 101");
         PlayerLoop.Frame();
         Input.Press("Action");
         PlayerLoop.Run(2.5f);
     }
 
-    private static T Field<T>(object target, string name)
-    {
-        for (Type type = target.GetType(); type != null; type = type.BaseType)
-        {
-            FieldInfo f = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null)
-            {
-                return (T)f.GetValue(target);
-            }
-        }
-        throw new ArgumentException(name);
-    }
 
     private static Transform Player
     {
@@ -91,13 +78,17 @@ public class PropTests : EngineTest
     }
 
     [Fact]
-    public void TheCryptGateOpensWithTheKeyFromTheStoneCoffinAndUsesItUp()
+    public void LockedGatesTellWhatTheyNeedAndTheCryptKeyFromTheStoneCoffinOpensItsGate()
     {
+        GoTo("Gates", 0f);
+        Assert.Contains("Collect all the required treasure | to unlock the gates.", Screen());
         GoTo("Crypt gate", 0f);
         Assert.Contains("gate is locked", Screen());
+        GameController.Difficulty = DifficultyLevelController.GetDifficultyLevel(2);
         GoTo("Stone coffin");
         HoldAction(3f);
-        Assert.True(Prop<GraveProperties>("Stone coffin").HasBeenDug);
+        Assert.True(Prop<GraveProperties>("Stone coffin").HasBeenDug && Prop<GraveProperties>("Stone coffin").SpawnedGhost);
+        Assert.NotNull(GameObject.Find("Coffin ghost(Clone)"));
         Assert.Contains("Cemetery desecrated!", Screen());
         Assert.Contains("Crypt key", Screen());
         Collectable key = Prop<Collectable>("Crypt key");
@@ -169,7 +160,7 @@ public class PropTests : EngineTest
         Player.position = new Vector3(-4f, 0f, 0f);
         PlayerLoop.Run(1f);
         Assert.Equal((30f, 30f), (camera.Distance, camera.Height));
-        Player.position = new Vector3(-4f, 0f, -14f);
+        Player.position = new Vector3(-10f, 0f, 25f);
         PlayerLoop.Run(1f);
         Assert.InRange(GameObject.Find("Tree 1").renderer.material.color.a, 0.4f, 0.5f);
         Player.position = new Vector3(-4f, 0f, 0f);
@@ -213,10 +204,10 @@ public class PropTests : EngineTest
     [Fact]
     public void MovingFromBehindOneTreeStraightBehindTheNextBringsTheFirstBack()
     {
-        Player.position = new Vector3(-4f, 0f, -14f);
-        Camera.main.transform.position = new Vector3(-34f, 30f, -14f);
+        Player.position = new Vector3(-10f, 0f, 25f);
+        Camera.main.transform.position = new Vector3(-40f, 30f, 25f);
         PlayerLoop.Run(1f);
-        Player.position = new Vector3(-4f, 0f, -12f);
+        Player.position = new Vector3(-15f, 0f, 25f);
         PlayerLoop.Run(1f);
         Assert.Equal(1f, GameObject.Find("Tree 1").renderer.material.color.a);
         Assert.InRange(GameObject.Find("Tree 2").renderer.material.color.a, 0.4f, 0.5f);

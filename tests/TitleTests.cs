@@ -8,12 +8,6 @@ using Xunit;
 /// </summary>
 public class TitleTests : EngineTest
 {
-    public TitleTests()
-    {
-        // The game's settings and progress live in a static singleton: each test starts from a fresh one.
-        typeof(GameController).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-    }
-
     /// <summary>
     /// Presses each key for a frame; Down/Up/Left/Right hold the axis for a frame and let it go for one.
     /// </summary>
