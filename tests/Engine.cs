@@ -43,6 +43,28 @@ public abstract class EngineTest : IDisposable
     }
 
     /// <summary>
+    /// Presses each key for a frame; Down/Up/Left/Right hold the axis for a frame and let it go for one.
+    /// </summary>
+    protected static void Keys(string keys)
+    {
+        foreach (string key in keys.Split(' '))
+        {
+            string axis = key == "Down" || key == "Up" ? "Vertical" : key == "Left" || key == "Right" ? "Horizontal" : null;
+            if (axis == null)
+            {
+                Input.Press(key);
+            }
+            else
+            {
+                Input.SetAxis(axis, key == "Down" || key == "Left" ? -1f : 1f);
+                PlayerLoop.Frame();
+                Input.SetAxis(axis, 0f);
+            }
+            PlayerLoop.Frame();
+        }
+    }
+
+    /// <summary>
     /// Builds a scene of the host's table, as a load would, and runs its first frame.
     /// </summary>
     protected void Load(string scene)

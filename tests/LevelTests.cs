@@ -65,25 +65,6 @@ public class LevelTests : EngineTest
         PlayerLoop.Run(2f);
     }
 
-    private static void Keys(params string[] keys)
-    {
-        foreach (string key in keys)
-        {
-            string axis = key == "up" || key == "down" ? "Vertical" : key == "left" || key == "right" ? "Horizontal" : null;
-            if (axis == null)
-            {
-                Input.Press(key);
-            }
-            else
-            {
-                Input.SetAxis(axis, key == "down" || key == "left" ? -1f : 1f);
-                PlayerLoop.Frame();
-                Input.SetAxis(axis, 0f);
-            }
-            PlayerLoop.Frame();
-        }
-    }
-
     private static void TouchDeadZone()
     {
         GameObject zone = new GameObject("Dead zone") { tag = "DeadZone" };
@@ -274,13 +255,13 @@ public class LevelTests : EngineTest
     [InlineData(true)]
     public void TheGodModeCodeMakesDiggyInvincible(bool duringFlyover)
     {
-        string[] code = { "up", "up", "down", "down", "left", "right", "left", "right", "Crouch", "Action" };
+        string code = "Up Up Down Down Left Right Left Right Crouch Action";
         if (duringFlyover)
         {
             Load(Level1);
             PlayerLoop.Run(1f);
             Keys(code);
-            Keys("down");
+            Keys("Down");
             PlayerLoop.Run(2f);
         }
         else
@@ -307,7 +288,7 @@ public class LevelTests : EngineTest
         Assert.False(LevelController.IsPaused);
         Assert.DoesNotContain("Resume", Screen());
         PlayerLoop.Frame();
-        Keys("Menu", "down", "down", "Action");
+        Keys("Menu Down Down Action");
         Assert.Contains("exit level and lose current progress?", Screen());
         Keys("Action");
         PlayerLoop.Run(1.5f);

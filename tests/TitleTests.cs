@@ -9,28 +9,6 @@ using Xunit;
 public class TitleTests : EngineTest
 {
     /// <summary>
-    /// Presses each key for a frame; Down/Up/Left/Right hold the axis for a frame and let it go for one.
-    /// </summary>
-    private static void Keys(string keys)
-    {
-        foreach (string key in keys.Split(' '))
-        {
-            string axis = key == "Down" || key == "Up" ? "Vertical" : key == "Left" || key == "Right" ? "Horizontal" : null;
-            if (axis == null)
-            {
-                Input.Press(key);
-            }
-            else
-            {
-                Input.SetAxis(axis, key == "Down" || key == "Left" ? -1f : 1f);
-                PlayerLoop.Frame();
-                Input.SetAxis(axis, 0f);
-            }
-            PlayerLoop.Frame();
-        }
-    }
-
-    /// <summary>
     /// The "Intro" scene once the intro has been seen: the end shot with the title menu.
     /// </summary>
     private void OpenMenu()
