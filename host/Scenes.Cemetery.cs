@@ -70,10 +70,10 @@ public static partial class Scenes
         ground.AddComponent<Terrain>().terrainData = terrainData;
 
         // Points, gates and exit.
-        Transform spawn = new GameObject("Spawn").transform;
+        Transform spawn = new GameObject("Spawn", typeof(Waypoint)).transform;
         spawn.position = new Vector3(-24f, 0f, 0f);
         spawn.LookAt(new Vector3(0f, 0f, 0f));
-        Transform respawn = new GameObject("Respawn") { tag = "Respawn" }.transform;
+        Transform respawn = new GameObject("Respawn", typeof(Waypoint)) { tag = "Respawn" }.transform;
         respawn.position = new Vector3(-4f, 0f, 0f);
         respawn.LookAt(new Vector3(6f, 0f, 0f));
 
@@ -216,6 +216,23 @@ public static partial class Scenes
         AstarPath astar = pathfinding.AddComponent<AstarPath>();
         astar.graphs = new NavGraph[] { new GridGraph { center = new Vector3(0f, 0f, 0f), width = 80, depth = 60, nodeSize = 1f, collisionMask = ~((1 << 2) | (1 << 8) | (1 << 12)) } };
 
+        // The way in, from outside the gates to the first grave (x = -16 to 8, z = -2 to 2): a "Bounds" area that paths
+        // avoid but can cross.
+        pathfinding.AddComponent<PathfinderRouting>();
+        GameObject bounds = new GameObject("Way in") { tag = "Bounds" };
+        bounds.transform.position = new Vector3(-4f, 0f, 0f);
+        CemeteryCollider(bounds, new Vector3(24f, 4f, 4f), true);
+
+        // The walls either side of the gates, merged into one mesh.
+        foreach (float z in new[] { -17.5f, 17.5f })
+        {
+            GameObject wall = new GameObject("Wall") { tag = "Walls" };
+            wall.transform.position = new Vector3(-12f, 0f, z);
+            wall.AddComponent<MeshFilter>().sharedMesh = new Mesh();
+            wall.AddComponent<MeshRenderer>();
+        }
+        new GameObject("Walls").AddComponent<CombineTags>().Set("_tag", "Walls");
+
         AddProps(root, level);
         AddEnemies(root, level);
         if (level == "Bonus") BonusExtras(root);
@@ -271,6 +288,7 @@ public static partial class Scenes
         CemeteryChild(grave, "Cover", position).gameObject.AddComponent<MeshRenderer>();
         Transform headstone = CemeteryChild(grave, "Tombstone", position + new Vector3(2f, 0f, 0f));
         headstone.gameObject.layer = 15;
+        headstone.gameObject.AddComponent<Tombstone>();
         CemeteryCollider(headstone.gameObject, new Vector3(0.5f, 2f, 2f), false);
         Transform look = CemeteryChild(grave, "Looking light", position + new Vector3(-3f, 3f, 0f));
         look.gameObject.AddComponent<Light>().enabled = false;

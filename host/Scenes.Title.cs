@@ -36,7 +36,7 @@ public static partial class Scenes
         musicSource.clip = new AudioClip("Running Music", 30f);
 
         GameObject diggy = new GameObject("Diggy");
-        Transform[] waypoints = { new GameObject("Waypoint 1").transform, new GameObject("Waypoint 2").transform };
+        Transform[] waypoints = { new GameObject("Waypoint 1", typeof(Waypoint)).transform, new GameObject("Waypoint 2", typeof(Waypoint)).transform };
         waypoints[0].position = new Vector3(5f, 0f, 0f);
         waypoints[1].position = new Vector3(10f, 0f, 0f);
         AudioSource breathing = diggy.AddComponent<AudioSource>();

@@ -244,32 +244,15 @@ public class CutsceneTests : EngineTest
     }
 
     [Fact]
-    public void CombineTagsMergesTheTaggedMeshesAndRoutingAddsPenaltyOnBounds()
+    public void TheLevelMergesItsWallsAndTheWayInCostsMoreToCross()
     {
-        MeshFilter merged = null;
-        PlayerLoop.Build(() =>
-        {
-            foreach (float x in new[] { 0f, 5f })
-            {
-                GameObject fence = new GameObject("Fence") { tag = "Fences" };
-                fence.transform.position = new Vector3(x, 0, 0);
-                fence.AddComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new[] { Vector3.zero, Vector3.up } };
-            }
-            GameObject combined = new GameObject("Fences");
-            merged = combined.AddComponent<MeshFilter>();
-            combined.AddComponent<MeshRenderer>();
-            combined.AddComponent<CombineTags>().Set("_tag", "Fences");
-            GameObject pathfinder = new GameObject("A*");
-            pathfinder.AddComponent<AstarPath>().graphs = new Pathfinding.NavGraph[] { new Pathfinding.GridGraph { width = 10, depth = 10 } };
-            pathfinder.AddComponent<PathfinderRouting>();
-            GameObject bounds = new GameObject("Bounds") { tag = "Bounds" };
-            bounds.AddComponent<Collider>().bounds = new Bounds(new Vector3(2, 0, 2), new Vector3(2, 2, 2));
-            bounds.layer = 2;
-        });
+        Load("01. Digging 101");
         PlayerLoop.Frame();
-        Assert.Equal(new[] { Vector3.zero, Vector3.up, new Vector3(5, 0, 0), new Vector3(5, 1, 0) }, merged.mesh.vertices);
-        Assert.Empty(GameObject.FindGameObjectsWithTag("Fences"));
-        Assert.Equal((400u, 0u), (AstarPath.active.GetNearest(new Vector3(2, 0, 2)).node.penalty, AstarPath.active.GetNearest(new Vector3(-3, 0, -3)).node.penalty));
+        Assert.Contains("Log: 2 Walls object meshes combined", Debug.Lines);
+        Assert.Empty(GameObject.FindGameObjectsWithTag("Walls"));
+        Pathfinding.Path walkIn = new Pathfinding.Path(GameObject.Find("Spawn").transform.position, GameObject.FindGameObjectWithTag("Respawn").transform.position, null);
+        AstarPath.StartPath(walkIn);
+        Assert.Equal(2 * 400, System.Linq.Enumerable.Sum(walkIn.path, n => (int)n.penalty));
     }
 
     [Fact]

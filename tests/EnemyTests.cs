@@ -355,7 +355,7 @@ public class EnemyTests : EngineTest
         PlayerLoop.Run(3f);
         Assert.True(Monster.position.x < start.x - 3f);
 
-        string[] graves = { "Grave 4", "Grave 5", "Grave 3", "Grave 2" };
+        string[] graves = { "Grave 4", "Grave 5", "Grave 1", "Grave 2" };
         for (int i = 0; i < 4; i++)
         {
             Monster.position = new Vector3(-38f, 0f, 28f);
@@ -371,6 +371,8 @@ public class EnemyTests : EngineTest
                 PlayerLoop.Frame();
             }
             Assert.Equal(new[] { 2, 2, 1 }[i], Boss.Lives);
+            // Grave 1 lies in the way in, a "Bounds" area: the monster trips in it all the same.
+            Assert.True(i != 2 || GameObject.FindGameObjectWithTag("Bounds").collider.bounds.Contains(Boss.Ragdoll.position));
             // The monster gets up facing the way it fell (BossController.cs:162 took quaternion parts as degrees).
             float fell = Boss.Ragdoll.Find("Armature/Spine1").eulerAngles.y;
             while (Boss.Ragdoll != null)
