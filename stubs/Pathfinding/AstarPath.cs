@@ -25,14 +25,6 @@ public class AstarPath : MonoBehaviour
         }
     }
 
-    private void OnDestroy()
-    {
-        if (ReferenceEquals(active, this))
-        {
-            active = null;
-        }
-    }
-
     /// <summary>Builds every graph's nodes, then numbers the connected areas.</summary>
     public void Scan()
     {

@@ -21,10 +21,6 @@ namespace Pathfinding
         /// <summary>Added to each node's penalty (which never goes below zero).</summary>
         public int addPenalty;
 
-        public GraphUpdateObject()
-        {
-        }
-
         public GraphUpdateObject(Bounds b)
         {
             bounds = b;

@@ -17,18 +17,6 @@ namespace Pathfinding
         /// <summary>Builds the nodes and finds which are walkable.</summary>
         public abstract void Scan();
 
-        /// <summary>The node nearest the position, of any kind.</summary>
-        public NNInfo GetNearest(Vector3 position)
-        {
-            return GetNearest(position, NNConstraint.None);
-        }
-
-        /// <summary>The nearest node that suits the constraint (null node if none does).</summary>
-        public virtual NNInfo GetNearest(Vector3 position, NNConstraint constraint)
-        {
-            return GetNearestForce(position, constraint);
-        }
-
         /// <summary>The nearest node that suits the constraint, searching the whole graph if needed.</summary>
         public abstract NNInfo GetNearestForce(Vector3 position, NNConstraint constraint);
 

@@ -20,21 +20,11 @@ namespace UnityEngine
         StopAll = 4
     }
 
-    public enum AnimationBlendMode
-    {
-        Blend = 0,
-        Additive = 1
-    }
-
     /// <summary>
     /// An animation: only a name and a length in seconds.
     /// </summary>
     public class AnimationClip : Object
     {
-        public AnimationClip()
-        {
-        }
-
         /// <summary>
         /// Stand-in only: a blank clip of the given name and length.
         /// </summary>
@@ -64,9 +54,7 @@ namespace UnityEngine
         public string name;
         public AnimationClip clip;
         public WrapMode wrapMode;
-        public float weight = 1f;
         public int layer;
-        public AnimationBlendMode blendMode;
 
         public float length
         {
@@ -98,12 +86,6 @@ namespace UnityEngine
                 _time = value;
                 _anchor = Time.time;
             }
-        }
-
-        public float normalizedTime
-        {
-            get { return length > 0f ? time / length : 0f; }
-            set { time = value * length; }
         }
 
         /// <summary>
@@ -208,11 +190,6 @@ namespace UnityEngine
         public WrapMode wrapMode;
 
         /// <summary>
-        /// Held only: the stand-in plays nothing by itself.
-        /// </summary>
-        public bool playAutomatically = true;
-
-        /// <summary>
         /// The state of that name, or null.
         /// </summary>
         public AnimationState this[string name]
@@ -295,40 +272,11 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Plays the state beside the others at the target weight.
-        /// </summary>
-        public void Blend(string animation, float targetWeight = 1f, float fadeLength = 0.3f)
-        {
-            AnimationState state = this[animation];
-            if (state != null)
-            {
-                state.weight = targetWeight;
-                state.enabled = true;
-            }
-        }
-
-        /// <summary>
         /// Stops and rewinds every state.
         /// </summary>
         public void Stop()
         {
             _states.ForEach(s => s.Stop());
-        }
-
-        public void Stop(string name)
-        {
-            AnimationState state = this[name];
-            if (state != null)
-            {
-                state.Stop();
-            }
-        }
-
-        /// <summary>
-        /// Nothing to pose: does nothing.
-        /// </summary>
-        public void Sample()
-        {
         }
 
         public IEnumerator GetEnumerator()

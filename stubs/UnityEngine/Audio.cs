@@ -41,8 +41,6 @@ namespace UnityEngine
         public float volume = 1f;
         public float pan;
         public bool loop;
-        public bool mute;
-        public bool playOnAwake = true;
 
         /// <summary>
         /// Stand-in only: the clip last given to PlayOneShot.
@@ -137,12 +135,6 @@ namespace UnityEngine
         {
             _playing = false;
             _offset = 0f;
-        }
-
-        public void Pause()
-        {
-            Fold();
-            _playing = false;
         }
 
         /// <summary>

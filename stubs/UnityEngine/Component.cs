@@ -1,6 +1,4 @@
 // Plain stand-in for the Unity engine's Component and Behaviour.
-using System;
-
 namespace UnityEngine
 {
     /// <summary>
@@ -53,29 +51,9 @@ namespace UnityEngine
         {
         }
 
-        public bool CompareTag(string tag)
-        {
-            return _gameObject.tag == tag;
-        }
-
-        public Component GetComponent(Type type)
-        {
-            return _gameObject.GetComponent(type);
-        }
-
         public T GetComponent<T>()
         {
             return _gameObject.GetComponent<T>();
-        }
-
-        public Component GetComponent(string type)
-        {
-            return _gameObject.GetComponent(type);
-        }
-
-        public Component[] GetComponents(Type type)
-        {
-            return _gameObject.GetComponents(type);
         }
 
         public T[] GetComponents<T>()
@@ -83,44 +61,9 @@ namespace UnityEngine
             return _gameObject.GetComponents<T>();
         }
 
-        public Component GetComponentInChildren(Type type)
-        {
-            return _gameObject.GetComponentInChildren(type);
-        }
-
         public T GetComponentInChildren<T>()
         {
             return _gameObject.GetComponentInChildren<T>();
-        }
-
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-        {
-            return _gameObject.GetComponentsInChildren(type, includeInactive);
-        }
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
-        {
-            return _gameObject.GetComponentsInChildren<T>(includeInactive);
-        }
-
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            _gameObject.SendMessage(methodName, value, options);
-        }
-
-        public void SendMessage(string methodName, SendMessageOptions options)
-        {
-            _gameObject.SendMessage(methodName, null, options);
-        }
-
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            _gameObject.BroadcastMessage(methodName, parameter, options);
-        }
-
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            _gameObject.SendMessageUpwards(methodName, value, options);
         }
 
         public AudioSource audio { get { return GetComponent<AudioSource>(); } }
@@ -128,8 +71,6 @@ namespace UnityEngine
         public Animation animation { get { return GetComponent<Animation>(); } }
 
         public Camera camera { get { return GetComponent<Camera>(); } }
-
-        public Light light { get { return GetComponent<Light>(); } }
 
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
 
@@ -140,8 +81,6 @@ namespace UnityEngine
         public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
 
         public ParticleEmitter particleEmitter { get { return GetComponent<ParticleEmitter>(); } }
-
-        public GUIText guiText { get { return GetComponent<GUIText>(); } }
 
         internal override void DestroyNow()
         {

@@ -28,10 +28,6 @@ namespace UnityEngine
     {
     }
 
-    public sealed class WaitForFixedUpdate : YieldInstruction
-    {
-    }
-
     /// <summary>
     /// A running coroutine: a stack of nested enumerators and what the top one waits for.
     /// </summary>

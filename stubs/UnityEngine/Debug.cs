@@ -49,9 +49,5 @@ namespace UnityEngine
         public static void DrawLine(Vector3 start, Vector3 end, Color color)
         {
         }
-
-        public static void DrawRay(Vector3 start, Vector3 dir)
-        {
-        }
     }
 }

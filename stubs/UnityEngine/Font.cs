@@ -6,13 +6,5 @@ namespace UnityEngine
     /// </summary>
     public class Font : Object
     {
-        public Font()
-        {
-        }
-
-        public Font(string name)
-        {
-            this.name = name;
-        }
     }
 }

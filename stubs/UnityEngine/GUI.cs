@@ -7,13 +7,12 @@ namespace UnityEngine
     public enum ScaleMode
     {
         StretchToFill,
-        ScaleAndCrop,
         ScaleToFit,
     }
 
     /// <summary>
-    /// Controls placed by rectangle. Labels, buttons and boxes record their text with GUIRecorder;
-    /// buttons return true when a queued click names them. Colour, depth, skin and matrix are held.
+    /// Controls placed by rectangle. Labels record their text with GUIRecorder. Colour, depth, skin and
+    /// matrix are held.
     /// </summary>
     public static class GUI
     {
@@ -61,69 +60,14 @@ namespace UnityEngine
             set { _skin = value; }
         }
 
-        public static void Label(Rect position, string text)
-        {
-            Label(position, new GUIContent(text), skin.label);
-        }
-
-        public static void Label(Rect position, string text, GUIStyle style)
-        {
-            Label(position, new GUIContent(text), style);
-        }
-
-        public static void Label(Rect position, Texture image)
-        {
-            Label(position, new GUIContent(image), skin.label);
-        }
-
         public static void Label(Rect position, Texture image, GUIStyle style)
         {
             Label(position, new GUIContent(image), style);
         }
 
-        public static void Label(Rect position, GUIContent content)
-        {
-            Label(position, content, skin.label);
-        }
-
         public static void Label(Rect position, GUIContent content, GUIStyle style)
         {
             GUIRecorder.RecordLabel(content);
-        }
-
-        public static void Box(Rect position, string text)
-        {
-            GUIRecorder.RecordLabel(new GUIContent(text));
-        }
-
-        public static bool Button(Rect position, string text)
-        {
-            return Button(position, new GUIContent(text), skin.button);
-        }
-
-        public static bool Button(Rect position, string text, GUIStyle style)
-        {
-            return Button(position, new GUIContent(text), style);
-        }
-
-        public static bool Button(Rect position, Texture image)
-        {
-            return Button(position, new GUIContent(image), skin.button);
-        }
-
-        public static bool Button(Rect position, Texture image, GUIStyle style)
-        {
-            return Button(position, new GUIContent(image), style);
-        }
-
-        public static bool Button(Rect position, GUIContent content)
-        {
-            return Button(position, content, skin.button);
-        }
-
-        public static bool Button(Rect position, GUIContent content, GUIStyle style)
-        {
-            return GUIRecorder.RecordButton(content);
         }
 
         /// <summary>

@@ -6,24 +6,11 @@ namespace UnityEngine
     /// </summary>
     public class GUIContent
     {
-        /// <summary>
-        /// An empty content.
-        /// </summary>
-        public static GUIContent none
-        {
-            get { return new GUIContent(); }
-        }
-
         public string text { get; set; }
 
         public Texture image { get; set; }
 
         public string tooltip { get; set; }
-
-        public GUIContent()
-            : this("", null, "")
-        {
-        }
 
         public GUIContent(string text)
             : this(text, null, "")
@@ -35,21 +22,11 @@ namespace UnityEngine
         {
         }
 
-        public GUIContent(string text, Texture image)
-            : this(text, image, "")
-        {
-        }
-
         public GUIContent(string text, Texture image, string tooltip)
         {
             this.text = text;
             this.image = image;
             this.tooltip = tooltip;
-        }
-
-        public GUIContent(GUIContent src)
-            : this(src.text, src.image, src.tooltip)
-        {
         }
     }
 }

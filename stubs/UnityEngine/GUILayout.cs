@@ -91,11 +91,6 @@ namespace UnityEngine
             return new GUILayoutOption(GUILayoutOption.Kind.MaxWidth, maxWidth);
         }
 
-        public static void Label(string text, params GUILayoutOption[] options)
-        {
-            Label(new GUIContent(text), GUI.skin.label, options);
-        }
-
         public static void Label(string text, GUIStyle style, params GUILayoutOption[] options)
         {
             Label(new GUIContent(text), style, options);
@@ -111,40 +106,15 @@ namespace UnityEngine
             Label(new GUIContent(image), style, options);
         }
 
-        public static void Label(GUIContent content, params GUILayoutOption[] options)
-        {
-            Label(content, GUI.skin.label, options);
-        }
-
         public static void Label(GUIContent content, GUIStyle style, params GUILayoutOption[] options)
         {
             GUIRecorder.RecordLabel(content);
             Place(Measure(content, style, options));
         }
 
-        public static bool Button(string text, params GUILayoutOption[] options)
-        {
-            return Button(new GUIContent(text), GUI.skin.button, options);
-        }
-
-        public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options)
-        {
-            return Button(new GUIContent(text), style, options);
-        }
-
-        public static bool Button(Texture image, params GUILayoutOption[] options)
-        {
-            return Button(new GUIContent(image), GUI.skin.button, options);
-        }
-
         public static bool Button(Texture image, GUIStyle style, params GUILayoutOption[] options)
         {
             return Button(new GUIContent(image), style, options);
-        }
-
-        public static bool Button(GUIContent content, params GUILayoutOption[] options)
-        {
-            return Button(content, GUI.skin.button, options);
         }
 
         public static bool Button(GUIContent content, GUIStyle style, params GUILayoutOption[] options)

@@ -6,8 +6,6 @@ namespace UnityEngine
     /// </summary>
     public class GUISkin : Object
     {
-        public Font font { get; set; }
-
         public GUIStyle box { get; set; } = MakeStyle("box", 6, 4, TextAnchor.UpperCenter);
 
         public GUIStyle button { get; set; } = MakeStyle("button", 6, 4, TextAnchor.MiddleCenter);

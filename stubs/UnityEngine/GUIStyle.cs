@@ -8,7 +8,6 @@ namespace UnityEngine
     {
         UpperLeft,
         UpperCenter,
-        UpperRight,
         MiddleLeft,
         MiddleCenter,
         MiddleRight,
@@ -23,9 +22,6 @@ namespace UnityEngine
     public enum FontStyle
     {
         Normal,
-        Bold,
-        Italic,
-        BoldAndItalic,
     }
 
     /// <summary>
@@ -34,7 +30,6 @@ namespace UnityEngine
     public enum TextClipping
     {
         Overflow,
-        Clip,
     }
 
     /// <summary>

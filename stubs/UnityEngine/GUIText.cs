@@ -7,11 +7,5 @@ namespace UnityEngine
     public class GUIText : Behaviour
     {
         public string text { get; set; } = "";
-
-        public Font font { get; set; }
-
-        public TextAnchor anchor { get; set; }
-
-        public Vector2 pixelOffset { get; set; }
     }
 }

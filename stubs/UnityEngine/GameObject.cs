@@ -23,13 +23,8 @@ namespace UnityEngine
         internal static readonly List<GameObject> SceneObjects = new List<GameObject>();
 
         internal readonly List<Component> Components = new List<Component>();
-        internal bool _keepOnLoad;
         private bool _activeSelf = true;
         private bool _isPrefab;
-
-        public GameObject() : this("New Game Object")
-        {
-        }
 
         public GameObject(string name)
         {
@@ -99,15 +94,6 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>
-        /// Unity 3.x activation flag.
-        /// </summary>
-        public bool active
-        {
-            get { return activeInHierarchy; }
-            set { SetActive(value); }
-        }
-
         public void SetActive(bool value)
         {
             if (_activeSelf == value)
@@ -124,21 +110,6 @@ namespace UnityEngine
             {
                 PlayerLoop.Deactivated(this);
             }
-        }
-
-        public void SetActiveRecursively(bool state)
-        {
-            foreach (Transform child in transform.AllChildren())
-            {
-                child.gameObject._activeSelf = state;
-            }
-            _activeSelf = !state;
-            SetActive(state);
-        }
-
-        public bool CompareTag(string tag)
-        {
-            return this.tag == tag;
         }
 
         public T AddComponent<T>() where T : Component
@@ -179,11 +150,6 @@ namespace UnityEngine
             return (T)(object)GetComponent(typeof(T));
         }
 
-        public Component GetComponent(string type)
-        {
-            return Components.FirstOrDefault(c => c.GetType().Name == type && c != null);
-        }
-
         public Component[] GetComponents(Type type)
         {
             return Components.Where(c => type.IsInstanceOfType(c) && c != null).ToArray();
@@ -215,37 +181,15 @@ namespace UnityEngine
             return (T)(object)GetComponentInChildren(typeof(T));
         }
 
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-        {
-            return transform.AllChildren()
-                .Where(t => includeInactive || t.gameObject.activeInHierarchy)
-                .SelectMany(t => t.gameObject.GetComponents(type)).ToArray();
-        }
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
-        {
-            return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
-        }
-
         public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 
         public Animation animation { get { return GetComponent<Animation>(); } }
 
         public Camera camera { get { return GetComponent<Camera>(); } }
 
-        public Light light { get { return GetComponent<Light>(); } }
-
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
 
         public Collider collider { get { return GetComponent<Collider>(); } }
-
-        public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
-
-        public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
-
-        public ParticleEmitter particleEmitter { get { return GetComponent<ParticleEmitter>(); } }
-
-        public GUIText guiText { get { return GetComponent<GUIText>(); } }
 
         /// <summary>
         /// Calls the method on every MonoBehaviour of this object.
@@ -266,27 +210,6 @@ namespace UnityEngine
             if (!received && options == SendMessageOptions.RequireReceiver)
             {
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
-            }
-        }
-
-        public void SendMessage(string methodName, SendMessageOptions options)
-        {
-            SendMessage(methodName, null, options);
-        }
-
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            foreach (Transform t in transform.AllChildren().ToArray())
-            {
-                t.gameObject.SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
-            }
-        }
-
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            for (Transform t = transform; t != null; t = t.parent)
-            {
-                t.gameObject.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
             }
         }
 
@@ -317,11 +240,6 @@ namespace UnityEngine
         public static GameObject FindGameObjectWithTag(string tag)
         {
             return SceneObjects.FirstOrDefault(go => go.tag == tag && go.activeInHierarchy);
-        }
-
-        public static GameObject FindWithTag(string tag)
-        {
-            return FindGameObjectWithTag(tag);
         }
 
         public static GameObject[] FindGameObjectsWithTag(string tag)

@@ -10,9 +10,5 @@ namespace UnityEngine
         public static void DrawIcon(Vector3 center, string name)
         {
         }
-
-        public static void DrawIcon(Vector3 center, string name, bool allowScaling)
-        {
-        }
     }
 }

@@ -5,7 +5,6 @@ namespace UnityEngine
 {
     public enum KeyCode
     {
-        None,
         F1,
         F11
     }
@@ -70,19 +69,9 @@ namespace UnityEngine
             return !_reset && _up.Contains(buttonName);
         }
 
-        public static bool GetKey(KeyCode key)
-        {
-            return GetButton(key.ToString());
-        }
-
         public static bool GetKeyDown(KeyCode key)
         {
             return GetButtonDown(key.ToString());
-        }
-
-        public static bool GetKeyUp(KeyCode key)
-        {
-            return GetButtonUp(key.ToString());
         }
 
         public static bool GetMouseButtonDown(int button)

@@ -14,9 +14,6 @@ namespace UnityEngine
         /// <summary>Multiply degrees by this to get radians.</summary>
         public const float Deg2Rad = PI / 180f;
 
-        /// <summary>Multiply radians by this to get degrees.</summary>
-        public const float Rad2Deg = 180f / PI;
-
         /// <summary>Sine of an angle in radians.</summary>
         public static float Sin(float f)
         {

@@ -7,7 +7,7 @@ namespace UnityEngine
     public struct Matrix4x4
     {
         /// <summary>Elements.</summary>
-        public float m00, m01, m02, m03, m10, m11, m12, m13, m20, m21, m22, m23, m30, m31, m32, m33;
+        public float m00, m01, m02, m03, m10, m11, m12, m13, m20, m21, m22, m23, m33;
 
         /// <summary>The identity matrix.</summary>
         public static Matrix4x4 identity

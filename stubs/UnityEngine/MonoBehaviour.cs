@@ -16,19 +16,12 @@ namespace UnityEngine
         internal List<Coroutine> Coroutines = new List<Coroutine>();
         internal List<PlayerLoop.Invocation> Invocations = new List<PlayerLoop.Invocation>();
 
-        public bool useGUILayout { get; set; } = true;
-
         protected internal override void OnCloned()
         {
             Coroutines = new List<Coroutine>();
             Invocations = new List<PlayerLoop.Invocation>();
             _awoken = false;
             _started = false;
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
         }
 
         /// <summary>
@@ -53,11 +46,6 @@ namespace UnityEngine
             ParameterInfo[] parameters = method.GetParameters();
             object[] args = parameters.Length == 0 ? null : new[] { PlayerLoop.Convert(value, parameters[0].ParameterType) };
             return Begin((IEnumerator)method.Invoke(this, args), methodName);
-        }
-
-        public Coroutine StartCoroutine_Auto(IEnumerator routine)
-        {
-            return StartCoroutine(routine);
         }
 
         private Coroutine Begin(IEnumerator routine, string methodName)
@@ -85,25 +73,6 @@ namespace UnityEngine
             }
         }
 
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine c in Coroutines)
-            {
-                if (c.Stack.Contains(routine))
-                {
-                    c.Done = true;
-                }
-            }
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null)
-            {
-                routine.Done = true;
-            }
-        }
-
         public void StopAllCoroutines()
         {
             foreach (Coroutine c in Coroutines)
@@ -112,29 +81,9 @@ namespace UnityEngine
             }
         }
 
-        public void Invoke(string methodName, float time)
-        {
-            Invocations.Add(new PlayerLoop.Invocation { MethodName = methodName, At = Time.time + time, Repeat = -1 });
-        }
-
         public void InvokeRepeating(string methodName, float time, float repeatRate)
         {
             Invocations.Add(new PlayerLoop.Invocation { MethodName = methodName, At = Time.time + time, Repeat = repeatRate });
-        }
-
-        public void CancelInvoke()
-        {
-            Invocations.Clear();
-        }
-
-        public void CancelInvoke(string methodName)
-        {
-            Invocations.RemoveAll(i => i.MethodName == methodName);
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return Invocations.Exists(i => i.MethodName == methodName);
         }
     }
 }

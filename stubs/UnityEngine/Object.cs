@@ -25,11 +25,6 @@ namespace UnityEngine
             set { _name = value; }
         }
 
-        public int GetInstanceID()
-        {
-            return _id;
-        }
-
         public override string ToString()
         {
             return name + " (" + GetType().Name + ")";
@@ -90,34 +85,9 @@ namespace UnityEngine
             }
         }
 
-        public static void DestroyImmediate(Object obj)
-        {
-            if (obj != null)
-            {
-                obj.DestroyNow();
-            }
-        }
-
         internal virtual void DestroyNow()
         {
             _destroyed = true;
-        }
-
-        /// <summary>
-        /// Keeps the object's root through scene loads.
-        /// </summary>
-        public static void DontDestroyOnLoad(Object target)
-        {
-            GameObject go = target as GameObject ?? (target is Component c ? c.gameObject : null);
-            if (go != null)
-            {
-                go.transform.root.gameObject._keepOnLoad = true;
-            }
-        }
-
-        public static Object Instantiate(Object original)
-        {
-            return CloneObject(original, null, null);
         }
 
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)

@@ -8,7 +8,6 @@ namespace UnityEngine
     public struct Particle
     {
         public Vector3 position;
-        public Vector3 velocity;
         public float energy;
         public float startEnergy;
         public float size;
@@ -22,13 +21,10 @@ namespace UnityEngine
     {
         private Particle[] _particles = new Particle[0];
 
-        public bool enabled = true;
         public bool emit = true;
         public float minSize = 0.1f;
         public float maxSize = 0.1f;
-        public float minEnergy = 3f;
         public float maxEnergy = 3f;
-        public float minEmission = 50f;
         public float maxEmission = 50f;
 
         /// <summary>
@@ -43,14 +39,6 @@ namespace UnityEngine
         public int particleCount
         {
             get { return _particles.Length; }
-        }
-
-        /// <summary>
-        /// Emits a count between minEmission and maxEmission.
-        /// </summary>
-        public void Emit()
-        {
-            Emit((int)Random.Range(minEmission, maxEmission));
         }
 
         /// <summary>
@@ -70,11 +58,6 @@ namespace UnityEngine
             }
             _particles = all;
         }
-
-        public void ClearParticles()
-        {
-            _particles = new Particle[0];
-        }
     }
 
     /// <summary>
@@ -89,7 +72,6 @@ namespace UnityEngine
         public float emissionRate = 10f;
         public bool loop = true;
         public float duration = 5f;
-        public bool playOnAwake = true;
 
         public bool isPlaying
         {

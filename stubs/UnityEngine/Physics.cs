@@ -7,20 +7,12 @@ namespace UnityEngine
     public enum CollisionFlags
     {
         None = 0,
-        Sides = 1,
-        CollidedSides = 1,
-        Above = 2,
-        CollidedAbove = 2,
-        Below = 4,
         CollidedBelow = 4
     }
 
     public enum ForceMode
     {
-        Force = 0,
-        Impulse = 1,
-        VelocityChange = 2,
-        Acceleration = 5
+        Force = 0
     }
 
     /// <summary>
@@ -77,21 +69,10 @@ namespace UnityEngine
     /// </summary>
     public class CharacterController : Collider
     {
-        public float height = 2f;
-        public float radius = 0.5f;
-        public Vector3 center;
-        public float slopeLimit = 45f;
-        public float stepOffset = 0.3f;
-
         /// <summary>
         /// The motion of the last Move or SimpleMove per second.
         /// </summary>
         public Vector3 velocity { get; private set; }
-
-        public bool isGrounded
-        {
-            get { return true; }
-        }
 
         /// <summary>
         /// Moves by the motion, except downward motion, which the ground stops (then CollidedBelow).
@@ -130,8 +111,6 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         public bool isKinematic;
-        public bool useGravity = true;
-        public float mass = 1f;
         public Vector3 velocity;
 
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
@@ -151,29 +130,6 @@ namespace UnityEngine
         public Vector3 point;
         public float distance;
         public Collider collider;
-
-        public Transform transform
-        {
-            get { return collider != null ? collider.transform : null; }
-        }
-    }
-
-    /// <summary>
-    /// A set of layers as bits.
-    /// </summary>
-    public struct LayerMask
-    {
-        public int value;
-
-        public static implicit operator int(LayerMask mask)
-        {
-            return mask.value;
-        }
-
-        public static implicit operator LayerMask(int value)
-        {
-            return new LayerMask { value = value };
-        }
     }
 
     /// <summary>
@@ -183,13 +139,6 @@ namespace UnityEngine
     {
         public const int IgnoreRaycastLayer = 1 << 2;
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public const int AllLayers = ~0;
-
-        public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers)
-        {
-            RaycastHit hit;
-            return Linecast(start, end, out hit, layerMask);
-        }
 
         /// <summary>
         /// The nearest enabled, non-trigger collider of an active object on a layer of the mask whose non-zero

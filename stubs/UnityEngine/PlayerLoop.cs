@@ -174,13 +174,13 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Removes every object not kept with DontDestroyOnLoad, then builds the named scene.
+        /// Removes every object, then builds the named scene.
         /// </summary>
         internal static void LoadScene(string name)
         {
             foreach (GameObject go in GameObject.SceneObjects.ToArray())
             {
-                if (go != null && go.transform.parent == null && !go._keepOnLoad)
+                if (go != null && go.transform.parent == null)
                 {
                     go.DestroyNow();
                 }

@@ -53,37 +53,5 @@ namespace UnityEngine
         {
             Write(key, value.ToString(CultureInfo.InvariantCulture));
         }
-
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            string value;
-            float result;
-            return Read().TryGetValue(key, out value) && float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out result) ? result : defaultValue;
-        }
-
-        public static void SetFloat(string key, float value)
-        {
-            Write(key, value.ToString(CultureInfo.InvariantCulture));
-        }
-
-        public static string GetString(string key, string defaultValue = "")
-        {
-            string value;
-            return Read().TryGetValue(key, out value) ? value : defaultValue;
-        }
-
-        public static void SetString(string key, string value)
-        {
-            Write(key, value);
-        }
-
-        public static bool HasKey(string key)
-        {
-            return Read().ContainsKey(key);
-        }
-
-        public static void Save()
-        {
-        }
     }
 }

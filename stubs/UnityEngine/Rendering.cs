@@ -23,12 +23,11 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// A shader with named colors, floats and textures.
+    /// A shader with named colors and textures.
     /// </summary>
     public class Material : Object
     {
         private Dictionary<string, Color> _colors = new Dictionary<string, Color>();
-        private Dictionary<string, float> _floats = new Dictionary<string, float>();
         private Dictionary<string, Texture> _textures = new Dictionary<string, Texture>();
 
         public Shader shader;
@@ -51,7 +50,6 @@ namespace UnityEngine
             shader = source.shader;
             name = source.name;
             _colors = new Dictionary<string, Color>(source._colors);
-            _floats = new Dictionary<string, float>(source._floats);
             _textures = new Dictionary<string, Texture>(source._textures);
         }
 
@@ -64,15 +62,6 @@ namespace UnityEngine
             set { SetColor("_Color", value); }
         }
 
-        /// <summary>
-        /// The "_MainTex" property.
-        /// </summary>
-        public Texture mainTexture
-        {
-            get { return GetTexture("_MainTex"); }
-            set { SetTexture("_MainTex", value); }
-        }
-
         public Color GetColor(string propertyName)
         {
             Color value;
@@ -82,17 +71,6 @@ namespace UnityEngine
         public void SetColor(string propertyName, Color color)
         {
             _colors[propertyName] = color;
-        }
-
-        public float GetFloat(string propertyName)
-        {
-            float value;
-            return _floats.TryGetValue(propertyName, out value) ? value : 0f;
-        }
-
-        public void SetFloat(string propertyName, float value)
-        {
-            _floats[propertyName] = value;
         }
 
         public Texture GetTexture(string propertyName)
@@ -116,8 +94,6 @@ namespace UnityEngine
         private bool _ownsMaterial;
 
         public bool enabled = true;
-        public bool castShadows = true;
-        public bool receiveShadows = true;
 
         /// <summary>
         /// The material shared with other renderers.
@@ -183,11 +159,6 @@ namespace UnityEngine
             set { _vertices = value != null ? (Vector3[])value.Clone() : new Vector3[0]; }
         }
 
-        public int vertexCount
-        {
-            get { return _vertices.Length; }
-        }
-
         /// <summary>
         /// Replaces the vertices with those of the meshes, each moved by its matrix when useMatrices.
         /// </summary>
@@ -225,7 +196,6 @@ namespace UnityEngine
     public struct CombineInstance
     {
         public Mesh mesh;
-        public int subMeshIndex;
         public Matrix4x4 transform;
     }
 }

@@ -1,4 +1,4 @@
-// Plain stand-in for the Unity engine's Resources: text files shipped with the game, blank placeholders for art and sound.
+// Plain stand-in for the Unity engine's Resources: text files shipped with the game, blank placeholders for art.
 using System;
 using System.IO;
 using System.Reflection;
@@ -8,8 +8,8 @@ namespace UnityEngine
     public static class Resources
     {
         /// <summary>
-        /// A text file embedded as "Resources/path.ext" in a loaded assembly becomes a TextAsset; a texture or sound
-        /// is a blank placeholder with the name asked for.
+        /// A text file embedded as "Resources/path.ext" in a loaded assembly becomes a TextAsset; a texture is a
+        /// blank placeholder with the name asked for.
         /// </summary>
         public static Object Load(string path, Type systemTypeInstance)
         {
@@ -34,25 +34,11 @@ namespace UnityEngine
                 }
                 return null;
             }
-            if (typeof(AudioClip).IsAssignableFrom(systemTypeInstance))
-            {
-                return new AudioClip(Path.GetFileName(path), 1f);
-            }
             if (typeof(Texture).IsAssignableFrom(systemTypeInstance))
             {
                 return new Texture2D(1, 1) { name = Path.GetFileName(path) };
             }
             return null;
-        }
-
-        public static Object Load(string path)
-        {
-            return Load(path, typeof(TextAsset));
-        }
-
-        public static T Load<T>(string path) where T : Object
-        {
-            return Load(path, typeof(T)) as T;
         }
     }
 }

@@ -6,10 +6,7 @@ namespace UnityEngine
     /// </summary>
     public enum TextureFormat
     {
-        Alpha8 = 1,
-        ARGB4444 = 2,
         RGB24 = 3,
-        RGBA32 = 4,
         ARGB32 = 5,
     }
 
@@ -19,7 +16,6 @@ namespace UnityEngine
     public enum TextureWrapMode
     {
         Repeat,
-        Clamp,
     }
 
     /// <summary>
@@ -35,7 +31,7 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// A texture in memory. Pixels set with SetPixel are held and read back; nothing else is stored.
+    /// A texture in memory. Pixels set with SetPixel are held; nothing else is stored.
     /// </summary>
     public class Texture2D : Texture
     {
@@ -68,15 +64,6 @@ namespace UnityEngine
             _pixels[y * width + x] = color;
         }
 
-        public Color GetPixel(int x, int y)
-        {
-            if (_pixels == null || x < 0 || y < 0 || x >= width || y >= height)
-            {
-                return new Color(0f, 0f, 0f, 0f);
-            }
-            return _pixels[y * width + x];
-        }
-
         /// <summary>
         /// Uploads the pixels to the graphics card: nothing to do here.
         /// </summary>
@@ -97,13 +84,5 @@ namespace UnityEngine
     /// </summary>
     public class RenderTexture : Texture
     {
-        public RenderTexture(int width, int height, int depth)
-        {
-            this.width = width;
-            this.height = height;
-            this.depth = depth;
-        }
-
-        public int depth { get; set; }
     }
 }

@@ -15,8 +15,6 @@ namespace UnityEngine
 
         public static float realtimeSinceStartup { get; private set; }
 
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-
         public static float timeSinceLevelLoad
         {
             get { return time - _levelLoadedAt; }

@@ -25,27 +25,6 @@ namespace UnityEngine
             get { return new Vector2(0f, 0f); }
         }
 
-        /// <summary>Length.</summary>
-        public float magnitude
-        {
-            get { return (float)Math.Sqrt(x * x + y * y); }
-        }
-
-        public static Vector2 operator +(Vector2 a, Vector2 b)
-        {
-            return new Vector2(a.x + b.x, a.y + b.y);
-        }
-
-        public static Vector2 operator -(Vector2 a, Vector2 b)
-        {
-            return new Vector2(a.x - b.x, a.y - b.y);
-        }
-
-        public static Vector2 operator *(Vector2 a, float d)
-        {
-            return new Vector2(a.x * d, a.y * d);
-        }
-
         /// <summary>True when the two are nearer than 1e-5 to each other.</summary>
         public static bool operator ==(Vector2 a, Vector2 b)
         {
@@ -62,12 +41,6 @@ namespace UnityEngine
         public static implicit operator Vector2(Vector3 v)
         {
             return new Vector2(v.x, v.y);
-        }
-
-        /// <summary>Adds z = 0.</summary>
-        public static implicit operator Vector3(Vector2 v)
-        {
-            return new Vector3(v.x, v.y, 0f);
         }
 
         public override bool Equals(object other)

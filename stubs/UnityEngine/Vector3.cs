@@ -20,14 +20,6 @@ namespace UnityEngine
             this.z = z;
         }
 
-        /// <summary>A vector with z = 0.</summary>
-        public Vector3(float x, float y)
-        {
-            this.x = x;
-            this.y = y;
-            z = 0f;
-        }
-
         /// <summary>(0, 0, 0).</summary>
         public static Vector3 zero
         {
