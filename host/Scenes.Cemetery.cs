@@ -118,7 +118,7 @@ public static partial class Scenes
         Collectable map = CemeteryCollectable("Treasure map", Collectable.CollectableType.MapPiece, false, true);
         CemeteryCollectable("Old boot", Collectable.CollectableType.Junk, false, false);
         Collectable lostKey = CemeteryCollectable("Lost key", Collectable.CollectableType.SecretTreasure, false, true);
-        CemeteryGrave("Grave 1", new Vector3(6f, 0f, 0f), key, ring);
+        CemeteryGrave("Grave 1", new Vector3(6f, 0f, 0f), key, ring).Set("_triggerMusic", TriggerMusic.Always);
         CemeteryGrave("Grave 2", new Vector3(6f, 0f, 8f), piece1);
         CemeteryGrave("Grave 3", new Vector3(6f, 0f, -8f), piece2);
 
@@ -219,6 +219,7 @@ public static partial class Scenes
         AddProps(root, level);
         AddEnemies(root, level);
         if (level == "Bonus") BonusExtras(root);
+        if (level == "01. Digging 101") LevelIntro(levelController);
     }
 
     /// <summary>

@@ -1,4 +1,5 @@
-// The host's scenes: "Pub", "Lab" and "LastCutscene", and the "Bonus" level's cutscene trigger.
+// The host's scenes: "Pub", "Lab" and "LastCutscene", the first level's intro talk and the "Bonus" level's cutscene
+// trigger.
 using UnityEngine;
 
 public static partial class Scenes
@@ -162,6 +163,29 @@ public static partial class Scenes
     }
 
     /// <summary>
+    /// The first level's intro after the flyover: Tully (inside the gates, north of the respawn point) and Diggy talk
+    /// twice, then Tully walks off north and is gone.
+    /// </summary>
+    private static void LevelIntro(LevelController level)
+    {
+        GameObject tully = CutsceneActor("Tully", new Vector3(0, 0, 3), "Walking");
+        tully.transform.LookAt(new Vector3(-4, 0, 3));
+        tully.AddComponent<CharacterController>();
+        Transform target = new GameObject("Tully's way off").transform;
+        target.position = new Vector3(0, 0, 9);
+        Camera camera = level.MainCamera;
+        AudioSource voice = GameObject.FindGameObjectWithTag("Dialogue").audio;
+        GameObject talk = new GameObject("Conversations");
+        level.Set("_conversations", new[]
+        {
+            CutsceneConversation(talk, camera, voice, null, tully.transform, "Tully", "Intro 1", false, true),
+            CutsceneConversation(talk, camera, voice, null, tully.transform, "Tully", "Intro 2", true, false)
+                .Set("_other", tully.transform)
+                .Set("_otherMoveTarget", target)
+        });
+    }
+
+    /// <summary>
     /// The "Bonus" level's finale: the trigger (tagged "CutsceneTrigger") at the coffin beyond the graves, with
     /// BonusCutscene, its cameras, lights, the coffin's lid and the ending Diggy.
     /// </summary>
@@ -271,7 +295,8 @@ public static partial class Scenes
     }
 
     /// <summary>
-    /// A conversation on the holder: one voiced line for each flag (true: Diggy speaks), shown by the speaker.
+    /// A conversation on the holder: one voiced line for each flag (true: Diggy speaks), shown by the speaker (Diggy's
+    /// lines by the player when diggy is null).
     /// </summary>
     private static ConversationController CutsceneConversation(GameObject holder, Camera camera, AudioSource voice,
         Transform diggy, Transform other, string speaker, string title, params bool[] diggyLines)

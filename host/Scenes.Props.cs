@@ -59,7 +59,8 @@ public static partial class Scenes
         lockedGate.GetComponent<AudioSource>().clip = new AudioClip("Unlock", 1f);
         lockedGate.GetComponent<KeyTarget>()
             .Set("_openAnimation", lockedGate.animation.GetClip("Open"))
-            .Set("_key", key);
+            .Set("_key", key)
+            .Set("_triggerMusic", TriggerMusic.Maybe);
 
         // Two beacons, each with its torch.
         PropBeacon("Beacon 1", new Vector3(4f, 0f, 25f));

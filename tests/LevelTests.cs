@@ -5,8 +5,9 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J13, J14, J17-J24: playing a level in the host's plain cemetery ("01. Digging 101"): the start, moving, digging,
-/// inventory and HUD, map pieces and the lost key, death and respawn, the exit, god mode, the pause menu and music.
+/// J13, J14, J17-J24, J37: playing a level in the host's plain cemetery ("01. Digging 101"): the start and its intro talk,
+/// moving, digging, inventory and HUD, map pieces and the lost key, death and respawn, the exit, god mode, the pause menu
+/// and music.
 /// </summary>
 public class LevelTests : EngineTest
 {
@@ -75,20 +76,59 @@ public class LevelTests : EngineTest
         UnityEngine.Object.Destroy(zone);
     }
 
+    /// <summary>
+    /// The intro talk follows the flyover with the music ducked; then Tully walks off, Diggy walks in, the gates close,
+    /// the clock starts and the music is back to its volume.
+    /// </summary>
     [Fact]
-    public void FlyoverThenWalkInClosesTheGatesAndStartsTheClock()
+    public void FlyoverThenTheIntroTalkThenWalkInClosesTheGatesAndStartsTheClock()
     {
         Load(Level1);
+        AudioSource music = GameObject.FindGameObjectWithTag("Music").GetComponent<AudioSource>();
         PlayerLoop.Run(5f);
         Assert.Equal((true, false, false), (Level.FlyoverCamera.enabled, Level.MainCamera.enabled, LevelController.Started));
         Assert.Equal(new Vector3(-24f, 0f, 0f), Player.position);
-        PlayerLoop.Run(8f);
+        PlayerLoop.Run(2f);
         Assert.True(Level.MainCamera.enabled && !Level.FlyoverCamera.enabled);
-        Assert.True(Vector3.Distance(new Vector3(-4f, 0f, 0f), Player.position) < 0.5f);
-        PlayerLoop.Run(3f);
+        Assert.InRange(music.volume, 0.15f, 0.2f);
+        string seen = Screen();
+        for (int i = 0; i < 12; i++)
+        {
+            PlayerLoop.Run(0.5f);
+            seen += seen.EndsWith(Screen()) ? "" : Screen();
+        }
+        Assert.Equal("[Tully, Intro 1.1][Diggy, Intro 1.2][Diggy, Intro 2.1][Tully, Intro 2.2]", seen);
+        Assert.Equal((false, 0L), (LevelController.Started, Level.TimeInSeconds));
+        Transform tully = GameObject.Find("Tully").transform;
+        PlayerLoop.Run(1.5f);
+        Assert.True(tully.animation.IsPlaying("Walking") && tully.position.z > 4f);
+        PlayerLoop.Run(4f);
+        Assert.True(tully == null && Vector3.Distance(new Vector3(-4f, 0f, 0f), Player.position) < 0.5f);
+        PlayerLoop.Run(4f);
         Assert.False(GameObject.FindGameObjectWithTag("Gates").GetComponent<MainGates>().IsOpen);
         Assert.True(LevelController.Started && !LevelController.IsPaused);
         Assert.InRange(Level.TimeInSeconds, 1, 3);
+        Assert.Equal(0.3f, music.volume, 1);
+        NoErrors();
+    }
+
+    /// <summary>
+    /// A skip in either talk (Tully still to walk off in the second) starts the level at once.
+    /// </summary>
+    [Theory]
+    [InlineData("Action", 7f)]
+    [InlineData("Back", 10f)]
+    public void AButtonDuringTheIntroTalkSkipsTheRestAndStartsTheLevel(string button, float seconds)
+    {
+        Load(Level1);
+        PlayerLoop.Run(seconds);
+        Assert.Contains("Intro", Screen());
+        Input.Press(button);
+        PlayerLoop.Run(2f);
+        Assert.True(LevelController.Started);
+        Assert.StartsWith("[life]", Screen());
+        Assert.Equal(new Vector3(-4f, 0f, 0f), Player.position);
+        Assert.Null(GameObject.Find("Tully"));
         NoErrors();
     }
 
@@ -137,6 +177,7 @@ public class LevelTests : EngineTest
         Assert.Contains("the gates are now open!", Screen());
         Assert.True(Grave("Grave 1").HasBeenDug);
         Assert.True(Grave("Grave 1").Contents.All(c => c.Collected));
+        Assert.Equal("Music", GameObject.FindGameObjectWithTag("Music").audio.clip.name);
         NoErrors();
     }
 
@@ -365,7 +406,7 @@ public class LevelTests : EngineTest
         {
             Input.Press("Action");
         }
-        PlayerLoop.Run(skip ? 3f : 16f);
+        PlayerLoop.Run(skip ? 3f : 23f);
         MainGates gates = GameObject.FindGameObjectWithTag("Gates").GetComponent<MainGates>();
         Assert.True(LevelController.Started);
         Assert.True(gates.IsOpen && !gates.animation.isPlaying);
