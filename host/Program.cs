@@ -27,6 +27,7 @@ public static class Program
         }
         Debug.Logged += line => Console.WriteLine("  " + line);
         PlayerLoop.SceneBuilder = Scenes.Build;
+        Application.loadedLevelName = "Startup";
         PlayerLoop.Build(() => Scenes.Build("Startup"));
         PlayerLoop.Frame();
         Print();

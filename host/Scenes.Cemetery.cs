@@ -1,7 +1,7 @@
 // The host's scenes: one plain cemetery for every level of the levels file.
 // The follow camera looks along +x, so "Vertical 1" walks toward +x and "Horizontal 1" toward -z. The player is
 // spawned at x = -24 outside the gates (x = -12) and walked in to the respawn point (x = -4); the graves lie at
-// x = 6, the checkpoint at z = -8 beside the respawn point and the exit outside the gates at x = -20.
+// x = 6 and the exit outside the gates at x = -20.
 using System.Collections.Generic;
 using Pathfinding;
 using UnityEngine;
@@ -103,11 +103,6 @@ public static partial class Scenes
             .Set("_easyIcon", CemeteryTexture("Easy crown"))
             .Set("_mediumIcon", CemeteryTexture("Normal crown"))
             .Set("_hardIcon", CemeteryTexture("Hard crown"));
-
-        GameObject checkpoint = new GameObject("Checkpoint");
-        checkpoint.transform.position = new Vector3(-4f, 0f, -8f);
-        CemeteryCollider(checkpoint, new Vector3(2f, 4f, 2f), true);
-        checkpoint.AddComponent<Checkpoint>();
 
         // Collectables: the needed key and a treasure in the first grave, a map piece in each other grave, the
         // assembled map, and a piece of junk that the level puts into a random grave.

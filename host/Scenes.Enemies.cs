@@ -1,6 +1,7 @@
 // The host's scenes: the cemetery's enemies, and the boss in "18. Pentergram".
 // The guard's territory lies south of the respawn point (walk "Horizontal 1" from it); the other ghosts keep to the
-// corners. In the boss level the monster starts in the south-east and the graves at x = 6 and x = 14 lie in its path.
+// corners. In the boss level the monster starts in the south-east and the graves at x = 6 and x = 14 lie in its path;
+// its checkpoint, which shows the boss's lives, lies at z = -8 beside the respawn point.
 using UnityEngine;
 
 public static partial class Scenes
@@ -112,10 +113,15 @@ public static partial class Scenes
 
     /// <summary>
     /// The boss: the monster ("Monster"), the "BossController" with the monster and ragdoll prefabs, the posing copy
-    /// and the lightning, two more graves in the monster's path and two conductor graves.
+    /// and the lightning, two more graves in the monster's path, two conductor graves and the checkpoint.
     /// </summary>
     private static void Boss()
     {
+        GameObject checkpoint = new GameObject("Checkpoint");
+        checkpoint.transform.position = new Vector3(-4f, 0f, -8f);
+        CemeteryCollider(checkpoint, new Vector3(2f, 4f, 2f), true);
+        checkpoint.AddComponent<Checkpoint>();
+
         GameObject posing = new GameObject("Monster posing copy");
         EnemyModel(posing);
         GameObject ragdoll = new GameObject("Monster ragdoll") { isPrefab = true };

@@ -42,7 +42,7 @@ public static partial class Scenes
         CemeteryChild(coffin, "Grave camera", coffin.transform.position + new Vector3(-3f, 2f, 0f)).gameObject.AddComponent<Camera>().enabled = false;
         Transform ghost = EnemyGhost<LostSoulAI>("Coffin ghost", coffin.transform.position, "Soul idle", "Soul attack")
             .Set("_target", new GameObject("Coffin ghost target").transform)
-            .Set("_anchor", coffin.transform)
+            .Set("_anchor", EnemyPoint("Coffin ghost anchor", coffin.transform.position))
             .Set("_idleAnimation", new AnimationClip("Soul idle", 1f))
             .Set("_attackAnimation", new AnimationClip("Soul attack", 1f))
             .transform;

@@ -405,10 +405,9 @@ public class Menu : MonoBehaviour, IDifficultySelectorCaller
         resumeGameMenuItem.Items[SAVE_SLOTS + 1] = new MenuItem(MenuItemType.Standard, MenuItemAction.Back, "Back");
         
         int lastSave = PlayerPrefs.GetInt("LastLoaded", -1);
-        if (lastSave != -1) 
+        if (lastSave != -1 && resumeGameMenuItem.Items[lastSave].Enabled) 
 		{
-			// LastLoaded is trusted as a row index, so a slot that has since become empty may be
-			// preselected.
+			// The slot last played is preselected only while it still holds a save.
 			resumeGameMenuItem.SelectedIndex = lastSave;
 		}
 

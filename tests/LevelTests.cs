@@ -193,20 +193,25 @@ public class LevelTests : EngineTest
         NoErrors();
     }
 
-    [Fact]
-    public void AnEnemysTouchKillsAndDiggyRespawnsAtTheCheckpoint()
+    /// <summary>
+    /// Only the boss level has the checkpoint (z = -8) that shows the boss's lives and moves the respawn point two
+    /// units ahead of its centre, 2 units up; Diggy lands on the ground there.
+    /// </summary>
+    [Theory]
+    [InlineData(Level1, 0, 0f)]
+    [InlineData("18. Pentergram", 3, -6f)]
+    public void AnEnemysTouchKillsAndDiggyRespawnsOnTheGround(string level, int bossLives, float respawnZ)
     {
-        StartLevel();
+        StartLevel(level);
         Walk("Horizontal", 1f, 1.5f);
-        Vector3 respawn = GameObject.FindGameObjectWithTag("Respawn").transform.position;
-        Assert.Equal(-8f, respawn.z - 2f * GameObject.Find("Checkpoint").transform.forward.z, 1);
+        Assert.Equal(bossLives, GUIRecorder.Lines.Count(l => l.StartsWith("[monster")));
         TouchDeadZone();
         Assert.Null(GameObject.FindGameObjectWithTag("Player"));
         Assert.NotNull(GameObject.Find("Diggy ragdoll(Clone)"));
         PlayerLoop.Run(3f);
         Assert.NotNull(GameObject.Find("Death camera(Clone)"));
         PlayerLoop.Run(6f);
-        Assert.Equal(respawn, Player.position);
+        Assert.Equal(new Vector3(-4f, 0f, respawnZ), Player.position);
         Assert.Equal(1, Level.DeathCount);
         Assert.StartsWith("[no life] | [life] | [life]", Screen());
         NoErrors();

@@ -77,6 +77,9 @@ public class PropTests : EngineTest
         Assert.Contains("the switch is stuck", Screen());
     }
 
+    /// <summary>
+    /// On Hard a ghost rises from the coffin; its chase ends without moving the coffin.
+    /// </summary>
     [Fact]
     public void LockedGatesTellWhatTheyNeedAndTheCryptKeyFromTheStoneCoffinOpensItsGate()
     {
@@ -97,6 +100,13 @@ public class PropTests : EngineTest
         PlayerLoop.Run(1f);
         Assert.Contains("Gate unlocked", Screen());
         Assert.True(Prop<KeyTarget>("Crypt gate").animation.IsPlaying("Open") && !key.Collected);
+        Transform ghost = GameObject.Find("Coffin ghost(Clone)").transform;
+        Player.position = ghost.position + ghost.forward * 8f;
+        PlayerLoop.Run(0.5f);
+        Assert.True(ghost.GetComponent<Enemy>().IsChasing);
+        Player.position = new Vector3(-40f, 0f, -25f);
+        PlayerLoop.Run(5f);
+        Assert.Equal(new Vector3(-4f, 0f, 19f), GameObject.Find("Stone coffin").transform.position);
     }
 
     [Fact]

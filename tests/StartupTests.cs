@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -34,11 +36,20 @@ public class StartupTests : EngineTest
         Assert.Equal((1280, 1024, true), (UnityEngine.Screen.width, UnityEngine.Screen.height, UnityEngine.Screen.fullScreen));
     }
 
+    /// <summary>
+    /// Started from the host, whose first screen names the scene.
+    /// </summary>
     [Fact]
     public void SmallDesktopShowsTheErrorAndQuitsFiveSecondsLater()
     {
-        Launch(640, 480);
-        Assert.Contains("resolution is too low", Screen());
+        TextWriter stdout = Console.Out;
+        StringWriter output = new StringWriter();
+        Console.SetOut(output);
+        Console.SetIn(new StringReader(""));
+        Program.Main(new[] { "--desktop", "640x480", "--data", DataPath });
+        Console.SetOut(stdout);
+        Assert.StartsWith("[Startup t=0.0] ", output.ToString());
+        Assert.Contains("resolution is too low", output.ToString());
         PlayerLoop.Run(4.8f);
         Assert.False(Application.HasQuit);
         PlayerLoop.Run(0.3f);

@@ -84,10 +84,14 @@ public class TitleTests : EngineTest
         Assert.Equal("Pub", Application.loadedLevelName);
     }
 
+    /// <summary>
+    /// The slot last played, since become empty, is not preselected: the used slot is.
+    /// </summary>
     [Fact]
     public void LoadGameResumesTheSlotAndLoadsTheLevelSelector()
     {
         SaveGame(1, 2);
+        PlayerPrefs.SetInt("LastLoaded", 0);
         OpenMenu();
         Keys("Accept");
         Assert.Contains("SLOT 1: EMPTY | [>] | SLOT 2: Completed Levels 2", Screen());
@@ -96,6 +100,9 @@ public class TitleTests : EngineTest
         Assert.Equal(("LevelSelector", 1, 2, 1), (Application.loadedLevelName, GameController.Slot, GameController.LevelProgresses.Count, PlayerPrefs.GetInt("LastLoaded", -1)));
     }
 
+    /// <summary>
+    /// The quality level is also kept for the next launch, as the engine keeps it.
+    /// </summary>
     [Fact]
     public void OptionsAreStoredAndApplied()
     {
@@ -105,6 +112,10 @@ public class TitleTests : EngineTest
         Assert.Equal((1280, 720, false, 4), (UnityEngine.Screen.width, UnityEngine.Screen.height, UnityEngine.Screen.fullScreen, QualitySettings.GetQualityLevel()));
         Assert.Equal((4, 5, 9), (PlayerPrefs.GetInt("MusicVolume"), PlayerPrefs.GetInt("EffectsVolume"), PlayerPrefs.GetInt("SpeechVolume")));
         Assert.Equal(0.4f, GameObject.Find("Music").audio.volume, 3);
+        PlayerLoop.Reset();
+        OpenMenu();
+        Keys("Down Accept Accept");
+        Assert.Contains("Quality | [-] | beautiful", Screen());
     }
 
     [Fact]

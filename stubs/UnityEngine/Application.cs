@@ -10,7 +10,10 @@ namespace UnityEngine
         private static bool _quitRequested;
         private static bool _quitCancelled;
 
-        public static string loadedLevelName { get; private set; } = "";
+        /// <summary>
+        /// Set by a load; the host sets the first scene's name, as the engine loads the first scene.
+        /// </summary>
+        public static string loadedLevelName { get; set; } = "";
 
         public static bool isLoadingLevel
         {
@@ -50,7 +53,7 @@ namespace UnityEngine
             string path = Environment.GetEnvironmentVariable("GRAVE_DATA");
             if (string.IsNullOrEmpty(path))
             {
-                path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "GraveDigger");
+                path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "grave-data");
             }
             return path;
         }

@@ -73,7 +73,7 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Moves its transform on a flat ground at the current height: downward motion is stopped there.
+    /// Moves its transform on a flat ground at y 0: downward motion is stopped there.
     /// </summary>
     public class CharacterController : Collider
     {
@@ -94,14 +94,14 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Moves by the motion, except downward motion, which the ground stops (then CollidedBelow).
+        /// Moves by the motion; downward motion stops on the ground (then CollidedBelow).
         /// </summary>
         public CollisionFlags Move(Vector3 motion)
         {
             CollisionFlags flags = CollisionFlags.None;
-            if (motion.y < 0f)
+            if (motion.y < 0f && transform.position.y + motion.y <= 0f)
             {
-                motion.y = 0f;
+                motion.y = -transform.position.y;
                 flags = CollisionFlags.CollidedBelow;
             }
             Apply(motion);
