@@ -156,7 +156,7 @@ public static partial class Scenes
         if (level == "Bonus")
         {
             levelController
-                .Set("_bonusBook", ((Transform)Object.Instantiate(CemeteryBook())).GetComponent<Show3DBook>())
+                .Set("_bonusBook", Book(new GameObject("Bonus book"), "Bonus page"))
                 .Set("_bonusLockedSound", new AudioClip("Bonus locked", 1f));
         }
         levelObject.AddComponent<WeatherController>()
@@ -166,7 +166,7 @@ public static partial class Scenes
             .Set("_thunderSoundLong", new AudioClip("Thunder long", 6f));
         levelObject.AddComponent<Menu>()
             .Set("_selectedIcon", CemeteryTexture(">"))
-            .Set("_bookControllerPrefab", CemeteryBook())
+            .Set("_bookControllerPrefab", Book(new GameObject("Handbook") { isPrefab = true }, "Page").Set("_onlyShowOnce", false).transform)
             .Set("_bookParent", mainCamera.transform)
             .Set("_cameraFade", mainCamera.GetComponent<CameraFade>())
             .Set("_audioSource", levelObject.GetComponent<AudioSource>())
@@ -375,22 +375,20 @@ public static partial class Scenes
     }
 
     /// <summary>
-    /// The menu's handbook: a complete book of two pages.
+    /// A 3D book on the holder: the book prefab with its "Pages" and its coming and going clips, two pages, the sounds.
     /// </summary>
-    private static Transform CemeteryBook()
+    private static Show3DBook Book(GameObject holder, string page)
     {
-        GameObject book = new GameObject("Handbook") { isPrefab = true };
-        GameObject pages = new GameObject("Book") { isPrefab = true };
-        Animation animation = pages.AddComponent<Animation>();
-        animation.clip = new AnimationClip("Open", 1f);
-        animation.AddClip(animation.clip, "Open");
-        book.AddComponent<Show3DBook>()
-            .Set("_bookPrefab", pages.transform)
-            .Set("_pages", new Texture[] { CemeteryTexture("Page 1"), CemeteryTexture("Page 2") })
+        GameObject book = new GameObject("Book", typeof(Animation)) { isPrefab = true };
+        book.animation.AddClip(new AnimationClip("BookTowardsCamera", 1f), "BookTowardsCamera");
+        book.animation.AddClip(new AnimationClip("BookGoAway", 1f), "BookGoAway");
+        CemeteryChild(book, "Pages", Vector3.zero).gameObject.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Decal"));
+        return holder.AddComponent<Show3DBook>()
+            .Set("_bookPrefab", book.transform)
+            .Set("_pages", new Texture[] { CemeteryTexture(page + " 1"), CemeteryTexture(page + " 2") })
             .Set("_pageForwardSound", new AudioClip("Page forward", 0.5f))
             .Set("_pageBackwardSound", new AudioClip("Page back", 0.5f))
             .Set("_bookCloseSound", new AudioClip("Book close", 0.5f));
-        return book.transform;
     }
 
     /// <summary>

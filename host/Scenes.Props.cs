@@ -72,22 +72,12 @@ public static partial class Scenes
             .Set("_trigger", sign)
             .Set("_triggerDistance", 3f)
             .Set("_background", CemeteryTexture("Help"));
-        GameObject book = new GameObject("Help book") { isPrefab = true };
-        Animation bookAnimation = book.AddComponent<Animation>();
-        bookAnimation.AddClip(new AnimationClip("BookTowardsCamera", 1f), "BookTowardsCamera");
-        bookAnimation.AddClip(new AnimationClip("BookGoAway", 1f), "BookGoAway");
-        CemeteryChild(book, "Pages", Vector3.zero).gameObject.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Decal"));
         Transform stand = new GameObject("Book stand").transform;
         stand.position = new Vector3(-30f, 0f, 25f);
-        stand.gameObject.AddComponent<Show3DBook>()
-            .Set("_bookPrefab", book.transform)
+        Book(stand.gameObject, "Help page")
             .Set("_triggeredByObject", true)
             .Set("_triggers", new[] { stand })
-            .Set("_triggerDistance", 3f)
-            .Set("_pages", new Texture[] { CemeteryTexture("Help page 1"), CemeteryTexture("Help page 2") })
-            .Set("_pageForwardSound", new AudioClip("Page forward", 0.5f))
-            .Set("_pageBackwardSound", new AudioClip("Page back", 0.5f))
-            .Set("_bookCloseSound", new AudioClip("Book close", 0.5f));
+            .Set("_triggerDistance", 3f);
 
         // A zoom zone: the camera pulls back to 40 inside it.
         GameObject zone = new GameObject("Zoom zone") { tag = "ZoomZone" };

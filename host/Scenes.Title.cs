@@ -65,15 +65,7 @@ public static partial class Scenes
 
         GameObject bookCamera = new GameObject("Book Camera", typeof(Camera), typeof(AudioSource));
         bookCamera.camera.enabled = false;
-        GameObject book = new GameObject("Book", typeof(Animation)) { isPrefab = true };
-        book.animation.AddClip(new AnimationClip("BookTowardsCamera", 1f), "BookTowardsCamera");
-        book.animation.AddClip(new AnimationClip("BookGoAway", 1f), "BookGoAway");
-        new GameObject("Pages", typeof(MeshRenderer)) { isPrefab = true }.transform.parent = book.transform;
-        GameObject handbook = new GameObject("Handbook") { isPrefab = true };
-        handbook.AddComponent<Show3DBook>()
-            .Set("_bookPrefab", book.transform)
-            .Set("_pages", new Texture[] { new Texture2D(1, 1) { name = "Page 1" }, new Texture2D(1, 1) { name = "Page 2" } })
-            .Set("_onlyShowOnce", false);
+        Show3DBook handbook = Book(new GameObject("Handbook") { isPrefab = true }, "Page").Set("_onlyShowOnce", false);
 
         GameObject menuCamera = cameras[cameras.Length - 1].gameObject;
         menuCamera.tag = "MainCamera";

@@ -868,6 +868,7 @@ public class Menu : MonoBehaviour, IDifficultySelectorCaller
                 _bookController.Reset();
             }
             _bookController.Trigger();
+            StartCoroutine(WaitForBookToClose());
         }
     }
 
@@ -939,7 +940,7 @@ public class Menu : MonoBehaviour, IDifficultySelectorCaller
 
     /// <summary>
     /// Loops while Shown is false; the Intro branch then fades out, restores fog and the menu
-    /// camera, and fades back in.
+    /// camera, and fades back in. In a level the menu comes back over the paused level.
     /// </summary>
     private IEnumerator WaitForBookToClose()
     {
@@ -972,6 +973,12 @@ public class Menu : MonoBehaviour, IDifficultySelectorCaller
             _bookController.Reset();
             _bookController.Parent.camera.enabled = false;
             this.camera.enabled = true;
+        }
+        else
+        {
+            // The closed book resumed the level: the menu pauses it again.
+            LevelController.IsMenuDisplayed = true;
+            LevelController.Pause(true);
         }
         _show = true;
     }

@@ -27,6 +27,18 @@ public class LevelTests : EngineTest
         return GameObject.Find(name).GetComponent<GraveProperties>();
     }
 
+    /// <summary>
+    /// The page of the 3D book open before the main camera, or null when none is open.
+    /// </summary>
+    private static string Page
+    {
+        get
+        {
+            GameObject pages = GameObject.Find("Main Camera/Book(Clone)/Pages");
+            return pages == null ? null : pages.renderer.material.GetTexture("_DecalTex").name;
+        }
+    }
+
     private static void NoErrors()
     {
         Assert.DoesNotContain(Debug.Lines, l => l.StartsWith("Exception") || l.StartsWith("Error"));
@@ -189,6 +201,15 @@ public class LevelTests : EngineTest
         if (notice != null)
         {
             Assert.Contains(notice, Screen());
+            PlayerLoop.Run(2.5f);
+            Assert.Equal("Bonus page 1", Page);
+            Keys("Action");
+            PlayerLoop.Run(1.2f);
+            Keys("Action");
+            PlayerLoop.Run(1.5f);
+            Assert.Null(Page);
+            PlayerLoop.Run(6f);
+            Assert.Equal("LevelSelector", Application.loadedLevelName);
         }
         NoErrors();
     }
@@ -213,7 +234,7 @@ public class LevelTests : EngineTest
     }
 
     [Fact]
-    public void OutOfLivesTheGameOverMenuRestartsWithoutConfirmation()
+    public void OutOfLivesTheGameOverMenuShowsTheHandbookAndRestartsWithoutConfirmation()
     {
         GameController.Difficulty = DifficultyLevelController.GetDifficultyLevel(2);
         StartLevel();
@@ -221,7 +242,14 @@ public class LevelTests : EngineTest
         PlayerLoop.Run(3f);
         Assert.True(LevelController.IsPlayerDead);
         Assert.Contains("Restart Level", Screen());
-        Keys("Action");
+        Keys("Down Down Down Action");
+        PlayerLoop.Run(1.2f);
+        Assert.Equal("Page 1", Page);
+        Keys("Back");
+        PlayerLoop.Run(1.5f);
+        Assert.Null(Page);
+        Assert.Contains("[>] | Handbook", Screen());
+        Keys("Up Up Up Action");
         PlayerLoop.Run(1.5f);
         Assert.Equal(Level1, Application.loadedLevelName);
         Assert.False(LevelController.IsPlayerDead);
@@ -293,6 +321,33 @@ public class LevelTests : EngineTest
         Keys("Action");
         PlayerLoop.Run(1.5f);
         Assert.Equal("LevelSelector", Application.loadedLevelName);
+    }
+
+    [Fact]
+    public void ThePauseMenusHandbookTurnsPagesAndClosesBackToTheMenuAndOpensAgain()
+    {
+        StartLevel();
+        Keys("Menu Down Down Down Down Action");
+        PlayerLoop.Run(1.2f);
+        Assert.Equal("Page 1", Page);
+        Assert.DoesNotContain("Handbook", Screen());
+        Keys("Action");
+        PlayerLoop.Run(1.2f);
+        Assert.Equal("Page 2", Page);
+        Keys("Back");
+        PlayerLoop.Run(1.5f);
+        Assert.Null(Page);
+        Assert.Contains("[>] | Handbook", Screen());
+        Assert.True(LevelController.IsPaused && LevelController.IsMenuDisplayed);
+        Keys("Action");
+        PlayerLoop.Run(1.2f);
+        Assert.NotNull(Page);
+        Keys("Back");
+        PlayerLoop.Run(1.5f);
+        Keys("Up Up Up Up Action");
+        Assert.False(LevelController.IsPaused || LevelController.IsMenuDisplayed);
+        Assert.DoesNotContain("Handbook", Screen());
+        NoErrors();
     }
 
     [Fact]
