@@ -118,23 +118,36 @@ public static partial class Scenes
         Collectable map = CemeteryCollectable("Treasure map", Collectable.CollectableType.MapPiece, false, true);
         CemeteryCollectable("Old boot", Collectable.CollectableType.Junk, false, false);
         Collectable lostKey = CemeteryCollectable("Lost key", Collectable.CollectableType.SecretTreasure, false, true);
-        CemeteryGrave("Grave 1", new Vector3(6f, 0f, 0f), key, ring);
+        CemeteryGrave("Grave 1", new Vector3(6f, 0f, 0f), key, ring).Set("_triggerRain", level == "03. Level 3");
         CemeteryGrave("Grave 2", new Vector3(6f, 0f, 8f), piece1);
         CemeteryGrave("Grave 3", new Vector3(6f, 0f, -8f), piece2);
 
         // The level: controller, weather, menu, HUD, inventory, sounds, surfaces, zooms and the secret treasure.
+        // It rains from the start in the boss level, after a delay and in fog in the second level, and from the first
+        // stroke into the first grave in the third level.
         GameObject rain = new GameObject("Rain") { tag = "Rain" };
-        rain.AddComponent<AudioSource>();
-        rain.SetActive(false);
+        AudioSource rainSound = rain.AddComponent<AudioSource>();
+        rainSound.clip = new AudioClip("Rain", 60f);
+        rainSound.loop = true;
+        rain.SetActive(level == "18. Pentergram");
         GameObject lightning = new GameObject("Lightning");
         lightning.AddComponent<Light>().enabled = false;
         lightning.AddComponent<ShadowVolumeSource>();
+
+        // In the second level's fog the lamp by the gates and Diggy's lantern flicker.
+        Transform player = CemeteryPlayer();
+        if (level == "02. Level 2")
+        {
+            CemeteryChild(gates, "Lamp", new Vector3(-12f, 3f, 6f)).gameObject.AddComponent<Light>().gameObject.AddComponent<FlickerLight>().Set("_enabled", true);
+            Transform lantern = player.Find("Hand/Lantern");
+            lantern.gameObject.AddComponent<FlickerLantern>().Set("_enabled", true).Set("_light", lantern.light);
+        }
 
         GameObject levelObject = new GameObject("Level") { tag = "Level" };
         levelObject.AddComponent<AudioSource>();
         LevelController levelController = levelObject.AddComponent<LevelController>()
             .Set("_audioListener", new GameObject("Audio listener").transform)
-            .Set("_playerPrefab", CemeteryPlayer())
+            .Set("_playerPrefab", player)
             .Set("_spawnPoint", spawn)
             .Set("_respawnPoint", respawn)
             .Set("_mainGates", mainGates)
@@ -161,9 +174,16 @@ public static partial class Scenes
         }
         levelObject.AddComponent<WeatherController>()
             .Set("_rain", rain.transform)
+            .Set("_rainEmitter", rain.AddComponent<ParticleEmitter>())
+            .Set("_splashEmitter", CemeteryChild(rain, "Splashes", Vector3.zero).gameObject.AddComponent<ParticleEmitter>())
+            .Set("_fogClounds", new GameObject("Fog clouds").AddComponent<ParticleSystem>())
+            .Set("_lightningColour", new Color(0.8f, 0.8f, 1f))
             .Set("_lightningLight", lightning.GetComponent<Light>())
             .Set("_thunderSound", new AudioClip("Thunder", 3f))
-            .Set("_thunderSoundLong", new AudioClip("Thunder long", 6f));
+            .Set("_thunderSoundLong", new AudioClip("Thunder long", 6f))
+            .Set("_delayedStart", level == "02. Level 2")
+            .Set("_delaySeconds", 20f)
+            .Set("_fog", level == "02. Level 2");
         levelObject.AddComponent<Menu>()
             .Set("_selectedIcon", CemeteryTexture(">"))
             .Set("_bookControllerPrefab", CemeteryBook())

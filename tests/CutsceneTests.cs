@@ -195,6 +195,47 @@ public class CutsceneTests : EngineTest
     }
 
     /// <summary>
+    /// Through the host's levels: "02. Level 2" is foggy, its rain comes after 20 s with a flash and thunder, and the
+    /// lamp by the gates and Diggy's lantern flicker; in "03. Level 3" the first grave's first stroke starts the rain.
+    /// </summary>
+    [Fact]
+    public void LevelsRainAfterADelayOrFromADugGraveAndLightsFlickerInTheFog()
+    {
+        Load("02. Level 2");
+        PlayerLoop.Frame();
+        WeatherController weather = GameObject.FindGameObjectWithTag("Level").GetComponent<WeatherController>();
+        Assert.Equal((0.02f, false), (RenderSettings.fogDensity, weather.IsRaining));
+        PlayerLoop.Run(19f);
+        Assert.False(weather.IsRaining);
+        Light lamp = Object.FindObjectOfType<FlickerLight>().light, lantern = Object.FindObjectOfType<FlickerLantern>().light;
+        bool flashed = false, lampOn = false, lampOff = false, lanternOn = false, lanternOff = false;
+        for (int frame = 0; frame < 300; frame++)
+        {
+            PlayerLoop.Frame();
+            flashed |= weather.LightningLight.light.enabled;
+            lampOn |= lamp.enabled;
+            lampOff |= !lamp.enabled;
+            lanternOn |= lantern.enabled;
+            lanternOff |= !lantern.enabled;
+        }
+        Assert.Equal((true, true, true, true, true, true), (weather.Rain.gameObject.activeSelf, flashed, lampOn, lampOff, lanternOn, lanternOff));
+
+        Load("03. Level 3");
+        PlayerLoop.Frame();
+        Input.Press("Action");
+        PlayerLoop.Run(2.5f);
+        weather = GameObject.FindGameObjectWithTag("Level").GetComponent<WeatherController>();
+        Transform player = GameObject.FindGameObjectWithTag("Player").transform;
+        player.position = new Vector3(4f, 0f, 0f);
+        player.rotation = Quaternion.LookRotation(Vector3.right);
+        Assert.False(weather.IsRaining);
+        Input.Hold("Action");
+        PlayerLoop.Run(2f);
+        Input.Release("Action");
+        Assert.True(weather.IsRaining);
+    }
+
+    /// <summary>
     /// A bolt from the origin to a target 10 units along x, striking for 0.5 s every 1 s.
     /// </summary>
     private static LightningBolt Bolt()

@@ -396,6 +396,36 @@ public class EnemyTests : EngineTest
     }
 
     /// <summary>
+    /// It rains in "18. Pentergram" from the start: the weather's own thunder begins the boss's lightning, which strikes
+    /// the conductor by which the tripped monster stands, and the monster gets a life back on the HUD.
+    /// </summary>
+    [Fact]
+    public void ThunderInTheRainRechargesTheMonsterByAConductor()
+    {
+        StartBossLevel();
+        GameObject.FindGameObjectWithTag("Player").transform.position = GameObject.Find("Checkpoint").transform.position;
+        PlayerLoop.Frame();
+        Dig("Grave 4");
+        Light lightning = GameObject.FindGameObjectWithTag("Level").GetComponent<WeatherController>().LightningLight.light;
+        bool flashed = false;
+        for (int frame = 0; frame < 3000 && (frame <= 240 || Boss.Lives < 3); frame++)
+        {
+            if (frame == 240)
+            {
+                Assert.Contains("[monster life] | [monster life] | [monster no life]", Screen());
+            }
+            if (frame >= 240)
+            {
+                Monster.position = new Vector3(20f, 0f, 9f);
+            }
+            PlayerLoop.Frame();
+            flashed |= lightning.enabled;
+        }
+        Assert.Equal((true, MonsterAI.EnemyState.Recharging), (flashed, Monster.GetComponent<MonsterAI>().State));
+        Assert.Contains("[monster life] | [monster life] | [charging]", Screen());
+    }
+
+    /// <summary>
     /// The undug graves of type Grave are the monster's remaining chances (LevelController.GraveDug counted Tomb
     /// graves, which cannot be dug: the first dig then said there were too few).
     /// </summary>
