@@ -65,6 +65,58 @@ public abstract class EngineTest : IDisposable
     }
 
     /// <summary>
+    /// Diggy in the level now played.
+    /// </summary>
+    protected static Transform Player
+    {
+        get { return GameObject.FindGameObjectWithTag("Player").transform; }
+    }
+
+    /// <summary>
+    /// Walks Diggy with the axes to the spot at the offset from the named object (two units west of it by default):
+    /// along z, then along x, the last stretch eastward so that he stops facing east.
+    /// </summary>
+    protected static void WalkTo(string name, float x = -2f, float z = 0f)
+    {
+        Vector3 spot = GameObject.Find(name).transform.position + new Vector3(x, 0f, z);
+        Leg("Horizontal", -spot.z);
+        Leg("Vertical", Mathf.Min(Player.position.x, spot.x - 2f));
+        Leg("Vertical", spot.x);
+    }
+
+    /// <summary>
+    /// Holds the axis ("Vertical" runs along x, "Horizontal" along -z) until Diggy would coast onto or just past the
+    /// coordinate, then lets it go and lets him stop.
+    /// </summary>
+    private static void Leg(string axis, float to)
+    {
+        Func<float> left = () => to - (axis == "Vertical" ? Player.position.x : -Player.position.z);
+        float sign = Math.Sign(left());
+        if (left() * sign < 0.3f)
+        {
+            return;
+        }
+        Input.SetAxis(axis, sign);
+        for (int frame = 0; frame < 600 && left() * sign > 0.3f; frame++)
+        {
+            PlayerLoop.Frame();
+        }
+        Input.SetAxis(axis, 0f);
+        PlayerLoop.Run(0.5f);
+    }
+
+    /// <summary>
+    /// Holds Action for the seconds, then lets it go for a frame.
+    /// </summary>
+    protected static void HoldAction(float seconds)
+    {
+        Input.Hold("Action");
+        PlayerLoop.Run(seconds);
+        Input.Release("Action");
+        PlayerLoop.Frame();
+    }
+
+    /// <summary>
     /// Builds a scene of the host's table, as a load would, and runs its first frame.
     /// </summary>
     protected void Load(string scene)

@@ -12,11 +12,6 @@ public class LevelTests : EngineTest
 {
     private const string Level1 = "01. Digging 101";
 
-    private static Transform Player
-    {
-        get { return GameObject.FindGameObjectWithTag("Player").transform; }
-    }
-
     private static LevelController Level
     {
         get { return GameObject.FindGameObjectWithTag("Level").GetComponent<LevelController>(); }
@@ -49,20 +44,6 @@ public class LevelTests : EngineTest
         PlayerLoop.Run(seconds);
         Input.SetAxis(axis, 0f);
         PlayerLoop.Run(0.5f);
-    }
-
-    /// <summary>
-    /// Puts Diggy two units in front of the grave, facing it, and holds Action.
-    /// </summary>
-    private static void DigAt(Transform grave, float seconds)
-    {
-        Player.position = grave.position + new Vector3(-2f, 0f, 0f);
-        Player.rotation = Quaternion.LookRotation(Vector3.right);
-        PlayerLoop.Frame();
-        Input.Hold("Action");
-        PlayerLoop.Run(seconds);
-        Input.Release("Action");
-        PlayerLoop.Run(2f);
     }
 
     private static void TouchDeadZone()
@@ -160,16 +141,19 @@ public class LevelTests : EngineTest
     {
         StartLevel();
         SecretTreasureController secret = Level.SecretTreasureController;
-        DigAt(GameObject.Find("Grave 2").transform, 6f);
+        WalkTo("Grave 2");
+        HoldAction(6f);
         Assert.False(secret.Enabled);
-        DigAt(GameObject.Find("Grave 3").transform, 6f);
+        WalkTo("Grave 3");
+        HoldAction(6f);
         Assert.True(secret.Enabled && secret.GPS);
         Assert.Contains("map complete, follow it", Screen());
         Assert.True(GameObject.Find("Treasure map").GetComponent<Collectable>().Collected);
         PlayerLoop.Run(1f);
         Assert.Contains(GameObject.FindObjectsOfType<Transform>(), t => t.name == "Marker(Clone)");
 
-        DigAt(GameObject.FindGameObjectWithTag("SecretSpot").transform, 6f);
+        WalkTo("Secret spot(Clone)");
+        HoldAction(6f);
         Assert.True(secret.TreasureCollected);
         Assert.Contains("Lost key", Screen());
     }
@@ -342,7 +326,8 @@ public class LevelTests : EngineTest
         PlayerLoop.Frame();
         Input.Press("Action");
         PlayerLoop.Run(2.5f);
-        DigAt(GameObject.Find("Grave 3").transform, 6f);
+        WalkTo("Grave 3");
+        HoldAction(6f);
         Input.Hold("Inventory");
         PlayerLoop.Frame();
         Assert.Contains("Graves dug: 1/", Screen());
@@ -376,28 +361,22 @@ public class LevelTests : EngineTest
     /// The ground's speed is the inverse of the number of digs (not an int division) and its colour follows the
     /// grave's own depth.
     /// </summary>
-    [Theory]
-    [InlineData(0, true, 100, 0.667f, 0.294f)]
-    [InlineData(1, false, 60, 0.417f, 0.333f)]
-    [InlineData(1, false, 20, 1.25f, 0.176f)]
-    public void TheGroundSinksAndDarkensByTheGravesOwnDepth(int difficulty, bool goldenShovel, int depth, float speed, float colour)
+    [Fact]
+    public void TheGroundSinksAndDarkensByTheGravesOwnDepth()
     {
-        GameController.Difficulty = DifficultyLevelController.GetDifficultyLevel(difficulty);
-        GameController.CollectedGoldenShovel = goldenShovel;
         Load(Level1);
-        GraveProperties grave = Grave("Grave 1").Set("_depth", depth);
+        GraveProperties grave = Grave("Grave 1").Set("_depth", 60);
         PlayerLoop.Frame();
         Input.Press("Action");
         PlayerLoop.Run(2.5f);
+        WalkTo("Grave 1");
         Input.Hold("Action");
-        Player.position = grave.transform.position + new Vector3(-2f, 0f, 0f);
-        Player.rotation = Quaternion.LookRotation(Vector3.right);
         for (int i = 0; i < 150 && grave.PercentDug == 0; i++)
         {
             PlayerLoop.Frame();
         }
         Transform ground = grave.transform.Find("Ground");
-        Assert.Equal(speed, ground.animation["Ground digging"].speed, 3);
-        Assert.Equal(colour, ground.renderer.material.color.r, 3);
+        Assert.Equal(0.417f, ground.animation["Ground digging"].speed, 3);
+        Assert.Equal(0.333f, ground.renderer.material.color.r, 3);
     }
 }

@@ -17,41 +17,17 @@ public class PropTests : EngineTest
         PlayerLoop.Run(2.5f);
     }
 
-
-    private static Transform Player
-    {
-        get { return GameObject.FindGameObjectWithTag("Player").transform; }
-    }
-
     private static T Prop<T>(string name) where T : Component
     {
         return GameObject.Find(name).GetComponent<T>();
     }
 
-    /// <summary>
-    /// Puts Diggy two units west of the object, facing east (toward it), and runs a frame.
-    /// </summary>
-    private static void GoTo(string name, float west = 2f)
-    {
-        Player.position = GameObject.Find(name).transform.position - Vector3.right * west;
-        Player.rotation = Quaternion.LookRotation(Vector3.right);
-        PlayerLoop.Frame();
-    }
-
-    private static void HoldAction(float seconds)
-    {
-        Input.Hold("Action");
-        PlayerLoop.Run(seconds);
-        Input.Release("Action");
-        PlayerLoop.Frame();
-    }
-
     [Fact]
     public void ASwitchTogglesItsGateAndThePathfindingFollowsOnceItStops()
     {
-        GoTo("Switch gate", 0f);
+        WalkTo("Switch gate", 0f);
         Assert.Contains("gate is opened elsewhere", Screen());
-        GoTo("Switch", 0f);
+        WalkTo("Switch", 0f);
         HoldAction(0.1f);
         SwitchTarget gate = Prop<SwitchTarget>("Switch gate");
         Assert.True(Prop<Switch>("Switch").IsOn && gate.animation.IsPlaying("Open") && gate.audio.clip.name == "Gate opening");
@@ -66,10 +42,10 @@ public class PropTests : EngineTest
     [Fact]
     public void TwoSwitchesOnOpenTheCombinationGateWhichThenJamsThem()
     {
-        GoTo("Switch 0", 0f);
+        WalkTo("Switch 0", 0f);
         HoldAction(0.6f);
         Assert.False(Prop<MultiSwitchTarget>("Combination gate").IsOpen);
-        GoTo("Switch 1", 0f);
+        WalkTo("Switch 1", 0f);
         HoldAction(0.6f);
         Assert.True(Prop<MultiSwitchTarget>("Combination gate").IsOpen);
         Assert.Contains("a gate has opened", Screen());
@@ -80,12 +56,12 @@ public class PropTests : EngineTest
     [Fact]
     public void LockedGatesTellWhatTheyNeedAndTheCryptKeyFromTheStoneCoffinOpensItsGate()
     {
-        GoTo("Gates", 0f);
+        WalkTo("Gates", 0f);
         Assert.Contains("Collect all the required treasure | to unlock the gates.", Screen());
-        GoTo("Crypt gate", 0f);
+        WalkTo("Crypt gate", 0f);
         Assert.Contains("gate is locked", Screen());
         GameController.Difficulty = DifficultyLevelController.GetDifficultyLevel(2);
-        GoTo("Stone coffin");
+        WalkTo("Stone coffin");
         HoldAction(3f);
         Assert.True(Prop<GraveProperties>("Stone coffin").HasBeenDug && Prop<GraveProperties>("Stone coffin").SpawnedGhost);
         Assert.NotNull(GameObject.Find("Coffin ghost(Clone)"));
@@ -93,7 +69,7 @@ public class PropTests : EngineTest
         Assert.Contains("Crypt key", Screen());
         Collectable key = Prop<Collectable>("Crypt key");
         Assert.True(key.Collected);
-        GoTo("Crypt gate", 0f);
+        WalkTo("Crypt gate", 0f);
         PlayerLoop.Run(1f);
         Assert.Contains("Gate unlocked", Screen());
         Assert.True(Prop<KeyTarget>("Crypt gate").animation.IsPlaying("Open") && !key.Collected);
@@ -103,12 +79,12 @@ public class PropTests : EngineTest
     public void ALitBeaconMovesTheRespawnPointKeepsItsAreaSafeAndPutsTheOtherOut()
     {
         GameController.Difficulty = DifficultyLevelController.GetDifficultyLevel(2);
-        GoTo("Beacon 1");
+        WalkTo("Beacon 1");
         HoldAction(2f);
         Assert.Contains("beacon lit", Screen());
         Assert.True(Vector3.Distance(new Vector3(2f, 0f, 25f), GameObject.FindGameObjectWithTag("Respawn").transform.position) < 0.01f);
         Assert.True(LevelController.IsPositionInSafeZone(Player.position));
-        GoTo("Beacon 2");
+        WalkTo("Beacon 2");
         HoldAction(2f);
         Assert.True(Prop<SafeZone>("Beacon 2").Enabled && !Prop<SafeZone>("Beacon 1").Enabled);
         PlayerLoop.Run(11f);
@@ -119,7 +95,7 @@ public class PropTests : EngineTest
     [Fact]
     public void LookFadesToTheHeadstoneCameraAndBackOnRelease()
     {
-        GoTo("Grave 1");
+        WalkTo("Grave 1");
         Camera main = Camera.main, grave = Prop<GraveProperties>("Grave 1").ViewCamera;
         Input.Hold("Look");
         PlayerLoop.Run(1f);
@@ -133,13 +109,13 @@ public class PropTests : EngineTest
     [Fact]
     public void HelpShowsNearTheSignAndTheBookNearItsStandTurnsPagesAndCloses()
     {
-        GoTo("Sign", 1f);
+        WalkTo("Sign", -1f);
         Assert.Contains("Press action key to continue", Screen());
         Assert.True(LevelController.IsPaused);
         Input.Press("Action");
         PlayerLoop.Frame();
         Assert.DoesNotContain("Press action key to continue", Screen());
-        GoTo("Book stand", 1f);
+        WalkTo("Book stand", -1f);
         Show3DBook book = Prop<Show3DBook>("Book stand");
         Assert.True(book.Visible && LevelController.IsBookDisplayed && LevelController.IsPaused);
         Input.Press("Action");
@@ -153,7 +129,7 @@ public class PropTests : EngineTest
     [Fact]
     public void TheCameraPullsBackInTheZoomZoneAndTreesBetweenItAndDiggyFade()
     {
-        GoTo("Zoom zone", 0f);
+        WalkTo("Zoom zone", 0f);
         PlayerLoop.Run(1f);
         DiggyCamera camera = Player.GetComponent<DiggyCamera>();
         Assert.Equal((40f, 40f), (camera.Distance, camera.Height));
@@ -181,7 +157,7 @@ public class PropTests : EngineTest
     [Fact]
     public void LightingABeaconEndsWithItsAnimationThoughActionIsStillHeld()
     {
-        GoTo("Beacon 1");
+        WalkTo("Beacon 1");
         Input.Hold("Action");
         PlayerLoop.Run(3f);
         Assert.Equal(CharacterState.Idle, DiggyController.State);
@@ -190,7 +166,7 @@ public class PropTests : EngineTest
     [Fact]
     public void LookPressedAgainWhileLeavingTheHeadstoneTurnsBackWithoutShowingTheGame()
     {
-        GoTo("Grave 1");
+        WalkTo("Grave 1");
         Input.Hold("Look");
         PlayerLoop.Run(1f);
         Input.Release("Look");

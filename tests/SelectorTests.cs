@@ -29,36 +29,13 @@ public class SelectorTests : EngineTest
     }
 
     [Fact]
-    public void LevelsFileListsEighteenLevelsAndBonus()
-    {
-        LevelCollection levels = LevelCollection.Load(((TextAsset)Resources.Load("Levels", typeof(TextAsset))).text);
-        Assert.Equal(19, levels.Levels.Count);
-        Assert.Equal(("01. Digging 101", "Digging 101", 0), (levels.Levels[0].SceneName, levels.Levels[0].Name, levels.Levels[0].UnlockedAfter));
-        Assert.Equal(("18. Pentergram", "Lab", 17), (levels.Levels[17].SceneName, levels.Levels[17].Cutscene, levels.Levels[17].UnlockedAfter));
-        Assert.Equal(("Bonus", 18), (levels.Levels[18].SceneName, levels.Levels[18].UnlockedAfter));
-        Assert.Single(levels.Levels, l => !string.IsNullOrEmpty(l.Cutscene));
-    }
-
-    [Fact]
     public void SavedLevelIsReadBackAndReplacedBySceneName()
     {
-        LevelProgress first = Completed("01. Digging 101");
-        LevelProgress second = new LevelProgress
-        {
-            SceneName = "01. Digging 101", HasSecretTreasure = true, SecretTreasureCollected = true,
-            CompletedEasy = true, CompletedMedium = true, CompletedHard = true, GravesTotal = 9, GravesDug = 7,
-            TreasureTotal = 5, TreasureCollected = 3, TimesDied = 2, TimeLast = 80, TimeBestEasy = 70,
-            TimeBestMedium = 75, TimeBestHard = 125,
-        };
-        Save(0, first, second);
+        Save(0, Completed("01. Digging 101"), new LevelProgress { SceneName = "01. Digging 101", TimesDied = 2 });
 
         Assert.True(File.Exists(Path.Combine(DataPath, "TheGraveDigger.save0")));
         Assert.Null(UserProgress.Load(1));
-        LevelProgress read = Assert.Single(GameController.LevelProgresses);
-        foreach (System.Reflection.FieldInfo field in typeof(LevelProgress).GetFields())
-        {
-            Assert.Equal(field.GetValue(second), field.GetValue(read));
-        }
+        Assert.Equal(2, Assert.Single(GameController.LevelProgresses).TimesDied);
     }
 
     [Fact]

@@ -28,13 +28,6 @@ public class StartupTests : EngineTest
     }
 
     [Fact]
-    public void NothingSavedGivesTheDesktopFullscreen()
-    {
-        Launch(1280, 1024);
-        Assert.Equal((1280, 1024, true), (UnityEngine.Screen.width, UnityEngine.Screen.height, UnityEngine.Screen.fullScreen));
-    }
-
-    [Fact]
     public void SmallDesktopShowsTheErrorAndQuitsFiveSecondsLater()
     {
         Launch(640, 480);

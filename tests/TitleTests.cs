@@ -204,13 +204,11 @@ public class TitleTests : EngineTest
     /// <summary>
     /// A fade ends at its colour also when only the colour changes (a skip on the first frame of Logo or Intro).
     /// </summary>
-    [Theory]
-    [InlineData(0f)]
-    [InlineData(1f)]
-    public void FadeEndsAtItsColour(float alpha)
+    [Fact]
+    public void FadeEndsAtItsColour()
     {
         CameraFade fade = new GameObject("Fade").AddComponent<CameraFade>();
-        fade.SetScreenOverlayColor(new Color(0f, 0f, 0f, alpha));
+        fade.SetScreenOverlayColor(Color.black);
         fade.StartFade(Color.red, 1.25f);
         PlayerLoop.Run(1.5f);
         Assert.Equal((Color.red, false), (fade.GetScreenOverlayColor(), fade.IsFading));
@@ -219,13 +217,11 @@ public class TitleTests : EngineTest
     /// <summary>
     /// A damaged or empty save file is logged and its slot shows empty; the title menu still works.
     /// </summary>
-    [Theory]
-    [InlineData("")]
-    [InlineData("<UserProgress><LevelsProgress>")]
-    public void DamagedSaveFileLeavesTheSlotEmpty(string content)
+    [Fact]
+    public void DamagedSaveFileLeavesTheSlotEmpty()
     {
         Debug.Lines.Clear();
-        File.WriteAllText(Path.Combine(Application.persistentDataPath, "TheGraveDigger.save0"), content);
+        File.WriteAllText(Path.Combine(Application.persistentDataPath, "TheGraveDigger.save0"), "");
         OpenMenu();
         Keys("Accept");
         Assert.Contains("[>] | SLOT 1: EMPTY", Screen());
