@@ -231,12 +231,12 @@ public static partial class Scenes
         AstarPath astar = pathfinding.AddComponent<AstarPath>();
         astar.graphs = new NavGraph[] { new GridGraph { center = new Vector3(0f, 0f, 0f), width = 80, depth = 60, nodeSize = 1f, collisionMask = ~((1 << 2) | (1 << 8) | (1 << 12)) } };
 
-        // The way in, from outside the gates to the first grave (x = -16 to 8, z = -2 to 2): a "Bounds" area that paths
+        // The way in, from outside the gates to the first grave (x = -16 to 10, z = -2 to 2): a "Bounds" area that paths
         // avoid but can cross.
         pathfinding.AddComponent<PathfinderRouting>();
         GameObject bounds = new GameObject("Way in") { tag = "Bounds" };
-        bounds.transform.position = new Vector3(-4f, 0f, 0f);
-        CemeteryCollider(bounds, new Vector3(24f, 4f, 4f), true);
+        bounds.transform.position = new Vector3(-3f, 0f, 0f);
+        CemeteryCollider(bounds, new Vector3(26f, 4f, 4f), true);
 
         // The walls either side of the gates, merged into one mesh.
         foreach (float z in new[] { -17.5f, 17.5f })

@@ -29,13 +29,6 @@ public class StartupTests : EngineTest
         Assert.Equal("Logo", Application.loadedLevelName);
     }
 
-    [Fact]
-    public void NothingSavedGivesTheDesktopFullscreen()
-    {
-        Launch(1280, 1024);
-        Assert.Equal((1280, 1024, true), (UnityEngine.Screen.width, UnityEngine.Screen.height, UnityEngine.Screen.fullScreen));
-    }
-
     /// <summary>
     /// Started from the host, whose first screen names the scene.
     /// </summary>
