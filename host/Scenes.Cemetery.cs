@@ -185,8 +185,7 @@ public static partial class Scenes
             .Set("_bookParent", mainCamera.transform)
             .Set("_cameraFade", mainCamera.GetComponent<CameraFade>())
             .Set("_audioSource", levelObject.GetComponent<AudioSource>())
-            .Set("_moveSound", new AudioClip("Menu move", 0.2f))
-            .Set("_selectSound", new AudioClip("Menu select", 0.3f));
+            .Set("_moveSound", new AudioClip("Menu move", 0.2f));
         levelObject.AddComponent<HUD>()
             .Set("_lifeIcon", CemeteryTexture("life"))
             .Set("_noLifeIcon", CemeteryTexture("no life"))
@@ -296,24 +295,41 @@ public static partial class Scenes
         GameObject grave = new GameObject(name) { tag = "Grave", layer = 12 };
         grave.transform.position = position;
         CemeteryCollider(grave, new Vector3(3f, 2f, 2f), true);
-        Transform groundPart = CemeteryChild(grave, "Ground", position);
-        groundPart.gameObject.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Diffuse"));
-        Animation groundAnimation = groundPart.gameObject.AddComponent<Animation>();
-        groundAnimation.clip = new AnimationClip("Ground digging", 1f);
-        groundAnimation.AddClip(groundAnimation.clip, "Ground digging");
+        CemeteryGround(grave, position);
         CemeteryChild(grave, "Cover", position).gameObject.AddComponent<MeshRenderer>();
         Transform headstone = CemeteryChild(grave, "Tombstone", position + new Vector3(2f, 0f, 0f));
         headstone.gameObject.layer = 15;
         headstone.gameObject.AddComponent<Tombstone>();
         CemeteryCollider(headstone.gameObject, new Vector3(0.5f, 2f, 2f), false);
+        return grave.AddComponent<GraveProperties>()
+            .Set("_contents", new List<Collectable>(contents))
+            .Set("_lookingSpotlight", CemeteryLook(grave));
+    }
+
+    /// <summary>
+    /// The grave's ground, which sinks and darkens as it is dug.
+    /// </summary>
+    private static void CemeteryGround(GameObject grave, Vector3 position)
+    {
+        Transform ground = CemeteryChild(grave, "Ground", position);
+        ground.gameObject.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Diffuse"));
+        Animation animation = ground.gameObject.AddComponent<Animation>();
+        animation.clip = new AnimationClip("Ground digging", 1f);
+        animation.AddClip(animation.clip, "Ground digging");
+    }
+
+    /// <summary>
+    /// The light for looking at the grave, and the grave camera beside it.
+    /// </summary>
+    private static Transform CemeteryLook(GameObject grave)
+    {
+        Vector3 position = grave.transform.position;
         Transform look = CemeteryChild(grave, "Looking light", position + new Vector3(-3f, 3f, 0f));
         look.gameObject.AddComponent<Light>().enabled = false;
         look.gameObject.AddComponent<ShadowVolumeSource>().enabled = false;
         look.gameObject.AddComponent<Bob>().enabled = false;
         CemeteryChild(grave, "Grave camera", position + new Vector3(-3f, 2f, 0f)).gameObject.AddComponent<Camera>().enabled = false;
-        return grave.AddComponent<GraveProperties>()
-            .Set("_contents", new List<Collectable>(contents))
-            .Set("_lookingSpotlight", look);
+        return look;
     }
 
     private static Transform CemeteryChild(GameObject parent, string name, Vector3 position)
@@ -434,12 +450,7 @@ public static partial class Scenes
         Collider collider = spot.AddComponent<Collider>();
         collider.isTrigger = true;
         collider.bounds = new Bounds(new Vector3(0f, 1f, 0f), new Vector3(3f, 2f, 2f));
-        Transform ground = new GameObject("Ground").transform;
-        ground.parent = spot.transform;
-        ground.gameObject.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Diffuse"));
-        Animation groundAnimation = ground.gameObject.AddComponent<Animation>();
-        groundAnimation.clip = new AnimationClip("Ground digging", 1f);
-        groundAnimation.AddClip(groundAnimation.clip, "Ground digging");
+        CemeteryGround(spot, Vector3.zero);
         spot.AddComponent<GraveProperties>()
             .Set("_contents", new List<Collectable>())
             .Set("_type", GraveType.SecretTreasure)
@@ -447,7 +458,6 @@ public static partial class Scenes
         spot.AddComponent<Seeker>();
         spot.AddComponent<SecretTreasure>()
             .Set("_marker", new GameObject("Marker") { isPrefab = true })
-            .Set("_markerStart", new GameObject("Marker start") { isPrefab = true })
             .Set("_markerFinish", new GameObject("Marker finish") { isPrefab = true });
         return spot;
     }
@@ -505,9 +515,6 @@ public class TriggerMessages : MonoBehaviour
         if (mover != null && other != null)
         {
             mover.gameObject.SendMessage(message, other, SendMessageOptions.DontRequireReceiver);
-        }
-        if (mover != null && other != null)
-        {
             other.gameObject.SendMessage(message, mover, SendMessageOptions.DontRequireReceiver);
         }
     }

@@ -171,7 +171,6 @@ public static partial class Scenes
             .Set("_walkingSound", new AudioClip("Monster steps", 2f))
             .Set("_chargingSound", new AudioClip("Monster charging", 2f))
             .Set("_startingChargeSound", new AudioClip("Monster roar", 2f))
-            .Set("_endingChargeSound", new AudioClip("Monster stop", 1f))
             .Set("_rechargingSound", new AudioClip("Monster recharging", 2f))
             .Set("_deathSound", new AudioClip("Monster fall", 2f))
             .Set("_grumbleSound", new AudioClip("Monster grumble", 2f));

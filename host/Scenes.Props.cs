@@ -35,11 +35,7 @@ public static partial class Scenes
         CemeteryCollider(coffin, new Vector3(3f, 2f, 2f), true);
         coffin.AddComponent<AudioSource>().clip = new AudioClip("Stone grinding", 2f);
         Transform lid = CemeteryChild(coffin, "Lid", coffin.transform.position);
-        Transform light = CemeteryChild(coffin, "Looking light", coffin.transform.position + new Vector3(-3f, 3f, 0f));
-        light.gameObject.AddComponent<Light>().enabled = false;
-        light.gameObject.AddComponent<ShadowVolumeSource>().enabled = false;
-        light.gameObject.AddComponent<Bob>().enabled = false;
-        CemeteryChild(coffin, "Grave camera", coffin.transform.position + new Vector3(-3f, 2f, 0f)).gameObject.AddComponent<Camera>().enabled = false;
+        Transform light = CemeteryLook(coffin);
         Transform ghost = EnemyGhost<LostSoulAI>("Coffin ghost", coffin.transform.position, "Soul idle", "Soul attack")
             .Set("_target", new GameObject("Coffin ghost target").transform)
             .Set("_anchor", EnemyPoint("Coffin ghost anchor", coffin.transform.position))

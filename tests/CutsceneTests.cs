@@ -142,58 +142,6 @@ public class CutsceneTests : EngineTest
         Assert.Equal(next, Application.loadedLevelName);
     }
 
-    [Fact]
-    public void WeatherBringsFogRainLightningFlashesAndThunderAndLightsFlicker()
-    {
-        Color flash = new Color(0.9f, 0.9f, 1f), ambient = new Color(0.1f, 0.1f, 0.2f);
-        AudioClip thunder = new AudioClip("Thunder", 2);
-        AudioSource cameraSound = null;
-        WeatherController weather = null;
-        Light lightning = null, flicker = null, lantern = null, hand = null;
-        PlayerLoop.Build(() =>
-        {
-            GameObject camera = new GameObject("Main Camera");
-            cameraSound = camera.AddComponent<AudioSource>();
-            GameObject rain = new GameObject("Rain");
-            rain.AddComponent<AudioSource>().clip = new AudioClip("Rain", 60);
-            lightning = new GameObject("Lightning").AddComponent<Light>();
-            lightning.gameObject.AddComponent<ShadowVolumeSource>();
-            GameObject level = new GameObject("Level");
-            level.AddComponent<LevelController>().Set("_mainCamera", camera.AddComponent<Camera>())
-                .Set("_ambiantColour", ambient).Set("_skybox", new Material(Shader.Find("RenderFX/Skybox"))).enabled = false;
-            weather = level.AddComponent<WeatherController>().Set("_rain", rain.transform)
-                .Set("_rainEmitter", rain.AddComponent<ParticleEmitter>()).Set("_splashEmitter", level.AddComponent<ParticleEmitter>())
-                .Set("_thunderSound", thunder).Set("_lightningColour", flash).Set("_lightningLight", lightning)
-                .Set("_fog", true).Set("_fogClounds", level.AddComponent<ParticleSystem>());
-            flicker = new GameObject("Flicker").AddComponent<Light>();
-            flicker.gameObject.AddComponent<FlickerLight>();
-            lantern = new GameObject("Lantern").AddComponent<Light>();
-            lantern.gameObject.AddComponent<MeshRenderer>();
-            lantern.gameObject.AddComponent<FlickerLantern>().Set("_light", lantern);
-            hand = new GameObject("Hand lantern").AddComponent<Light>();
-            hand.gameObject.AddComponent<MeshRenderer>();
-            hand.gameObject.AddComponent<Lantern>().Set("_light", hand);
-        });
-        int thunders = 0;
-        weather.Thunder += () => thunders++;
-        PlayerLoop.Frame();
-        Assert.Equal((true, 0.02f, true, true), (RenderSettings.fog, RenderSettings.fogDensity, weather.IsRaining, weather.GetComponent<ParticleSystem>().isPlaying));
-        Assert.Equal((flash, true), (RenderSettings.ambientLight, lightning.enabled));
-        flicker.GetComponent<FlickerLight>().Flicker(2, false);
-        lantern.GetComponent<FlickerLantern>().Flicker(2);
-        hand.GetComponent<Lantern>().Flicker(2);
-        bool flickered = false;
-        for (int i = 0; i < 45; i++)
-        {
-            PlayerLoop.Frame();
-            flickered |= !flicker.enabled && !lantern.enabled && !hand.enabled;
-        }
-        Assert.Equal((ambient, false, 1, thunder), (RenderSettings.ambientLight, lightning.enabled, thunders, cameraSound.lastOneShot));
-        Assert.True(weather.Rain.GetComponent<AudioSource>().isPlaying);
-        PlayerLoop.Run(1);
-        Assert.Equal((true, false, true, true), (flickered, flicker.enabled, lantern.enabled, hand.enabled));
-    }
-
     /// <summary>
     /// Through the host's levels: "02. Level 2" is foggy, its rain comes after 20 s with a flash and thunder, and the
     /// lamp by the gates and Diggy's lantern flicker; in "03. Level 3" the first grave's first stroke starts the rain.
@@ -225,13 +173,9 @@ public class CutsceneTests : EngineTest
         Input.Press("Action");
         PlayerLoop.Run(2.5f);
         weather = GameObject.FindGameObjectWithTag("Level").GetComponent<WeatherController>();
-        Transform player = GameObject.FindGameObjectWithTag("Player").transform;
-        player.position = new Vector3(4f, 0f, 0f);
-        player.rotation = Quaternion.LookRotation(Vector3.right);
+        WalkTo("Grave 1");
         Assert.False(weather.IsRaining);
-        Input.Hold("Action");
-        PlayerLoop.Run(2f);
-        Input.Release("Action");
+        HoldAction(2f);
         Assert.True(weather.IsRaining);
     }
 
