@@ -35,6 +35,17 @@ public class LevelTests : EngineTest
         }
     }
 
+    /// <summary>
+    /// Back closes the open book, and the menu comes back with its Handbook row selected.
+    /// </summary>
+    private static void CloseTheBookBackToTheMenu()
+    {
+        Keys("Back");
+        PlayerLoop.Run(1.5f);
+        Assert.Null(Page);
+        Assert.Contains("[>] | Handbook", Screen());
+    }
+
     private static void NoErrors()
     {
         Assert.DoesNotContain(Debug.Lines, l => l.StartsWith("Exception") || l.StartsWith("Error"));
@@ -275,10 +286,7 @@ public class LevelTests : EngineTest
         Keys("Down Down Down Action");
         PlayerLoop.Run(1.2f);
         Assert.Equal("Page 1", Page);
-        Keys("Back");
-        PlayerLoop.Run(1.5f);
-        Assert.Null(Page);
-        Assert.Contains("[>] | Handbook", Screen());
+        CloseTheBookBackToTheMenu();
         Keys("Up Up Up Action");
         PlayerLoop.Run(1.5f);
         Assert.Equal(Level1, Application.loadedLevelName);
@@ -364,16 +372,12 @@ public class LevelTests : EngineTest
         Keys("Action");
         PlayerLoop.Run(1.2f);
         Assert.Equal("Page 2", Page);
-        Keys("Back");
-        PlayerLoop.Run(1.5f);
-        Assert.Null(Page);
-        Assert.Contains("[>] | Handbook", Screen());
+        CloseTheBookBackToTheMenu();
         Assert.True(LevelController.IsPaused && LevelController.IsMenuDisplayed);
         Keys("Action");
         PlayerLoop.Run(1.2f);
         Assert.NotNull(Page);
-        Keys("Back");
-        PlayerLoop.Run(1.5f);
+        CloseTheBookBackToTheMenu();
         Keys("Up Up Up Up Action");
         Assert.False(LevelController.IsPaused || LevelController.IsMenuDisplayed);
         Assert.DoesNotContain("Handbook", Screen());
