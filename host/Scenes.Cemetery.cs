@@ -158,7 +158,7 @@ public static partial class Scenes
             .Set("_completedSound", new AudioClip("Completed", 2f))
             .Set("_gameOverSound", new AudioClip("Game over", 3f))
             .Set("_delayMusic", 2f)
-            .Set("_conversations", new ConversationController[0])
+            .Set("_conversations", level == "01. Digging 101" ? LevelIntro(mainCamera.GetComponent<Camera>()) : new ConversationController[0])
             .Set("_torches", new TorchLight[0])
             .Set("_tullyTips", new[] { "Dig up the key to open the gates." });
         if (level == "Bonus")
@@ -250,7 +250,6 @@ public static partial class Scenes
         AddProps(root, level);
         AddEnemies(root, level);
         if (level == "Bonus") BonusExtras(root);
-        if (level == "01. Digging 101") LevelIntro(levelController);
     }
 
     /// <summary>

@@ -166,23 +166,22 @@ public static partial class Scenes
     /// The first level's intro after the flyover: Tully (inside the gates, north of the respawn point) and Diggy talk
     /// twice, then Tully walks off north and is gone.
     /// </summary>
-    private static void LevelIntro(LevelController level)
+    private static ConversationController[] LevelIntro(Camera camera)
     {
         GameObject tully = CutsceneActor("Tully", new Vector3(0, 0, 3), "Walking");
         tully.transform.LookAt(new Vector3(-4, 0, 3));
         tully.AddComponent<CharacterController>();
         Transform target = new GameObject("Tully's way off").transform;
         target.position = new Vector3(0, 0, 9);
-        Camera camera = level.MainCamera;
         AudioSource voice = GameObject.FindGameObjectWithTag("Dialogue").audio;
         GameObject talk = new GameObject("Conversations");
-        level.Set("_conversations", new[]
+        return new[]
         {
             CutsceneConversation(talk, camera, voice, null, tully.transform, "Tully", "Intro 1", false, true),
             CutsceneConversation(talk, camera, voice, null, tully.transform, "Tully", "Intro 2", true, false)
                 .Set("_other", tully.transform)
                 .Set("_otherMoveTarget", target)
-        });
+        };
     }
 
     /// <summary>
