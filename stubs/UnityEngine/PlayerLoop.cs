@@ -58,7 +58,6 @@ namespace UnityEngine
             GUIRecorder.Reset();
             Debug.Lines.Clear();
             RenderSettings.Reset();
-            QualitySettings.Reset();
         }
 
         /// <summary>

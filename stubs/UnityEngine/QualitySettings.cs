@@ -8,7 +8,6 @@ namespace UnityEngine
     public static class QualitySettings
     {
         private static readonly string[] _names = { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" };
-        private static int _level = -1;
 
         /// <summary>
         /// Stand-in only: the level at start when none is kept.
@@ -21,15 +20,11 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// The level the engine kept for the next launch, read at the start (the first call).
+        /// The level kept in PlayerPrefs, so that it outlives a launch as the engine's does.
         /// </summary>
         public static int GetQualityLevel()
         {
-            if (_level < 0)
-            {
-                _level = PlayerPrefs.GetInt("UnityGraphicsQuality", DefaultLevel);
-            }
-            return _level;
+            return PlayerPrefs.GetInt("UnityGraphicsQuality", DefaultLevel);
         }
 
         /// <summary>
@@ -37,16 +32,7 @@ namespace UnityEngine
         /// </summary>
         public static void SetQualityLevel(int index, bool applyExpensiveChanges = true)
         {
-            _level = Mathf.Clamp(index, 0, _names.Length - 1);
-            PlayerPrefs.SetInt("UnityGraphicsQuality", _level);
-        }
-
-        /// <summary>
-        /// Stand-in only: a new launch, which reads the kept level again (PlayerLoop.Reset).
-        /// </summary>
-        internal static void Reset()
-        {
-            _level = -1;
+            PlayerPrefs.SetInt("UnityGraphicsQuality", Mathf.Clamp(index, 0, _names.Length - 1));
         }
     }
 }
