@@ -168,10 +168,7 @@ public class CutsceneTests : EngineTest
         }
         Assert.Equal((true, true, true, true, true, true), (weather.Rain.gameObject.activeSelf, flashed, lampOn, lampOff, lanternOn, lanternOff));
 
-        Load("03. Level 3");
-        PlayerLoop.Frame();
-        Input.Press("Action");
-        PlayerLoop.Run(2.5f);
+        StartLevel("03. Level 3");
         weather = GameObject.FindGameObjectWithTag("Level").GetComponent<WeatherController>();
         WalkTo("Grave 1");
         Assert.False(weather.IsRaining);

@@ -8,15 +8,6 @@ using Xunit;
 /// </summary>
 public class EnemyTests : EngineTest
 {
-    /// <summary>Loads the level and skips its flyover and intro.</summary>
-    private void StartLevel(string level = "01. Digging 101")
-    {
-        Load(level);
-        PlayerLoop.Frame();
-        Input.Press("Action");
-        PlayerLoop.Run(2.5f);
-    }
-
     /// <summary>Digs up the first grave, whose key opens the gates; the desecration wakes the ghosts.</summary>
     private static void Desecrate()
     {

@@ -125,6 +125,17 @@ public abstract class EngineTest : IDisposable
         PlayerLoop.Frame();
     }
 
+    /// <summary>
+    /// Loads the level and skips its flyover and intro with Action.
+    /// </summary>
+    protected void StartLevel(string level = "01. Digging 101")
+    {
+        Load(level);
+        PlayerLoop.Frame();
+        Input.Press("Action");
+        PlayerLoop.Run(2.5f);
+    }
+
     protected static string Screen()
     {
         return string.Join(" | ", GUIRecorder.Lines);

@@ -51,17 +51,6 @@ public class LevelTests : EngineTest
         Assert.DoesNotContain(Debug.Lines, l => l.StartsWith("Exception") || l.StartsWith("Error"));
     }
 
-    /// <summary>
-    /// Loads the level and skips its flyover and intro.
-    /// </summary>
-    private void StartLevel(string level = Level1)
-    {
-        Load(level);
-        PlayerLoop.Frame();
-        Input.Press("Action");
-        PlayerLoop.Run(2.5f);
-    }
-
     private static void Walk(string axis, float value, float seconds)
     {
         Input.SetAxis(axis, value);

@@ -11,10 +11,7 @@ public class PropTests : EngineTest
 {
     public PropTests()
     {
-        Load("01. Digging 101");
-        PlayerLoop.Frame();
-        Input.Press("Action");
-        PlayerLoop.Run(2.5f);
+        StartLevel();
     }
 
     private static T Prop<T>(string name) where T : Component
