@@ -49,6 +49,7 @@ public class ConversationController : MonoBehaviour {
 	private bool _conversationStarted;
 	private bool _conversationComplete;
 	private bool _moveDelayed;
+	private bool _finalAnimationStarted;
 	
 	private CharacterController _otherCharacterController;
 	
@@ -140,6 +141,7 @@ public class ConversationController : MonoBehaviour {
 				} else if (_finalAnimation != null && !_other.animation.IsPlaying(_finalAnimation.name)) {
                     _other.animation[_finalAnimation.name].wrapMode = _wrapMode;
                     _other.animation.Play(_finalAnimation.name);
+					_finalAnimationStarted = true;
 					if (_finalAnimationSound != null) {
 						_audioSource.PlayOneShot(_finalAnimationSound);
 					}
@@ -156,9 +158,10 @@ public class ConversationController : MonoBehaviour {
 		}
 		
 		// Only used when _waitForFinalAnimation is set; NextLine has already skipped the camera
-		// and event, so they are handled here when the final animation stops.
+		// and event, so they are handled here once the final animation, played on arrival, has
+		// stopped (at once when _other does not walk off at all).
 		if (_conversationStarted && _conversationComplete && _finalAnimation != null && _other != null) {
-			if (_waitForFinalAnimation && !_other.animation.IsPlaying(_finalAnimation.name)) {
+			if (_waitForFinalAnimation && (_finalAnimationStarted || !_moveAfterwards && !_moveDelayed) && !_other.animation.IsPlaying(_finalAnimation.name)) {
 				if (_destroyOnFinish && _other != null) {
 					Destroy(_other.gameObject);
 				}

@@ -75,6 +75,24 @@ public class CutsceneTests : EngineTest
         Assert.Equal(("", true), (Screen(), talk.Other == null));
     }
 
+    [Fact]
+    public void ConversationWaitingForTheFinalAnimationCompletesOnceTheOtherHasWalkedOffAndPlayedIt()
+    {
+        ConversationController talk = Conversation(null, new ConversationLine { Text = "Off I go" });
+        Animation tully = talk.Other.animation;
+        tully.AddClip(new AnimationClip("Waving", 1), "Waving");
+        talk.Set("_finalAnimation", tully.GetClip("Waving")).Set("_waitForFinalAnimation", true);
+        int completed = 0;
+        talk.ConversationComplete += () => completed++;
+        talk.Go();
+        PlayerLoop.Run(2.5f);
+        Assert.Equal((0, true), (completed, tully.IsPlaying("Walking")));
+        PlayerLoop.Run(2.5f);
+        Assert.Equal((0, true), (completed, tully.IsPlaying("Waving")));
+        PlayerLoop.Run(1);
+        Assert.Equal((1, true), (completed, Gone("Tully")));
+    }
+
     /// <summary>
     /// Runs the scene a second at a time until another loads (at most the seconds given), calling look each second.
     /// </summary>
