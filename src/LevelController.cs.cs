@@ -463,8 +463,8 @@ public class LevelController : MonoBehaviour
 			this.StartIntro();
 		}
 		this._musicController.Play(this._delayMusic);
-		// The game stays paused until StartGame unpauses it.
-		LevelController.Pause(true);
+		// The game stays paused until StartGame unpauses it (StartIntro may already have).
+		if (!_levelStarted) LevelController.Pause(true);
 	}
 	private void BonusLevelStuff()
 	{

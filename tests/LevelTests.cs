@@ -452,6 +452,20 @@ public class LevelTests : EngineTest
     }
 
     /// <summary>
+    /// A level whose intro comes with the flyover, with no talk, gates left open and Diggy spawned at the respawn point,
+    /// starts at once and stays unpaused.
+    /// </summary>
+    [Fact]
+    public void ALevelSpawningInsideItsOpenGatesStartsAtOnceAndRuns()
+    {
+        Load("02. Level 2");
+        Level.Set("_delayIntroTillAfterFlyover", false).Set("_leaveGateOpen", true).Set("_spawnPoint", GameObject.Find("Respawn").transform);
+        PlayerLoop.Run(2.5f);
+        Assert.Equal((true, false), (LevelController.Started, LevelController.IsPaused));
+        Assert.InRange(Level.TimeInSeconds, 1, 3);
+    }
+
+    /// <summary>
     /// The ground's speed is the inverse of the number of digs (not an int division) and its colour follows the
     /// grave's own depth.
     /// </summary>
