@@ -133,8 +133,8 @@ public class MonsterAI : MonoBehaviour {
       _animation[_recoveringAnimation.name].speed = 1f;
       _animation[_chargingAnimation.name].speed = 1f;
 
-      // Restarts the looping local sound stopped while paused.
-      if (!_localAudioSource.isPlaying) {
+      // Restarts the looping local sound stopped while paused; Recharge stops it until StopRecharging.
+      if (!_localAudioSource.isPlaying && _state != EnemyState.Recharging) {
         _localAudioSource.Play();
       }
     }

@@ -263,7 +263,7 @@ public class EnemyTests : EngineTest
             Monster.position = new Vector3(20f, 0f, -10f);
             Thunder();
             PlayerLoop.Frame();
-            Assert.Equal((3, MonsterAI.EnemyState.Recharging), (Boss.Lives, Monster.GetComponent<MonsterAI>().State));
+            Assert.Equal((3, MonsterAI.EnemyState.Recharging, false), (Boss.Lives, Monster.GetComponent<MonsterAI>().State, Monster.audio.isPlaying));
             PlayerLoop.Run(0.6f);
             Assert.Equal(MonsterAI.EnemyState.Following, Monster.GetComponent<MonsterAI>().State);
         }
