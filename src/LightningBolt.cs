@@ -153,8 +153,8 @@ public class LightningBolt : MonoBehaviour
             for(var i = 0; i < endLights.Length; i++)
             {
                 // Lights with no matching target stay lit whenever a strike is active, while
-                // lights whose target is inactive are switched off.
-                if(_lightningBolt && (i >= targets.Length || targets[i].gameObject.activeSelf)) 
+                // lights whose target is null or inactive are switched off.
+                if(_lightningBolt && (i >= targets.Length || targets[i] != null && targets[i].gameObject.activeSelf)) 
                     endLights[i].enabled = true;
                 else 
                     endLights[i].enabled = false;
@@ -232,7 +232,8 @@ public class LightningBolt : MonoBehaviour
                 {
                     for(var i = 0; i < endLights.Length && i < targets.Length; i++)
                     {
-                        endLights[i].transform.position = targets[i].position;
+                        if(targets[i] != null)
+                            endLights[i].transform.position = targets[i].position;
                     }
                 }
             }

@@ -231,6 +231,24 @@ public class CutsceneTests : EngineTest
         Assert.Equal((1, 1, 0), (started, finished, bolt.particleEmitter.particleCount));
     }
 
+    /// <summary>
+    /// A target slot emptied in the middle of a strike (as the monster that the conductor's bolt strikes is destroyed when
+    /// it trips) puts out its end light.
+    /// </summary>
+    [Fact]
+    public void LightningBoltPutsOutTheEndLightOfATargetGoneMidStrike()
+    {
+        LightningBolt bolt = Bolt();
+        Light end = new GameObject("End light").AddComponent<Light>();
+        bolt.endLights = new[] { end };
+        PlayerLoop.Run(0.2f);
+        Assert.True(end.enabled);
+        bolt.targets[0] = null;
+        PlayerLoop.Run(0.2f);
+        Assert.False(end.enabled);
+        Assert.DoesNotContain(Debug.Lines, l => l.StartsWith("Exception"));
+    }
+
     [Fact]
     public void LightningBoltBegunAgainKeepsOneStrikeChain()
     {
