@@ -241,6 +241,7 @@ public class LightningBolt : MonoBehaviour
         else
         {
             // Stop's effect is applied here on every frame the bolt is disabled.
+            bool wasStriking = _lightningBolt;
             foreach(var l in endLights)
             {
                 l.enabled = false;
@@ -249,9 +250,9 @@ public class LightningBolt : MonoBehaviour
             _lightningBolt = false;
             _audioSource.Stop();
 
-            // Because this branch runs on every disabled frame, FinishedStriking is raised each of
-            // those frames.
-            if(FinishedStriking != null)
+            // Raised only when a strike was still on, so once per strike and not on every disabled
+            // frame.
+            if(wasStriking && FinishedStriking != null)
                 FinishedStriking();
         }
     }
