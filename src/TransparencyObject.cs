@@ -194,7 +194,8 @@ public class TransparencyObject : MonoBehaviour
         }
 
         // The material is swapped back only after alpha reaches 1, so the object stays drawn with
-        // the transparent shader throughout the fade-in.
+        // the transparent shader throughout the fade-in; the transparent copy is then destroyed.
+        Destroy(transform.renderer.material);
         transform.renderer.material = _originalMaterial;
         // Clearing both flags here re-enables MakeTransparent.
         _transparent = false;
