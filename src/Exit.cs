@@ -32,6 +32,7 @@ public class Exit : MonoBehaviour
 	private LevelController _level;
 	
 	private bool _show;
+	private bool _leaving;
 	
 	private LevelProgress _progress;
 	
@@ -89,10 +90,11 @@ public class Exit : MonoBehaviour
 		
 		if(_show)
 		{
-			// Each press restarts the fade and starts another pair of coroutines; EndGame waits
-			// for black screen and silence either way.
-			if(Input.GetButtonDown("Back") || Input.GetButtonDown("Action") || Input.GetButtonDown("Accept"))
+			// The first press starts the fade and the pair of coroutines, later ones are ignored;
+			// EndGame waits for black screen and silence.
+			if(!_leaving && (Input.GetButtonDown("Back") || Input.GetButtonDown("Action") || Input.GetButtonDown("Accept")))
 			{
+				_leaving = true;
 				_fader.StartFade(Color.black, 3.0f);
 				
 				StartCoroutine(FadeSounds());
