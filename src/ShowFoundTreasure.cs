@@ -119,12 +119,14 @@ public class ShowFoundTreasure : MonoBehaviour
     }
     
     /// <summary>
-    /// Each call starts a new fade timer; earlier timers still run and can hide a newer list early.
+    /// Each call drops an earlier timer or fade and starts a new fade timer at full colour.
     /// </summary>
     public void ShowCollectables(List<Collectable> collectables)
     {
         _collectables = collectables;
         _show = true;
+        StopAllCoroutines();
+        _color = Color.white;
 
         StartCoroutine(FadeOutAfterTime(3.0f));
     }
