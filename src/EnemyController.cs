@@ -184,8 +184,10 @@ public class EnemyController : MonoBehaviour {
   }
 
   public void WakeUpAllEnemies() {
-    // Guarded so repeated calls do not restart fades on already visible ghosts.
+    // Guarded so repeated calls do not restart fades on already visible ghosts. Fades still
+    // running from a recent sleep are dropped first, so they cannot hide the woken ghosts.
     if (!_enemiesAwake) {
+      StopAllCoroutines();
       foreach (GameObject enemy in _enemies) {
         LevelController.ApplyEffectsVolume(enemy.transform);
         enemy.SetActive(true);
