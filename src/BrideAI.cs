@@ -128,7 +128,7 @@ public class BrideAI : MonoBehaviour
 				// state is picked.
 				case EnemyState.Searching:
 
-					if (_enemy.InnocentCalling)
+					if (_enemy.InnocentCalling && inAccessableArea)
 						newState = EnemyState.InnocentCalling;
 					else if (playerVisible)
 						newState = EnemyState.Chasing;
