@@ -153,8 +153,8 @@ public class LightningBolt : MonoBehaviour
             for(var i = 0; i < endLights.Length; i++)
             {
                 // Lights with no matching target stay lit whenever a strike is active, while
-                // lights whose target is inactive are switched off.
-                if(_lightningBolt && (i >= targets.Length || targets[i].gameObject.activeSelf)) 
+                // lights whose target is null or inactive are switched off.
+                if(_lightningBolt && (i >= targets.Length || targets[i] != null && targets[i].gameObject.activeSelf)) 
                     endLights[i].enabled = true;
                 else 
                     endLights[i].enabled = false;
@@ -232,7 +232,8 @@ public class LightningBolt : MonoBehaviour
                 {
                     for(var i = 0; i < endLights.Length && i < targets.Length; i++)
                     {
-                        endLights[i].transform.position = targets[i].position;
+                        if(targets[i] != null)
+                            endLights[i].transform.position = targets[i].position;
                     }
                 }
             }
@@ -240,6 +241,7 @@ public class LightningBolt : MonoBehaviour
         else
         {
             // Stop's effect is applied here on every frame the bolt is disabled.
+            bool wasStriking = _lightningBolt;
             foreach(var l in endLights)
             {
                 l.enabled = false;
@@ -248,9 +250,9 @@ public class LightningBolt : MonoBehaviour
             _lightningBolt = false;
             _audioSource.Stop();
 
-            // Because this branch runs on every disabled frame, FinishedStriking is raised each of
-            // those frames.
-            if(FinishedStriking != null)
+            // Raised only when a strike was still on, so once per strike and not on every disabled
+            // frame.
+            if(wasStriking && FinishedStriking != null)
                 FinishedStriking();
         }
     }

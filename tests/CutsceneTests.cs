@@ -75,6 +75,24 @@ public class CutsceneTests : EngineTest
         Assert.Equal(("", true), (Screen(), talk.Other == null));
     }
 
+    [Fact]
+    public void ConversationWaitingForTheFinalAnimationCompletesOnceTheOtherHasWalkedOffAndPlayedIt()
+    {
+        ConversationController talk = Conversation(null, new ConversationLine { Text = "Off I go" });
+        Animation tully = talk.Other.animation;
+        tully.AddClip(new AnimationClip("Waving", 1), "Waving");
+        talk.Set("_finalAnimation", tully.GetClip("Waving")).Set("_waitForFinalAnimation", true);
+        int completed = 0;
+        talk.ConversationComplete += () => completed++;
+        talk.Go();
+        PlayerLoop.Run(2.5f);
+        Assert.Equal((0, true), (completed, tully.IsPlaying("Walking")));
+        PlayerLoop.Run(2.5f);
+        Assert.Equal((0, true), (completed, tully.IsPlaying("Waving")));
+        PlayerLoop.Run(1);
+        Assert.Equal((1, true), (completed, Gone("Tully")));
+    }
+
     /// <summary>
     /// Runs the scene a second at a time until another loads (at most the seconds given), calling look each second.
     /// </summary>
@@ -211,6 +229,24 @@ public class CutsceneTests : EngineTest
         Assert.Contains(arc, p => p.position.y != 0 && p.position.x > 0 && p.position.x < 10);
         PlayerLoop.Run(0.5f);
         Assert.Equal((1, 1, 0), (started, finished, bolt.particleEmitter.particleCount));
+    }
+
+    /// <summary>
+    /// A target slot emptied in the middle of a strike (as the monster that the conductor's bolt strikes is destroyed when
+    /// it trips) puts out its end light.
+    /// </summary>
+    [Fact]
+    public void LightningBoltPutsOutTheEndLightOfATargetGoneMidStrike()
+    {
+        LightningBolt bolt = Bolt();
+        Light end = new GameObject("End light").AddComponent<Light>();
+        bolt.endLights = new[] { end };
+        PlayerLoop.Run(0.2f);
+        Assert.True(end.enabled);
+        bolt.targets[0] = null;
+        PlayerLoop.Run(0.2f);
+        Assert.False(end.enabled);
+        Assert.DoesNotContain(Debug.Lines, l => l.StartsWith("Exception"));
     }
 
     [Fact]
