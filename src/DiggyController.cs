@@ -83,11 +83,12 @@ public class DiggyController : MonoBehaviour {
 	private bool _isWalking = false;
 	
 	void Start() {
-		_animation.Play(_idleAnimation.name);
+		if (_animation)
+			_animation.Play(_idleAnimation.name);
 	}
 	/// <summary>
 	/// Seeds _moveDirection with the current facing so LookRotation has a valid vector before any
-	/// input; any missing clip clears _animation, which the player branch checks before animating.
+	/// input; any missing clip clears _animation, which Start and Update check before animating.
 	/// </summary>
 	void Awake () {
 		_moveDirection = transform.TransformDirection(Vector3.forward);		
@@ -147,7 +148,7 @@ public class DiggyController : MonoBehaviour {
 			_characterController.SimpleMove(Vector3.zero);
 		}
 		else if (_characterState == CharacterState.PreparingToDig) {
-			if (_animation.animation.name != _walkAnimation.name)
+			if (_animation && !_animation.IsPlaying(_walkAnimation.name))
 				_animation.CrossFade (_walkAnimation.name);
 			if (!_audioSource.isPlaying)
 				_audioSource.Play();
@@ -159,7 +160,8 @@ public class DiggyController : MonoBehaviour {
 			// velocity, and a squared speed under 0.1 (about 0.32 units/s) counts as stopped.
 			if (_characterController.velocity.sqrMagnitude < 0.1) {
 					_isMoving = false;
-					_animation.CrossFade (_idleAnimation.name , 0.2f);
+					if (_animation)
+						_animation.CrossFade (_idleAnimation.name , 0.2f);
 				if (_audioSource != null && _audioSource.isPlaying)
 					_audioSource.Stop();
 			}
@@ -167,8 +169,10 @@ public class DiggyController : MonoBehaviour {
 				_isMoving = true;
 				// A squared speed under 100 means under 10 units/s.
 				_isWalking = _characterController.velocity.sqrMagnitude < 100;
-				_animation[_runAnimation.name].speed = Mathf.Clamp(_characterController.velocity.magnitude, 0.0f, _autoPilotAnimationSpeed);
-				_animation.CrossFade (_runAnimation.name);
+				if (_animation) {
+					_animation[_runAnimation.name].speed = Mathf.Clamp(_characterController.velocity.magnitude, 0.0f, _autoPilotAnimationSpeed);
+					_animation.CrossFade (_runAnimation.name);
+				}
 				
 				if (_audioSource != null && !_audioSource.isPlaying) {
 					_audioSource.pitch = Random.Range(0.9f, 1.1f);
@@ -225,7 +229,8 @@ public class DiggyController : MonoBehaviour {
 		}		
 	
 		else {
-			_animation.CrossFade(_idleAnimation.name);
+			if (_animation)
+				_animation.CrossFade(_idleAnimation.name);
 			//If moving but changing controllable, stop
 			if (_moveSpeed > 0)
 				_moveSpeed = 0;

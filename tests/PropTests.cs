@@ -195,4 +195,15 @@ public class PropTests : EngineTest
         Assert.Equal(1f, GameObject.Find("Tree 1").renderer.material.color.a);
         Assert.InRange(GameObject.Find("Tree 2").renderer.material.color.a, 0.4f, 0.5f);
     }
+
+    [Fact]
+    public void DiggyWithAClipMissingGoesWithoutAnimationsAlsoWhileThePauseMenuIsOpen()
+    {
+        Transform prefab = Field<Transform>(GameObject.FindGameObjectWithTag("Level").GetComponent<LevelController>(), "_playerPrefab");
+        prefab.GetComponent<DiggyController>().Set("_crouchWalkAnimation", null);
+        PlayerLoop.Build(() => UnityEngine.Object.Instantiate(prefab));
+        Input.Press("Menu");
+        PlayerLoop.Run(0.5f);
+        Assert.DoesNotContain(Debug.Lines, l => l.StartsWith("Exception"));
+    }
 }
