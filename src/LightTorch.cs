@@ -25,6 +25,7 @@ public class LightTorch : MonoBehaviour
     public void StopLighting()
     {
 		DiggyController.State = CharacterState.Idle;
+		_startedLighting = false;
     }
 
     public void Light()
@@ -34,7 +35,7 @@ public class LightTorch : MonoBehaviour
             _player = GameObject.FindGameObjectWithTag("Player");
         }    
 
-        if (!_lit && _player != null)
+        if ((!_lit || _startedLighting) && _player != null)
         {
             // The target keeps the player's own height so the angle is measured only in the
             // horizontal plane.

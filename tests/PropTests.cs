@@ -196,6 +196,37 @@ public class PropTests : EngineTest
         Assert.InRange(GameObject.Find("Tree 2").renderer.material.color.a, 0.4f, 0.5f);
     }
 
+    /// <summary>
+    /// No level holds a torch pole: one stands in front of Diggy, lit the way its caller would, with Light each frame
+    /// Action is held and StopLighting on release.
+    /// </summary>
+    [Fact]
+    public void ATorchLetGoEarlyLightsOnTheNextTryAndItsAnimationEndsTheLighting()
+    {
+        LightTorch torch = null;
+        PlayerLoop.Build(() =>
+        {
+            GameObject pole = new GameObject("Torch pole");
+            pole.AddComponent<Collider>().bounds = new Bounds(Player.position + Player.forward * 2f, Vector3.one);
+            torch = new GameObject("Torch").AddComponent<LightTorch>();
+            torch.transform.parent = pole.transform;
+        });
+        for (int frame = 0; frame < 120; frame++)
+        {
+            if (frame == 15)
+            {
+                torch.StopLighting();
+            }
+            else
+            {
+                torch.Light();
+            }
+            PlayerLoop.Frame();
+        }
+        Assert.True(Field<bool>(torch, "_lit"));
+        Assert.Equal(CharacterState.Idle, DiggyController.State);
+    }
+
     [Fact]
     public void DiggyWithAClipMissingGoesWithoutAnimationsAlsoWhileThePauseMenuIsOpen()
     {
