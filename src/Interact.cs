@@ -112,8 +112,8 @@ public class Interact : MonoBehaviour
                 _pressed = true;
 
                 // Only start from the game view; a fade already under way back to the game is
-                // turned around here.
-                if (_lookState == LookState.GAME || _lookState == LookState.FADING_FROM_BLACK_TO_GAME)
+                // turned around by its own coroutine.
+                if (_lookState == LookState.GAME)
                 {
                     LevelController.Pause(true);
                     _fader.StartFade(Color.black, _fadeTime);
@@ -188,7 +188,7 @@ public class Interact : MonoBehaviour
                 _lookState = LookState.FADING_FROM_BLACK_TO_GAME;
                 _fader.StartFade(Color.clear, _fadeTime);
                 StartCoroutine(FadingFromBlackToGame());
-                break;
+                yield break;
             }
             yield return new WaitForSeconds(0.01f);
         }
@@ -292,7 +292,7 @@ public class Interact : MonoBehaviour
 
         // If the button is held again, the reverse fade already set the state, so GAME must not
         // overwrite it.
-        if (!_pressed)
+        if (_lookState == LookState.FADING_FROM_BLACK_TO_GAME)
         {
             _lookState = LookState.GAME;
         }

@@ -197,6 +197,28 @@ public class PropTests : EngineTest
     }
 
     /// <summary>
+    /// Look let go while the view fades to black, then held again while it fades back: one fade coroutine of Interact
+    /// runs each time (the engine's list of its running coroutines).
+    /// </summary>
+    [Fact]
+    public void LookTappedWhileTheViewFadesRunsOneFadeAtATime()
+    {
+        WalkTo("Grave 1");
+        Interact interact = Player.GetComponent<Interact>();
+        Input.Hold("Look");
+        PlayerLoop.Run(0.1f);
+        Input.Release("Look");
+        PlayerLoop.Run(0.1f);
+        Assert.Single(Field<System.Collections.IList>(interact, "Coroutines"));
+        Input.Hold("Look");
+        PlayerLoop.Run(0.1f);
+        Assert.Single(Field<System.Collections.IList>(interact, "Coroutines"));
+        Input.Release("Look");
+        PlayerLoop.Run(2f);
+        Assert.True(Camera.main.enabled && !LevelController.IsPaused);
+    }
+
+    /// <summary>
     /// No level holds a torch pole: one stands in front of Diggy, lit the way its caller would, with Light each frame
     /// Action is held and StopLighting on release.
     /// </summary>
