@@ -112,8 +112,8 @@ public static partial class Scenes
         {
             target.Set("_OnAnimation", animation.GetClip("Open"))
                 .Set("_OffAnimation", animation.GetClip("Close"))
-                .Set("_OnSound", new AudioClip("Gate closing", 2f))
-                .Set("_OffSound", new AudioClip("Gate opening", 2f));
+                .Set("_OnSound", new AudioClip("Gate opening", 2f))
+                .Set("_OffSound", new AudioClip("Gate closing", 2f));
         }
         target.Set("_lockedSound", new AudioClip("Gate locked", 1f));
         return gate.transform;

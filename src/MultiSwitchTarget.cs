@@ -71,9 +71,7 @@ public class MultiSwitchTarget : MonoBehaviour
         {
             _on = true;
 
-            // The sound clip names are crossed: opening plays _OffSound and closing plays
-            // _OnSound.
-            _audioSource.clip = _OffSound;
+            _audioSource.clip = _OnSound;
 
             // Reversing mid-animation starts the opposite clip at the mirrored point, assuming
             // two-second clips: stopped at 0.5 seconds, the new clip starts at 1.5.
@@ -101,7 +99,7 @@ public class MultiSwitchTarget : MonoBehaviour
         {
             _on = false;
 
-            _audioSource.clip = _OnSound;
+            _audioSource.clip = _OffSound;
 
             if (_animation[_OnAnimation.name].time > 0.0f)
             {

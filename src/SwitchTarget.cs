@@ -151,8 +151,8 @@ public class SwitchTarget : MonoBehaviour
 
         if (_on)
         {
-            // The gate is opening, and the clip assigned here is _OffSound.
-            _audioSource.clip = _OffSound;
+            // The gate is opening.
+            _audioSource.clip = _OnSound;
             // A nonzero time on the opposite clip means the gate was moved that way before. The
             // new clip starts mirrored, which assumes 2-second clips. For example, closing stopped
             // at 0.5 s means opening starts at 1.5 s, with the sound starting at the same point.
@@ -178,8 +178,8 @@ public class SwitchTarget : MonoBehaviour
         }
         else
         {
-            // The gate is closing, and the clip assigned here is _OnSound.
-            _audioSource.clip = _OnSound;
+            // The gate is closing.
+            _audioSource.clip = _OffSound;
             if (_animation[_OnAnimation.name].time > 0)
             {
                 // Mirrors the opening clip's time into the closing clip, as in the opening branch.

@@ -32,7 +32,7 @@ public class PropTests : EngineTest
         PlayerLoop.Run(2f);
         Assert.False(Field<bool>(gate, "_updatePathfinding"));
         HoldAction(0.1f);
-        Assert.True(gate.animation.IsPlaying("Close") && !Prop<Switch>("Switch").IsOn);
+        Assert.True(gate.animation.IsPlaying("Close") && gate.audio.clip.name == "Gate closing" && !Prop<Switch>("Switch").IsOn);
         Assert.Contains("a gate has closed", Screen());
     }
 
@@ -44,7 +44,7 @@ public class PropTests : EngineTest
         Assert.False(Prop<MultiSwitchTarget>("Combination gate").IsOpen);
         WalkTo("Switch 1", 0f);
         HoldAction(0.6f);
-        Assert.True(Prop<MultiSwitchTarget>("Combination gate").IsOpen);
+        Assert.True(Prop<MultiSwitchTarget>("Combination gate").IsOpen && Prop<MultiSwitchTarget>("Combination gate").audio.clip.name == "Gate opening");
         Assert.Contains("a gate has opened", Screen());
         HoldAction(0.6f);
         Assert.Contains("the switch is stuck", Screen());
