@@ -64,6 +64,7 @@ public class FlickerLantern : MonoBehaviour
 		
 		_enabled = false;
 		_light.enabled = true;
+		_lit = true;
 		
 		_material.color = new Color(0.8f, 0.8f, 0.8f);
 	}

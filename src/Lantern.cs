@@ -101,6 +101,7 @@ public class Lantern : MonoBehaviour
         // Ends lit, with the material matching the lit colour.
         _flicker = false;
         _light.enabled = true;
+        _lit = true;
         _material.color = new Color(0.8f, 0.8f, 0.8f);
     }
 }

@@ -89,6 +89,7 @@ public class MainGates : MonoBehaviour
                 _animation[_closingAnimation.name].time = _animation[_closingAnimation.name].length;
             }
 
+            _isOpening = false;
             _isClosing = true;
         }
     }

@@ -158,11 +158,11 @@ public class SecretTreasure : MonoBehaviour
                     // of the treasure.
                     if (node == _path.endNode && Vector3.Distance(((Vector3)node.position), transform.position) < 3.0f && _drawCross)
                     {
-                        go = Instantiate(_markerFinish, nodePos, new Quaternion(0f, 0f, 0f, 0f)) as GameObject;
+                        go = Instantiate(_markerFinish, nodePos, Quaternion.identity) as GameObject;
                     }
                     else 
                     {
-                        go = Instantiate(_marker, nodePos, new Quaternion(0f, 0f, 0f, 0f)) as GameObject;
+                        go = Instantiate(_marker, nodePos, Quaternion.identity) as GameObject;
                     }
                     
                     markers.Add(node, go);
