@@ -32,7 +32,7 @@ public class PropTests : EngineTest
         PlayerLoop.Run(2f);
         Assert.False(Field<bool>(gate, "_updatePathfinding"));
         HoldAction(0.1f);
-        Assert.True(gate.animation.IsPlaying("Close") && !Prop<Switch>("Switch").IsOn);
+        Assert.True(gate.animation.IsPlaying("Close") && gate.audio.clip.name == "Gate closing" && !Prop<Switch>("Switch").IsOn);
         Assert.Contains("a gate has closed", Screen());
     }
 
@@ -44,7 +44,7 @@ public class PropTests : EngineTest
         Assert.False(Prop<MultiSwitchTarget>("Combination gate").IsOpen);
         WalkTo("Switch 1", 0f);
         HoldAction(0.6f);
-        Assert.True(Prop<MultiSwitchTarget>("Combination gate").IsOpen);
+        Assert.True(Prop<MultiSwitchTarget>("Combination gate").IsOpen && Prop<MultiSwitchTarget>("Combination gate").audio.clip.name == "Gate opening");
         Assert.Contains("a gate has opened", Screen());
         HoldAction(0.6f);
         Assert.Contains("the switch is stuck", Screen());
@@ -194,5 +194,69 @@ public class PropTests : EngineTest
         PlayerLoop.Run(1f);
         Assert.Equal(1f, GameObject.Find("Tree 1").renderer.material.color.a);
         Assert.InRange(GameObject.Find("Tree 2").renderer.material.color.a, 0.4f, 0.5f);
+    }
+
+    /// <summary>
+    /// Look let go while the view fades to black, then held again while it fades back: one fade coroutine of Interact
+    /// runs each time (the engine's list of its running coroutines).
+    /// </summary>
+    [Fact]
+    public void LookTappedWhileTheViewFadesRunsOneFadeAtATime()
+    {
+        WalkTo("Grave 1");
+        Interact interact = Player.GetComponent<Interact>();
+        Input.Hold("Look");
+        PlayerLoop.Run(0.1f);
+        Input.Release("Look");
+        PlayerLoop.Run(0.1f);
+        Assert.Single(Field<System.Collections.IList>(interact, "Coroutines"));
+        Input.Hold("Look");
+        PlayerLoop.Run(0.1f);
+        Assert.Single(Field<System.Collections.IList>(interact, "Coroutines"));
+        Input.Release("Look");
+        PlayerLoop.Run(2f);
+        Assert.True(Camera.main.enabled && !LevelController.IsPaused);
+    }
+
+    /// <summary>
+    /// No level holds a torch pole: one stands in front of Diggy, lit the way its caller would, with Light each frame
+    /// Action is held and StopLighting on release.
+    /// </summary>
+    [Fact]
+    public void ATorchLetGoEarlyLightsOnTheNextTryAndItsAnimationEndsTheLighting()
+    {
+        LightTorch torch = null;
+        PlayerLoop.Build(() =>
+        {
+            GameObject pole = new GameObject("Torch pole");
+            pole.AddComponent<Collider>().bounds = new Bounds(Player.position + Player.forward * 2f, Vector3.one);
+            torch = new GameObject("Torch").AddComponent<LightTorch>();
+            torch.transform.parent = pole.transform;
+        });
+        for (int frame = 0; frame < 120; frame++)
+        {
+            if (frame == 15)
+            {
+                torch.StopLighting();
+            }
+            else
+            {
+                torch.Light();
+            }
+            PlayerLoop.Frame();
+        }
+        Assert.True(Field<bool>(torch, "_lit"));
+        Assert.Equal(CharacterState.Idle, DiggyController.State);
+    }
+
+    [Fact]
+    public void DiggyWithAClipMissingGoesWithoutAnimationsAlsoWhileThePauseMenuIsOpen()
+    {
+        Transform prefab = Field<Transform>(GameObject.FindGameObjectWithTag("Level").GetComponent<LevelController>(), "_playerPrefab");
+        prefab.GetComponent<DiggyController>().Set("_crouchWalkAnimation", null);
+        PlayerLoop.Build(() => UnityEngine.Object.Instantiate(prefab));
+        Input.Press("Menu");
+        PlayerLoop.Run(0.5f);
+        Assert.DoesNotContain(Debug.Lines, l => l.StartsWith("Exception"));
     }
 }
