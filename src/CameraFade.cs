@@ -1,7 +1,7 @@
 /*
  * Draws a tinted 1x1 texture over the whole screen above all other GUI and moves its color toward
  * a target at a fixed rate per second. StartFade turns the color difference and duration into a
- * per-second delta. Each OnGUI call then steps the current color by delta times frame time, until
+ * per-second delta. Each OnGUI repaint then steps the current color by delta times frame time, until
  * the alpha gap is no larger than one step (a fade of the color alone at once), when it snaps to the target and zeroes the delta. Cancel
  * freezes the overlay at whatever color it has reached.
  */
@@ -54,7 +54,8 @@ public class CameraFade : MonoBehaviour {
 		// the most recent OnGUI.
 		m_fading = !m_CurrentScreenOverlayColor.Equals(m_TargetScreenOverlayColor);
 		
-		if (m_fading)
+		// OnGUI runs for several events a frame (layout, input, repaint): the color steps on the repaint alone.
+		if (m_fading && Event.current.type == EventType.Repaint)
 		{
 			// If the texture's current alpha is almost the same as the target, we can just make them the same (prevents asymptotic behavior from Lerp)
 			// We also need to make sure we reset the delta to zero so we stop changing the alpha
@@ -107,6 +108,7 @@ public class CameraFade : MonoBehaviour {
 		// A zero or negative duration applies the color at once without stepping.
 		if (fadeDuration <= 0.0f)
 		{
+			m_TargetScreenOverlayColor = newScreenOverlayColor;
 			SetScreenOverlayColor(newScreenOverlayColor);
 		}
 		else

@@ -213,16 +213,30 @@ public class TitleTests : EngineTest
     }
 
     /// <summary>
-    /// A fade ends at its colour also when only the colour changes (a skip on the first frame of Logo or Intro).
+    /// A fade ends at its colour also when only the colour changes (a skip on the first frame of Logo or Intro) or
+    /// when given no time, and takes its time although OnGUI also runs for the layout event of each frame.
     /// </summary>
     [Fact]
-    public void FadeEndsAtItsColour()
+    public void FadeEndsAtItsColourInItsTime()
     {
         CameraFade fade = new GameObject("Fade").AddComponent<CameraFade>();
         fade.SetScreenOverlayColor(Color.black);
         fade.StartFade(Color.red, 1.25f);
         PlayerLoop.Run(1.5f);
         Assert.Equal((Color.red, false), (fade.GetScreenOverlayColor(), fade.IsFading));
+        fade.StartFade(Color.clear, 0f);
+        PlayerLoop.Frame();
+        Assert.Equal((Color.clear, false), (fade.GetScreenOverlayColor(), fade.IsFading));
+
+        fade.StartFade(Color.black, 1f);
+        for (int frame = 0; frame < 15; frame++)
+        {
+            Event.current = new Event { type = EventType.Layout };
+            fade.gameObject.SendMessage("OnGUI");
+            Event.current = null;
+            PlayerLoop.Frame();
+        }
+        Assert.Equal(0.5f, fade.GetScreenOverlayColor().a, 2);
     }
 
     /// <summary>

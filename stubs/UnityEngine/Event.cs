@@ -7,6 +7,7 @@ namespace UnityEngine
     public enum EventType
     {
         Repaint = 7,
+        Layout = 8,
     }
 
     /// <summary>
