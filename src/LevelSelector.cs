@@ -198,10 +198,10 @@ public class LevelSelector : MonoBehaviour, IDifficultySelectorCaller {
 		
 		_selectedLevelIndex = GameController.LastLevelSelected;
 		// A changed run length means new levels were unlocked since the last visit. The
-		// announcement is skipped once the run reaches 18, and the new count is saved so it is
-		// announced only once.
+		// announcement is skipped once the run reaches 18 or the end of a shorter list, and the new
+		// count is saved so it is announced only once.
 		if (_sequeniallyCompletedLevels != GameController.LastNumberOfCompletedLevels &&  
-			_sequeniallyCompletedLevels < 18) {
+			_sequeniallyCompletedLevels < Mathf.Min(18, _levels.Levels.Count)) {
 				
 			if (!GameController.IsDemo) {
 				ShowUnlockedMessage(_sequeniallyCompletedLevels);
@@ -211,7 +211,7 @@ public class LevelSelector : MonoBehaviour, IDifficultySelectorCaller {
 			GameController.Save();
 			
 			// The run length is also the index of the first level not yet completed, so the cursor
-			// jumps to it. If every level is completed this index is one past the end of the list.
+			// jumps to it; the check above keeps it inside the list.
 			_selectedLevelIndex = _sequeniallyCompletedLevels;
 		}
 

@@ -56,6 +56,25 @@ public class SelectorTests : EngineTest
         Assert.Equal(2, UserProgress.Load(0).LastNumberOfCompletedLevels);
     }
 
+    /// <summary>
+    /// A levels list shorter than the full one, all of it completed: nothing is announced and the pick still works.
+    /// </summary>
+    [Fact]
+    public void ShortListAllCompletedKeepsTheCursorOnTheList()
+    {
+        Save(1, Completed("01. Digging 101"), Completed("02. Level 2"));
+        Load("LevelSelector");
+        GameObject.Find("LevelSelector").GetComponent<LevelSelector>().Set("_levelsXMLFile", new TextAsset(
+            "<LevelCollection><Levels><Level><SceneName>01. Digging 101</SceneName><Name>Digging 101</Name></Level>"
+            + "<Level><SceneName>02. Level 2</SceneName><Name>Level 2</Name><UnlockedAfter>1</UnlockedAfter></Level></Levels></LevelCollection>"));
+        Debug.Lines.Clear();
+        PlayerLoop.Run(2f);
+        Keys("Accept");
+
+        Assert.Empty(Debug.Lines);
+        Assert.Contains("Select difficulty:", Screen());
+    }
+
     [Fact]
     public void LockedPickShowsHowManyMoreToComplete()
     {
