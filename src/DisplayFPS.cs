@@ -28,9 +28,9 @@ public class DisplayFPS : MonoBehaviour
 	{
 		if (_enabled) {
 			_timeleft -= Time.deltaTime;
-			// Accumulates per-frame rates scaled by timeScale, so a paused game (timeScale 0)
-			// reports 0; the average is over frames, not time.
-			_accum += Time.timeScale / Time.deltaTime;
+			// Accumulates per-frame rates scaled by timeScale, so a paused frame (timeScale 0, and
+			// so no frame time) counts as 0; the average is over frames, not time.
+			_accum += Time.deltaTime > 0f ? Time.timeScale / Time.deltaTime : 0f;
 			++_frames;
 	
 			// Refreshes the text once per interval; 0.5 s gives about two updates a second.
