@@ -1343,12 +1343,12 @@ public class Menu : MonoBehaviour, IDifficultySelectorCaller
     }
 
     /// <summary>
-    /// Loads after the fade reaches black and the music fades out at one volume unit per second;
-    /// _cameraFade must be assigned for this loop.
+    /// Loads after the fade (when one is assigned) reaches black and the music fades out at one
+    /// volume unit per second.
     /// </summary>
     private IEnumerator LoadLevel(string sceneName)
     {
-        while (_cameraFade.GetScreenOverlayColor() != Color.black || _music.volume > 0.0f)
+        while ((_cameraFade != null && _cameraFade.GetScreenOverlayColor() != Color.black) || _music.volume > 0.0f)
         {
             _music.volume -= Time.deltaTime;
             yield return null;
@@ -1358,7 +1358,7 @@ public class Menu : MonoBehaviour, IDifficultySelectorCaller
 
     private IEnumerator LoadNewGame()
     {
-        while (_cameraFade.GetScreenOverlayColor() != Color.black || _music.volume > 0.0f)
+        while ((_cameraFade != null && _cameraFade.GetScreenOverlayColor() != Color.black) || _music.volume > 0.0f)
         {
             _music.volume -= Time.deltaTime;
             yield return null;
@@ -1368,7 +1368,7 @@ public class Menu : MonoBehaviour, IDifficultySelectorCaller
 
     private IEnumerator QuitGame()
     {
-        while (_cameraFade.GetScreenOverlayColor() != Color.black)
+        while (_cameraFade != null && _cameraFade.GetScreenOverlayColor() != Color.black)
         {
             yield return null;
         }
