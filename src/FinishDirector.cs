@@ -174,7 +174,9 @@ public class FinishDirector : MonoBehaviour
     void FadeOut(float seconds)
     {
         _fader.StartFade(Color.black, seconds);
-        StartCoroutine(ChangeScene());
+        // Back during the final fade only fades faster: the wait for black starts afresh, so the scene loads once.
+        StopCoroutine("ChangeScene");
+        StartCoroutine("ChangeScene");
     }
 
     private IEnumerator ChangeScene()
