@@ -112,9 +112,14 @@ public class Show3DBook : MonoBehaviour
             }
 
             ShowBook();
-            // Setting _triggered switches Update to the page-reading branch from the next frame.
+            // Setting _triggered switches Update to the page-reading branch from the next frame. A
+            // book with no pages shows nothing: it counts as shown at once and leaves the level as it was.
             _triggered = true;
-            LevelController.Pause(true);
+            _shown = _pages.Length == 0;
+            if (!_shown)
+            {
+                LevelController.Pause(true);
+            }
         }
     }
 
