@@ -95,11 +95,10 @@ public class LevelController : MonoBehaviour
 			return _levelCompleted;
 		}
 	}
-	public bool MainGatesClosing
+	public bool MainGatesOpen
 	{
 		get
 		{
-			// This returns whether the gates are open, despite the property name.
 			return _mainGates.IsOpen;
 		}
 	}
