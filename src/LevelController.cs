@@ -256,11 +256,9 @@ public class LevelController : MonoBehaviour
 			}
 			if (_conversations != null && _conversations.Length > 0)
 			{
-				ConversationController[] conversations = _conversations;
-				for (int i = 0; i < conversations.Length; i++)
+				foreach (ConversationController conversation in _conversations)
 				{
-					ConversationController conversationController = conversations[i];
-					conversationController.ConversationComplete += new ConversationController.EventHandler(ConversationFinished);
+					conversation.ConversationComplete += ConversationFinished;
 				}
 				_conversations[_currentConversation].Go();
 				_musicController.ReduceVolume();
@@ -282,14 +280,14 @@ public class LevelController : MonoBehaviour
 	private void DiggyAutoPilot()
 	{
 		_weatherController.ThunderAndLightning = true;
-		DiggyAIPath component = _player.GetComponent<DiggyAIPath>();
-		component.target = _respawnPoint;
+		DiggyAIPath aiPath = _player.GetComponent<DiggyAIPath>();
+		aiPath.target = _respawnPoint;
 		if (Application.loadedLevelName != "Bonus")
 		{
-			component.canMove = true;
+			aiPath.canMove = true;
 		}
-		component.canSearch = true;
-		component.speed = _diggyIntroSpeed;
+		aiPath.canSearch = true;
+		aiPath.speed = _diggyIntroSpeed;
 		_player.GetComponent<DiggyController>().AutoPilot = true;
 		// The animation speed scales with the intro speed and is clamped to 0..1, so a speed of 4
 		// gives 0.4 and anything of 10 or more gives 1.
@@ -351,7 +349,6 @@ public class LevelController : MonoBehaviour
 			yield return null;
 		}
 		StartGame();
-		yield break;
 	}
 	public void CloseGates()
 	{
@@ -371,27 +368,27 @@ public class LevelController : MonoBehaviour
 	}
 	public void MapPieceFound()
 	{
-		bool flag = true;
+		bool allCollected = true;
 		// The secret treasure is enabled only once every required piece is collected. An empty
 		// list counts as complete.
-		foreach (Collectable current in _secretTreasureController.RequiredMapPieces)
+		foreach (Collectable piece in _secretTreasureController.RequiredMapPieces)
 		{
-			if (!current.Collected)
+			if (!piece.Collected)
 			{
-				flag = false;
+				allCollected = false;
 				break;
 			}
 		}
-		_secretTreasureController.Enabled = flag;
-		if (flag)
+		_secretTreasureController.Enabled = allCollected;
+		if (allCollected)
 		{
 			// With more than one piece, the separate pieces are marked uncollected and replaced by
 			// the single completed map. A level with exactly one piece keeps that piece collected.
 			if (_secretTreasureController.RequiredMapPieces.Count > 1)
 			{
-				foreach (Collectable current2 in _secretTreasureController.RequiredMapPieces)
+				foreach (Collectable piece in _secretTreasureController.RequiredMapPieces)
 				{
-					current2.Collected = false;
+					piece.Collected = false;
 				}
 				_completedMap.Collected = true;
 				Camera.mainCamera.GetComponent<Notification>().ShowNotifcation("map complete, follow it", "to find the lost key", 4f);
@@ -412,17 +409,17 @@ public class LevelController : MonoBehaviour
 		_cameraFade = _mainCamera.GetComponent<CameraFade>();
 		_cameraFade.SetScreenOverlayColor(Color.black);
 		_cameraFade.StartFade(Color.clear, 3f);
-		_menu = base.transform.GetComponent<Menu>();
-		GameObject gameObject = GameObject.FindGameObjectWithTag("BossController");
-		if (gameObject != null)
+		_menu = transform.GetComponent<Menu>();
+		GameObject boss = GameObject.FindGameObjectWithTag("BossController");
+		if (boss != null)
 		{
-			_bossController = gameObject.GetComponent<BossController>();
+			_bossController = boss.GetComponent<BossController>();
 		}
-		_weatherController = base.transform.GetComponent<WeatherController>();
-		_secretTreasureController = base.transform.GetComponentInChildren<SecretTreasureController>();
+		_weatherController = transform.GetComponent<WeatherController>();
+		_secretTreasureController = transform.GetComponentInChildren<SecretTreasureController>();
 		_musicController = GameObject.FindGameObjectWithTag("Music").GetComponent<MusicController>();
-		_zoomZoneController = base.transform.GetComponent<ZoomZoneController>();
-		_soundEffectController = base.transform.GetComponent<SoundEffectController>();
+		_zoomZoneController = transform.GetComponent<ZoomZoneController>();
+		_soundEffectController = transform.GetComponent<SoundEffectController>();
 		ApplyMusicVolume();
 		ApplyEffectsVolume();
 		ApplySpeechVolume();
@@ -443,117 +440,106 @@ public class LevelController : MonoBehaviour
 		_walkableConstraint.walkable = true;
 		_walkableConstraint.constrainDistance = false;
 		// The player must exist before StartIntro, BonusLevelStuff or Pause touch _player.
-		SpawnPlayer(this._spawnPoint);
-		if (this._delayIntroTillAfterFlyover)
+		SpawnPlayer(_spawnPoint);
+		if (_delayIntroTillAfterFlyover)
 		{
 			// The flyover ends at the main camera's placed pose, so the handover to gameplay has
 			// no jump.
-			this._flyoverEndPoint.position = this._mainCamera.transform.position;
-			this._flyoverEndPoint.rotation = this._mainCamera.transform.rotation;
+			_flyoverEndPoint.position = _mainCamera.transform.position;
+			_flyoverEndPoint.rotation = _mainCamera.transform.rotation;
 		}
 		if (Application.loadedLevelName == "Bonus")
 		{
-			this.BonusLevelStuff();
+			BonusLevelStuff();
 		}
-		this._mainCamera.enabled = false;
-		this._flyoverController.StartFlyover(this._delayIntroTillAfterFlyover, this._converationThenFlyover);
-		if (!this._delayIntroTillAfterFlyover)
+		_mainCamera.enabled = false;
+		_flyoverController.StartFlyover(_delayIntroTillAfterFlyover, _converationThenFlyover);
+		if (!_delayIntroTillAfterFlyover)
 		{
-			this.StartIntro();
+			StartIntro();
 		}
-		this._musicController.Play(this._delayMusic);
+		_musicController.Play(_delayMusic);
 		// The game stays paused until StartGame unpauses it (StartIntro may already have).
-		if (!_levelStarted) LevelController.Pause(true);
+		if (!_levelStarted) Pause(true);
 	}
 	private void BonusLevelStuff()
 	{
-		int num = 0;
-		foreach (LevelProgress current in GameController.LevelProgresses)
+		int keysFound = 0;
+		foreach (LevelProgress progress in GameController.LevelProgresses)
 		{
-			if (current.SecretTreasureCollected)
+			if (progress.SecretTreasureCollected)
 			{
-				num++;
+				keysFound++;
 			}
 		}
 		// Bonus unlocks when at least 18 levels report their secret treasure collected. The locked
 		// message shows 18 minus that count, for example 15 collected gives "3 more lost keys".
-		this._bonusLevelUnlocked = (num >= 18);
-		if (this._bonusLevelUnlocked)
+		_bonusLevelUnlocked = (keysFound >= 18);
+		if (_bonusLevelUnlocked)
 		{
-			this._flyoverController.Duration = 15f;
-			this._mainGates.animation.Play();
-			this._mainGates.GetComponent<AudioSource>().Play();
+			_flyoverController.Duration = 15f;
+			_mainGates.animation.Play();
+			_mainGates.GetComponent<AudioSource>().Play();
 			// These two points are appended to the flyover spline only when the bonus level is
 			// unlocked, extending the 15 second flyover.
-			GameObject gameObject = new GameObject("1");
-			gameObject.transform.parent = this._flyoverController.SplineRoot.transform;
-			gameObject.transform.localPosition = new Vector3(-37.90961f, 6.134674f, 30.70918f);
-			gameObject.transform.localRotation = Quaternion.Euler(0f, 90f, 0f);
-			GameObject gameObject2 = new GameObject("2");
-			gameObject2.transform.parent = this._flyoverController.SplineRoot.transform;
-			gameObject2.transform.localPosition = new Vector3(-37.90961f, 10.53459f, 30.70918f);
-			gameObject2.transform.localRotation = Quaternion.Euler(0f, 90f, 0f);
+			GameObject firstPoint = new GameObject("1");
+			firstPoint.transform.parent = _flyoverController.SplineRoot.transform;
+			firstPoint.transform.localPosition = new Vector3(-37.90961f, 6.134674f, 30.70918f);
+			firstPoint.transform.localRotation = Quaternion.Euler(0f, 90f, 0f);
+			GameObject secondPoint = new GameObject("2");
+			secondPoint.transform.parent = _flyoverController.SplineRoot.transform;
+			secondPoint.transform.localPosition = new Vector3(-37.90961f, 10.53459f, 30.70918f);
+			secondPoint.transform.localRotation = Quaternion.Euler(0f, 90f, 0f);
 			_player.GetComponent<AIPath>().canMove = true;
 			return;
 		}
-		this._flyoverController.Duration = 0f;
+		_flyoverController.Duration = 0f;
 		_player.GetComponent<DiggyCamera>().enabled = false;
 		// When the bonus level is locked, the intro walk target is moved 100 units away on the x
 		// axis, and the level exits to the selector after the book is shown.
-		this._respawnPoint.position = _player.transform.position + new Vector3(-100f, 0f, 0f);
-		this._bonusBook.Parent = this._mainCamera.transform;
-		base.StartCoroutine(this.ExitBonusLevel(18 - num));
+		_respawnPoint.position = _player.transform.position + new Vector3(-100f, 0f, 0f);
+		_bonusBook.Parent = _mainCamera.transform;
+		StartCoroutine(ExitBonusLevel(18 - keysFound));
 	}
 	private IEnumerator ExitBonusLevel(int keysNeeded)
 	{
 		yield return new WaitForSeconds(1f);
-		this._mainCamera.GetComponent<Notification>().ShowNotifcation(string.Concat(new object[]
-		{
-			keysNeeded,
-			" more lost key",
-			(keysNeeded > 1) ? "s" : string.Empty,
-			" needed"
-		}), 2f, this._bonusLockedSound);
+		_mainCamera.GetComponent<Notification>().ShowNotifcation(keysNeeded + " more lost key" + ((keysNeeded > 1) ? "s" : string.Empty) + " needed", 2f, _bonusLockedSound);
 		yield return new WaitForSeconds(2f);
-		this._bonusBook.Trigger();
-		while (!this._bonusBook.Shown)
+		_bonusBook.Trigger();
+		while (!_bonusBook.Shown)
 		{
 			yield return new WaitForSeconds(1f);
 		}
 		_player.GetComponent<AIPath>().canMove = true;
-		this._cameraFade.StartFade(Color.black, 4f);
-		while (this._cameraFade.GetScreenOverlayColor() != Color.black)
+		_cameraFade.StartFade(Color.black, 4f);
+		while (_cameraFade.GetScreenOverlayColor() != Color.black)
 		{
 			yield return new WaitForSeconds(1f);
 		}
 		Application.LoadLevel("LevelSelector");
-		yield break;
 	}
 	private IEnumerator RestartBossLevel()
 	{
 		yield return new WaitForSeconds(4f);
-		this._cameraFade.StartFade(Color.black, 4f);
-		while (this._cameraFade.GetScreenOverlayColor() != Color.black)
+		_cameraFade.StartFade(Color.black, 4f);
+		while (_cameraFade.GetScreenOverlayColor() != Color.black)
 		{
 			yield return new WaitForSeconds(1f);
 		}
 		Application.LoadLevel("18. Pentergram");
-		yield break;
 	}
 	private void IncrementTime()
 	{
-		if (!LevelController.IsPaused)
+		if (!IsPaused)
 		{
-			LevelController._timeInSeconds += 1L;
+			_timeInSeconds++;
 		}
 	}
 	private void HideBooks()
 	{
-		UnityEngine.Object[] array = UnityEngine.Object.FindObjectsOfType(typeof(ShowBook));
-		for (int i = 0; i < array.Length; i++)
+		foreach (ShowBook showBook in FindObjectsOfType(typeof(ShowBook)))
 		{
-			Object @object = array[i];
-			ShowBook showBook = @object as ShowBook;
 			if (showBook != null && showBook.Visible)
 			{
 				showBook.Visible = false;
@@ -563,7 +549,7 @@ public class LevelController : MonoBehaviour
 	private void Update()
 	{
 		// The cursor is shown only while the menu is up, or always in the editor.
-		Screen.showCursor = (_isMenuDisplayed || UnityEngine.Application.isEditor);
+		Screen.showCursor = (_isMenuDisplayed || Application.isEditor);
 		if (Input.GetKeyDown(KeyCode.F11))
 		{
 			GameController.DisplayHUD = !GameController.DisplayHUD;
@@ -573,15 +559,15 @@ public class LevelController : MonoBehaviour
 		{
 			if (Input.GetButtonDown("Back") || Input.GetButtonDown("Action") || Input.GetButtonDown("Accept"))
 			{
-				base.StartCoroutine(SkipFlyoverAndIntro());
+				StartCoroutine(SkipFlyoverAndIntro());
 			}
 		}
-		else if (!_isMenuDisplayed && !_levelCompleted && Input.GetButtonDown("Menu") && !LevelController.IsPaused)
+		else if (!_isMenuDisplayed && !_levelCompleted && Input.GetButtonDown("Menu") && !IsPaused)
 		{
-			this.HideBooks();
+			HideBooks();
 			_isMenuDisplayed = true;
 			_menu.ShowMenu(true);
-			LevelController.Pause(true);
+			Pause(true);
 			Input.ResetInputAxes();
 		}
 		if (_player != null)
@@ -602,7 +588,7 @@ public class LevelController : MonoBehaviour
 			{
 				"god mode:" + 
 				((!GameController.Invincible) ? "off" : "on")
-			}, 1f, true, this._desecratedSound);
+			}, 1f, true, _desecratedSound);
 			_currentCheatIndex = 0;
 			return;
 		}
@@ -708,7 +694,6 @@ public class LevelController : MonoBehaviour
 					}
 				}
 			}
-			return;
 		}
 	}
 	private IEnumerator SkipFlyoverAndIntro()
@@ -718,48 +703,45 @@ public class LevelController : MonoBehaviour
 		{
 			_player.GetComponent<DiggyAIPath>().Cancel();
 			_flyoverCamera.GetComponent<SplineController>().Cancel();
-			this._cameraFade.StartFade(Color.black, 1f);
-			while (this._cameraFade.GetScreenOverlayColor() != Color.black)
+			_cameraFade.StartFade(Color.black, 1f);
+			while (_cameraFade.GetScreenOverlayColor() != Color.black)
 			{
 				yield return null;
 			}
-			if (this._conversations != null && this._conversations.Length > 0)
+			if (_conversations != null && _conversations.Length > 0)
 			{
-				this._conversations[this._currentConversation].Skip();
+				_conversations[_currentConversation].Skip();
 			}
-			_player.position = this._respawnPoint.position;
-			_player.rotation = this._respawnPoint.rotation;
+			_player.position = _respawnPoint.position;
+			_player.rotation = _respawnPoint.rotation;
 			_player.GetComponent<DiggyController>().UpdateMoveDirection();
-			this._mainCamera.transform.position = this._flyoverEndPoint.position;
-			if (!_leaveGateOpen) this._mainGates.CloseGates(false);
-			this._cameraFade.StartFade(Color.clear, 1f);
-			this._flyoverCamera.enabled = false;
-			this._mainCamera.enabled = true;
-			ConversationController[] array = this._conversations;
-			for (int i = 0; i < array.Length; i++)
+			_mainCamera.transform.position = _flyoverEndPoint.position;
+			if (!_leaveGateOpen) _mainGates.CloseGates(false);
+			_cameraFade.StartFade(Color.clear, 1f);
+			_flyoverCamera.enabled = false;
+			_mainCamera.enabled = true;
+			foreach (ConversationController conversation in _conversations)
 			{
-				ConversationController conversationController = array[i];
-				if (conversationController.Other != null && conversationController.DestroyOnFinish)
+				if (conversation.Other != null && conversation.DestroyOnFinish)
 				{
-					UnityEngine.Object.Destroy(conversationController.Other.gameObject);
+					Destroy(conversation.Other.gameObject);
 				}
 			}
 			// The rain keeps its local offset when it is reparented to the main camera, so it
 			// stays positioned the same relative to the view.
-			Vector3 localRainPosition = this._weatherController.Rain.localPosition;
-			Quaternion localRainRotation = this._weatherController.Rain.localRotation;
-			this._weatherController.Rain.parent = this._mainCamera.transform;
-			this._weatherController.Rain.localPosition = localRainPosition;
-			this._weatherController.Rain.localRotation = localRainRotation;
-			this._weatherController.LightningLight.parent = this._mainCamera.transform;
-			this._delayMusic = 0f;
-			this.StartGame();
+			Vector3 localRainPosition = _weatherController.Rain.localPosition;
+			Quaternion localRainRotation = _weatherController.Rain.localRotation;
+			_weatherController.Rain.parent = _mainCamera.transform;
+			_weatherController.Rain.localPosition = localRainPosition;
+			_weatherController.Rain.localRotation = localRainRotation;
+			_weatherController.LightningLight.parent = _mainCamera.transform;
+			_delayMusic = 0f;
+			StartGame();
 		}
-		yield break;
 	}
 	private void LateUpdate()
 	{
-		if (!this._menu.Visible)
+		if (!_menu.Visible)
 		{
 			// The menu flag is cleared on button release, a frame after the menu hides, so the
 			// same press does not reopen it.
@@ -782,7 +764,7 @@ public class LevelController : MonoBehaviour
 		if (_player != null && player != null && _ragDoll == null)
 		{
 			_ragDoll = (Transform)Instantiate(ragDoll, player.position, player.rotation);
-			UnityEngine.Camera.mainCamera.audio.PlayOneShot(deathSound, 1f);
+			Camera.mainCamera.audio.PlayOneShot(deathSound, 1f);
 			Destroy(lantern.gameObject);
 			Destroy(player.gameObject);
 			if (_weatherController.IsFoggy)
@@ -791,7 +773,7 @@ public class LevelController : MonoBehaviour
 			}
 			_killer = killer;
 			_deathCamera = deathCamera;
-			base.StartCoroutine(DeathFadeOut());
+			StartCoroutine(DeathFadeOut());
 			_deathCount++;
 		}
 	}
@@ -808,34 +790,33 @@ public class LevelController : MonoBehaviour
 	public LevelProgress GetLevelProgress()
 	{
 		LevelProgress result = new LevelProgress();
-		foreach (LevelProgress current in GameController.LevelProgresses)
+		foreach (LevelProgress progress in GameController.LevelProgresses)
 		{
-			if (current.SceneName == Application.loadedLevelName)
+			if (progress.SceneName == Application.loadedLevelName)
 			{
-				result = current;
+				result = progress;
 			}
 		}
 		result.HasSecretTreasure = _secretTreasureController.HasSecretTreasure;
-		int num = 0;
-		int num2 = 0;
-		int num3 = 0;
-		GameObject[] array = GameObject.FindGameObjectsWithTag("Grave");
-		for (int i = 0; i < array.Length; i++)
+		int treasureTotal = 0;
+		int treasureCollected = 0;
+		int gravesDug = 0;
+		GameObject[] graves = GameObject.FindGameObjectsWithTag("Grave");
+		foreach (GameObject grave in graves)
 		{
-			GameObject gameObject = array[i];
-			GraveProperties component = gameObject.GetComponent<GraveProperties>();
-			if (component.HasBeenDug)
+			GraveProperties properties = grave.GetComponent<GraveProperties>();
+			if (properties.HasBeenDug)
 			{
-				num3++;
+				gravesDug++;
 			}
-			foreach (Collectable current2 in component.Contents)
+			foreach (Collectable collectable in properties.Contents)
 			{
-				if (current2.Type == Collectable.CollectableType.Treasure)
+				if (collectable.Type == Collectable.CollectableType.Treasure)
 				{
-					num++;
-					if (current2.Collected)
+					treasureTotal++;
+					if (collectable.Collected)
 					{
-						num2++;
+						treasureCollected++;
 					}
 				}
 			}
@@ -843,14 +824,14 @@ public class LevelController : MonoBehaviour
 		// The bonus level has no graves with treasure, so it is recorded as one of one collected.
 		if (Application.loadedLevelName == "Bonus")
 		{
-			num = 1;
-			num2 = 1;
+			treasureTotal = 1;
+			treasureCollected = 1;
 		}
 		result.SceneName = Application.loadedLevelName;
-		result.GravesTotal = array.Length;
-		result.GravesDug = num3;
-		result.TreasureTotal = num;
-		result.TreasureCollected = num2;
+		result.GravesTotal = graves.Length;
+		result.GravesDug = gravesDug;
+		result.TreasureTotal = treasureTotal;
+		result.TreasureCollected = treasureCollected;
 		// Once the secret treasure has been recorded as collected, it is never cleared by a later
 		// run.
 		if (!result.SecretTreasureCollected)
@@ -859,8 +840,7 @@ public class LevelController : MonoBehaviour
 		}
 		result.TimesDied = _deathCount;
 		result.TimeLast = _timeInSeconds;
-		int id = GameController.Difficulty.ID;
-		switch (id)
+		switch (GameController.Difficulty.ID)
 		{
 		case 0:
 			result.CompletedEasy = true;
@@ -899,47 +879,46 @@ public class LevelController : MonoBehaviour
 		Node n = (Node)AstarPath.active.GetNearest(_ragDoll.position);
 		Vector3 position = (Vector3)n.position;
 		position.y += 0.5f;
-		Transform deathCamera = (Transform)Instantiate(_deathCamera, position, this._ragDoll.rotation);
-		if (this._ragDoll != null)
+		Transform deathCamera = (Transform)Instantiate(_deathCamera, position, _ragDoll.rotation);
+		if (_ragDoll != null)
 		{
-			UnityEngine.Object.Destroy(this._ragDoll.gameObject);
+			Destroy(_ragDoll.gameObject);
 		}
-		deathCamera.LookAt(this._killer);
+		deathCamera.LookAt(_killer);
 		// Lives come from the difficulty setting. On the last death there is no respawn: the
 		// game-over menu stays up with _dead set.
 		if (_deathCount >= GameController.Difficulty.Lives)
 		{
-			this._musicController.Stop();
-			UnityEngine.Camera.mainCamera.audio.PlayOneShot(this._gameOverSound);
-			LevelController._dead = true;
-			LevelController._isMenuDisplayed = true;
-			this._menu.ShowMenu(true);
+			_musicController.Stop();
+			Camera.mainCamera.audio.PlayOneShot(_gameOverSound);
+			_dead = true;
+			_isMenuDisplayed = true;
+			_menu.ShowMenu(true);
 		}
 		else
 		{
-			base.transform.GetComponent<SoundEffectController>().PlayRandomSound();
+			transform.GetComponent<SoundEffectController>().PlayRandomSound();
 			yield return new WaitForSeconds(2f);
-			this._cameraFade.StartFade(Color.black, 3f);
-			while (this._cameraFade.GetScreenOverlayColor() != Color.black)
+			_cameraFade.StartFade(Color.black, 3f);
+			while (_cameraFade.GetScreenOverlayColor() != Color.black)
 			{
 				yield return null;
 			}
 			// The ragdoll was already destroyed above. The null check keeps this second pass
 			// harmless.
-			if (this._ragDoll != null)
+			if (_ragDoll != null)
 			{
-				UnityEngine.Object.Destroy(this._ragDoll.gameObject);
+				Destroy(_ragDoll.gameObject);
 			}
 			if (deathCamera != null)
 			{
-				UnityEngine.Object.Destroy(deathCamera.gameObject);
+				Destroy(deathCamera.gameObject);
 			}
 			// Respawning uses _respawnPoint, not the initial spawn point, so the player reappears
 			// where the intro walk ends.
-			this.SpawnPlayer(this._respawnPoint);
-			this._cameraFade.StartFade(Color.clear, 3f);
+			SpawnPlayer(_respawnPoint);
+			_cameraFade.StartFade(Color.clear, 3f);
 		}
-		yield break;
 	}
 	public static void Pause(bool pause)
 	{
@@ -968,12 +947,12 @@ public class LevelController : MonoBehaviour
 	}
 	public static void ApplyMusicVolume(bool half)
 	{
-		GameObject gameObject = GameObject.FindGameObjectWithTag("Music");
-		if (gameObject != null)
+		GameObject music = GameObject.FindGameObjectWithTag("Music");
+		if (music != null)
 		{
 			// The stored volume is on a 0..10 scale, with a default of 3. For example, 3 gives
 			// 0.3, or 0.15 when halved.
-			gameObject.GetComponent<AudioSource>().volume = (float)PlayerPrefs.GetInt("MusicVolume", 3) / (float)(half ? 20 : 10);
+			music.GetComponent<AudioSource>().volume = PlayerPrefs.GetInt("MusicVolume", 3) / (float)(half ? 20 : 10);
 		}
 		else
 		{
@@ -982,10 +961,10 @@ public class LevelController : MonoBehaviour
 	}
 	public static void ApplySpeechVolume()
 	{
-		GameObject gameObject = GameObject.FindGameObjectWithTag("Dialogue");
-		if (gameObject != null)
+		GameObject dialogue = GameObject.FindGameObjectWithTag("Dialogue");
+		if (dialogue != null)
 		{
-			gameObject.GetComponent<AudioSource>().volume = (float)PlayerPrefs.GetInt("SpeechVolume", 10) / 10f;
+			dialogue.GetComponent<AudioSource>().volume = PlayerPrefs.GetInt("SpeechVolume", 10) / 10f;
 		}
 		else if (Application.loadedLevelName != "Intro")
 		{
@@ -994,41 +973,36 @@ public class LevelController : MonoBehaviour
 	}
 	public static void ApplyEffectsVolume()
 	{
-		UnityEngine.Object[] array = UnityEngine.Object.FindSceneObjectsOfType(typeof(AudioSource));
-		for (int i = 0; i < array.Length; i++)
+		foreach (AudioSource audioSource in FindSceneObjectsOfType(typeof(AudioSource)))
 		{
-			Object @object = array[i];
-			AudioSource audioSource = @object as AudioSource;
 			// Music, dialogue and rain sources are excluded, since they have their own volume
 			// handling.
 			if (audioSource != null && audioSource.transform.tag != "Music" && audioSource.transform.tag != "Dialogue" && audioSource.transform.tag != "Rain")
 			{
-				audioSource.volume = (float)PlayerPrefs.GetInt("EffectsVolume", 6) / 10f;
+				audioSource.volume = PlayerPrefs.GetInt("EffectsVolume", 6) / 10f;
 			}
 		}
 	}
 	private void ApplyGraveDepthsAndShadows()
 	{
-		UnityEngine.Object[] array = GameObject.FindGameObjectsWithTag("Grave");
-		for (int i = 0; i < array.Length; i++)
+		foreach (GameObject grave in GameObject.FindGameObjectsWithTag("Grave"))
 		{
-			Object @object = array[i];
-			GraveProperties component = (@object as GameObject).GetComponent<GraveProperties>();
+			GraveProperties properties = grave.GetComponent<GraveProperties>();
 			// Depth is scaled by the difficulty and truncated to an int. For example, 5 * 1.5
 			// gives 7. This is applied once per level load.
-			component.Depth = (int)((float)component.Depth * GameController.Difficulty.GraveDepthMultipler);
+			properties.Depth = (int)(properties.Depth * GameController.Difficulty.GraveDepthMultipler);
 			if (GameController.CollectedGoldenShovel)
 			{
-				component.PercentPerDig *= 2;
+				properties.PercentPerDig *= 2;
 			}
-			if (_weatherController.IsFoggy && component.LookingLight != null)
+			if (_weatherController.IsFoggy && properties.LookingLight != null)
 			{
-				component.LookingLight.GetComponent<ShadowVolumeSource>().ShadowColor = new Color(0f, 0f, 0f, _weatherController.ShadowStrengthInFog);
+				properties.LookingLight.GetComponent<ShadowVolumeSource>().ShadowColor = new Color(0f, 0f, 0f, _weatherController.ShadowStrengthInFog);
 			}
 		}
 		if (_secretTreasureController.HasSecretTreasure)
 		{
-			_secretTreasureController.GraveProperties.Depth = (int)((float)_secretTreasureController.GraveProperties.Depth * GameController.Difficulty.GraveDepthMultipler);
+			_secretTreasureController.GraveProperties.Depth = (int)(_secretTreasureController.GraveProperties.Depth * GameController.Difficulty.GraveDepthMultipler);
 			if (GameController.CollectedGoldenShovel)
 			{
 				_secretTreasureController.GraveProperties.PercentPerDig *= 2;
@@ -1037,11 +1011,9 @@ public class LevelController : MonoBehaviour
 	}
 	public static void ApplyEffectsVolume(Transform obj)
 	{
-		AudioSource[] components = obj.GetComponents<AudioSource>();
-		for (int i = 0; i < components.Length; i++)
+		foreach (AudioSource audioSource in obj.GetComponents<AudioSource>())
 		{
-			AudioSource audioSource = components[i];
-			audioSource.volume = (float)PlayerPrefs.GetInt("EffectsVolume", 6) / 10f;
+			audioSource.volume = PlayerPrefs.GetInt("EffectsVolume", 6) / 10f;
 		}
 	}
 	public static Vector3 GetRandomWalkablePointInMaxDistance(Vector3 position, Transform anchor, float maxDistance)
@@ -1052,11 +1024,11 @@ public class LevelController : MonoBehaviour
 			// LevelController has started passes a null constraint.
 			Node node = AstarPath.active.GetNearest(position, _walkableConstraint).node;
 			GridGraph gridGraph = (GridGraph)AstarPath.active.graphs[node.graphIndex];
-			NNConstraint nNConstraint = new NNConstraint();
-			nNConstraint.constrainWalkability = true;
-			nNConstraint.walkable = true;
-			nNConstraint.constrainArea = true;
-			nNConstraint.area = node.area;
+			NNConstraint sameAreaConstraint = new NNConstraint();
+			sameAreaConstraint.constrainWalkability = true;
+			sameAreaConstraint.walkable = true;
+			sameAreaConstraint.constrainArea = true;
+			sameAreaConstraint.area = node.area;
 			// Area 0 is treated as no usable region, and the caller's own position is returned
 			// unchanged. Otherwise the result is kept in the same connected area as the start
 			// node, so it stays reachable from there.
@@ -1065,12 +1037,12 @@ public class LevelController : MonoBehaviour
 				// The offset is taken from a square of side 2 * maxDistance around the anchor, not
 				// a circle. For example, with maxDistance 5 the offset can reach (5, 0, 5), which
 				// is about 7.07 away.
-				float @float = Random.Range(-maxDistance, maxDistance);
-				float float2 = Random.Range(-maxDistance, maxDistance);
-				Node node2 = gridGraph.GetNearestForce(anchor.position + new Vector3(@float, 0f, float2), nNConstraint).node;
-				if (node2 != null)
+				float offsetX = Random.Range(-maxDistance, maxDistance);
+				float offsetZ = Random.Range(-maxDistance, maxDistance);
+				Node randomNode = gridGraph.GetNearestForce(anchor.position + new Vector3(offsetX, 0f, offsetZ), sameAreaConstraint).node;
+				if (randomNode != null)
 				{
-					return (Vector3)node2.position;
+					return (Vector3)randomNode.position;
 				}
 				Debug.LogWarning("This shouldn't be null");
 			}
@@ -1098,7 +1070,7 @@ public class LevelController : MonoBehaviour
 					{
 						if (AstarPath.active.graphs[i].GetType() == typeof(GridGraph))
 						{
-							gridGraph = (AstarPath.active.graphs[i] as GridGraph);
+							gridGraph = AstarPath.active.graphs[i] as GridGraph;
 							break;
 						}
 					}
@@ -1110,26 +1082,26 @@ public class LevelController : MonoBehaviour
 				}
 				// The node is drawn uniformly from every grid node, walkable or not, and then
 				// snapped to the nearest walkable node through _walkableConstraint.
-				Vector3 position2 = (Vector3)gridGraph.nodes[Random.Range(0, gridGraph.nodes.Length)].position;
-				Node node2 = gridGraph.GetNearestForce(position2, _walkableConstraint).node;
-				int num = 0;
+				Vector3 randomPosition = (Vector3)gridGraph.nodes[Random.Range(0, gridGraph.nodes.Length)].position;
+				Node randomNode = gridGraph.GetNearestForce(randomPosition, _walkableConstraint).node;
+				int tries = 0;
 				// The random node is redrawn while it lies closer than minimumDistance to
 				// position, at most 10 times. A minimumDistance of 0 or less skips the check
 				// entirely. After 10 failures the last drawn node is still returned.
-				while (minimumDistance > 0 && Vector3.Distance((Vector3)node2.position, position) < (float)minimumDistance && num < 10)
+				while (minimumDistance > 0 && Vector3.Distance((Vector3)randomNode.position, position) < minimumDistance && tries < 10)
 				{
 					Debug.LogWarning("Spawn point too close, finding another");
-					position2 = (Vector3)gridGraph.nodes[Random.Range(0, gridGraph.nodes.Length)].position;
-					node2 = gridGraph.GetNearestForce(position2, _walkableConstraint).node;
-					num++;
+					randomPosition = (Vector3)gridGraph.nodes[Random.Range(0, gridGraph.nodes.Length)].position;
+					randomNode = gridGraph.GetNearestForce(randomPosition, _walkableConstraint).node;
+					tries++;
 				}
-				if (num >= 10)
+				if (tries >= 10)
 				{
 					Debug.LogWarning("ERROR: Gave up trying to find a far enough away point, something wrong? Area: " + node.area);
 				}
-				if (node2 != null)
+				if (randomNode != null)
 				{
-					return (Vector3)node2.position;
+					return (Vector3)randomNode.position;
 				}
 				Debug.LogWarning("This shouldn't be null");
 			}
@@ -1142,40 +1114,37 @@ public class LevelController : MonoBehaviour
 	}
 	private void AllocateRandomCollectablesAndSetupMapPieces()
 	{
-		GameObject[] array = GameObject.FindGameObjectsWithTag("Collectable");
-		GameObject[] array2 = GameObject.FindGameObjectsWithTag("Grave");
-		List<Collectable> list = new List<Collectable>();
-		GameObject[] array3 = array;
-		for (int i = 0; i < array3.Length; i++)
+		GameObject[] graves = GameObject.FindGameObjectsWithTag("Grave");
+		List<Collectable> mapPieces = new List<Collectable>();
+		foreach (GameObject collectableObject in GameObject.FindGameObjectsWithTag("Collectable"))
 		{
-			GameObject gameObject = array3[i];
-			Collectable component = gameObject.GetComponent<Collectable>();
-			if (!component.IsFixed)
+			Collectable collectable = collectableObject.GetComponent<Collectable>();
+			if (!collectable.IsFixed)
 			{
 				// Every non-fixed collectable goes into a random grave. Several can land in the
 				// same grave, and some graves may get none.
-				array2[Random.Range(0, array2.Length)].GetComponent<GraveProperties>().Contents.Add(component);
+				graves[Random.Range(0, graves.Length)].GetComponent<GraveProperties>().Contents.Add(collectable);
 			}
 			// The assembled map is kept out of the required pieces, so collecting it never counts
 			// toward completing the map.
-			if (component.Type == Collectable.CollectableType.MapPiece && (this._completedMap == null || this._completedMap != component))
+			if (collectable.Type == Collectable.CollectableType.MapPiece && (_completedMap == null || _completedMap != collectable))
 			{
-				list.Add(component);
+				mapPieces.Add(collectable);
 			}
 		}
-		this._secretTreasureController.RequiredMapPieces = list;
+		_secretTreasureController.RequiredMapPieces = mapPieces;
 	}
 	public void CheckIfAllRequiredTreasureIsCollected()
 	{
 		// The flag makes the notice and the gate opening happen only once per level.
-		if (!_collectedRequiredTreasure && this.IsAllRequiredTreasureCollected())
+		if (!_collectedRequiredTreasure && IsAllRequiredTreasureCollected())
 		{
 			_collectedRequiredTreasure = true;
 			Camera.main.GetComponent<Notification>().ShowNotifcation("all required items collected.", "the gates are now open!", 3f, _completedSound);
-			GameObject gameObject = GameObject.FindGameObjectWithTag("Gates");
-			gameObject.GetComponent<MainGates>().OpenGates(true);
-			gameObject.collider.enabled = false;
-			this._exit.collider.enabled = true;
+			GameObject gates = GameObject.FindGameObjectWithTag("Gates");
+			gates.GetComponent<MainGates>().OpenGates(true);
+			gates.collider.enabled = false;
+			_exit.collider.enabled = true;
 		}
 	}
 	public void GraveDug(Transform grave)
@@ -1185,23 +1154,20 @@ public class LevelController : MonoBehaviour
 			// Charge is called before the graves are counted so its result can be subtracted from
 			// the boss lives below. Only graves that have not been dug are counted as remaining
 			// chances.
-			bool num = _bossController.Charge(grave);
-			int num2 = 0;
-			GameObject[] array = GameObject.FindGameObjectsWithTag("Grave");
-			GameObject[] array2 = array;
-			for (int i = 0; i < array2.Length; i++)
+			bool charged = _bossController.Charge(grave);
+			int undugGraves = 0;
+			foreach (GameObject graveObject in GameObject.FindGameObjectsWithTag("Grave"))
 			{
-				GameObject gameObject = array2[i];
-				GraveProperties component = gameObject.GetComponent<GraveProperties>();
-				if (component.Type == GraveType.Grave && !component.HasBeenDug)
+				GraveProperties properties = graveObject.GetComponent<GraveProperties>();
+				if (properties.Type == GraveType.Grave && !properties.HasBeenDug)
 				{
-					num2++;
+					undugGraves++;
 				}
 			}
 			// Game over when the lives the boss still has, less one if this dig consumed a charge,
 			// exceed the undug graves left. For example, 3 lives with a charge and 1 undug grave
 			// gives 3 - 1 = 2 > 1, so the level pauses and reloads after the notice.
-			if (BossLives - (num ? 1 : 0) > num2)
+			if (BossLives - (charged ? 1 : 0) > undugGraves)
 			{
 				Pause(true);
 				Camera.mainCamera.GetComponent<Notification>().ShowNotifcation(new string[]
@@ -1222,15 +1188,13 @@ public class LevelController : MonoBehaviour
 			return false;
 		}
 		bool result = false;
-		GameObject[] array = GameObject.FindGameObjectsWithTag("Collectable");
-		for (int i = 0; i < array.Length; i++)
+		foreach (GameObject collectableObject in GameObject.FindGameObjectsWithTag("Collectable"))
 		{
-			GameObject gameObject = array[i];
 			// The result becomes true only if at least one collectable exists. A scene with no
 			// collectables never opens the gates this way.
 			result = true;
-			Collectable component = gameObject.GetComponent<Collectable>();
-			if (component.Needed && !component.Collected)
+			Collectable collectable = collectableObject.GetComponent<Collectable>();
+			if (collectable.Needed && !collectable.Collected)
 			{
 				return false;
 			}
@@ -1241,14 +1205,14 @@ public class LevelController : MonoBehaviour
 	{
 		if (_playerPrefab != null)
 		{
-			_player = (Transform)Instantiate(this._playerPrefab, spawnPoint.position, spawnPoint.rotation);
+			_player = (Transform)Instantiate(_playerPrefab, spawnPoint.position, spawnPoint.rotation);
 			_player.GetComponent<DiggyController>().UpdateMoveDirection();
-			Lantern component = _player.GetComponent<DigGrave>().Lantern.GetComponent<Lantern>();
-			if (this._weatherController.IsFoggy)
+			Lantern lantern = _player.GetComponent<DigGrave>().Lantern.GetComponent<Lantern>();
+			if (_weatherController.IsFoggy)
 			{
-				component.ShadowCaster.ShadowColor = new Color(0f, 0f, 0f, this._weatherController.ShadowStrengthInFog);
+				lantern.ShadowCaster.ShadowColor = new Color(0f, 0f, 0f, _weatherController.ShadowStrengthInFog);
 			}
-			component.Light.range = this._diggyLanternRange;
+			lantern.Light.range = _diggyLanternRange;
 			ApplyEffectsVolume(_player);
 			return;
 		}
@@ -1256,17 +1220,14 @@ public class LevelController : MonoBehaviour
 	}
 	private void EnableSafeZones()
 	{
-		GameObject[] array = GameObject.FindGameObjectsWithTag("SafeZone");
-		GameObject[] array2 = array;
-		for (int i = 0; i < array2.Length; i++)
+		foreach (GameObject safeZone in GameObject.FindGameObjectsWithTag("SafeZone"))
 		{
-			GameObject gameObject = array2[i];
-			if (gameObject.GetComponent<SafeZone>().Enabled)
+			if (safeZone.GetComponent<SafeZone>().Enabled)
 			{
 				// Only enabled safe zones block movement, and the graph is updated over each
 				// collider's bounds.
-				gameObject.collider.enabled = true;
-				AstarPath.active.UpdateGraphs(gameObject.collider.bounds);
+				safeZone.collider.enabled = true;
+				AstarPath.active.UpdateGraphs(safeZone.collider.bounds);
 			}
 		}
 	}
@@ -1277,24 +1238,20 @@ public class LevelController : MonoBehaviour
 		_player.GetComponent<DigGrave>().Lantern.GetComponent<Lantern>().Flicker(3f);
 		if (_TorchesOffUponDesecration && _torches.Length > 0)
 		{
-			TorchLight[] torches = _torches;
-			for (int i = 0; i < torches.Length; i++)
+			foreach (TorchLight torchLight in _torches)
 			{
-				TorchLight torchLight = torches[i];
 				torchLight.Dieing = true;
 			}
-			UnityEngine.Object[] array = GameObject.FindGameObjectsWithTag("Grave");
-			for (int i = 0; i < array.Length; i++)
+			foreach (GameObject grave in GameObject.FindGameObjectsWithTag("Grave"))
 			{
-				Object @object = array[i];
-				GraveProperties component = (@object as GameObject).GetComponent<GraveProperties>();
-				if (component.Type == GraveType.StoneCoffin)
+				GraveProperties properties = grave.GetComponent<GraveProperties>();
+				if (properties.Type == GraveType.StoneCoffin)
 				{
-					component.LookingLight.GetComponent<Light>().intensity = 8f;
+					properties.LookingLight.GetComponent<Light>().intensity = 8f;
 				}
 				else
 				{
-					component.LookingLight.GetComponent<Light>().intensity = 4f;
+					properties.LookingLight.GetComponent<Light>().intensity = 4f;
 				}
 			}
 		}
@@ -1305,21 +1262,18 @@ public class LevelController : MonoBehaviour
 	}
 	private SafeZone[] GetSafeZones()
 	{
-		GameObject[] array = GameObject.FindGameObjectsWithTag("SafeZone");
-		SafeZone[] array2 = new SafeZone[array.Length];
-		for (int i = 0; i < array.Length; i++)
+		GameObject[] safeZoneObjects = GameObject.FindGameObjectsWithTag("SafeZone");
+		SafeZone[] safeZones = new SafeZone[safeZoneObjects.Length];
+		for (int i = 0; i < safeZoneObjects.Length; i++)
 		{
-			GameObject gameObject = array[i];
-			array2[i] = gameObject.GetComponent<SafeZone>();
+			safeZones[i] = safeZoneObjects[i].GetComponent<SafeZone>();
 		}
-		return array2;
+		return safeZones;
 	}
 	public static bool IsPositionInSafeZone(Vector3 position)
 	{
-		SafeZone[] array = LevelController._safeZones;
-		for (int i = 0; i < array.Length; i++)
+		foreach (SafeZone safeZone in _safeZones)
 		{
-			SafeZone safeZone = array[i];
 			if (safeZone.Enabled)
 			{
 				// _safeZones is filled in Start, so this must not run before a level has started.
@@ -1333,7 +1287,7 @@ public class LevelController : MonoBehaviour
 	}
 	private void OnApplicationQuit()
 	{
-		if (!UnityEngine.Application.isWebPlayer && !UnityEngine.Application.isEditor)
+		if (!Application.isWebPlayer && !Application.isEditor)
 		{
 			// Outside the editor and the web player, normal quitting is cancelled and the process
 			// is ended directly.
