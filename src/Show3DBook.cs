@@ -41,7 +41,7 @@ public class Show3DBook : MonoBehaviour
     private bool _triggered;
     private bool _shown;
 
-    private GameObject _player2;
+    private GameObject _player;
 
     private Transform _book;
     private LevelController _levelController;
@@ -125,12 +125,12 @@ public class Show3DBook : MonoBehaviour
 
     void Update()
     {
-        if (_player2 == null)
+        if (_player == null)
         {
-            _player2 = GameObject.FindGameObjectWithTag("Player");
+            _player = GameObject.FindGameObjectWithTag("Player");
         }
 
-        if (_player2 != null && !_shown && !_triggered)
+        if (_player != null && !_shown && !_triggered)
         {
             // The distance trigger waits until the flyover camera has finished and the level has
             // started.
@@ -142,7 +142,7 @@ public class Show3DBook : MonoBehaviour
                     {
                         // Does not open while the character is starting, doing or stopping
                         // digging, so digging is not interrupted mid-action.
-                        if (trigger.gameObject.activeSelf && Vector3.Distance(_player2.transform.position, trigger.transform.position) <= _triggerDistance
+                        if (trigger.gameObject.activeSelf && Vector3.Distance(_player.transform.position, trigger.transform.position) <= _triggerDistance
                             && DiggyController.State != CharacterState.StartingDigging && DiggyController.State != CharacterState.Digging
                             && DiggyController.State != CharacterState.StoppingDigging)
                         {
@@ -280,9 +280,9 @@ public class Show3DBook : MonoBehaviour
             // frame.
             Input.ResetInputAxes();
 
-            if (_player2 != null)
+            if (_player != null)
             {
-                _book = (Transform)Instantiate(_bookPrefab, _player2.transform.position, Quaternion.Euler(0f, 0f, 0f));
+                _book = (Transform)Instantiate(_bookPrefab, _player.transform.position, Quaternion.Euler(0f, 0f, 0f));
             }
             else
             {
