@@ -389,12 +389,12 @@ public class WeatherController : MonoBehaviour
             if (!_fadingInRainSounds)
                 _localAudioSource.volume = Mathf.Lerp(_minVolume, _maxVolume, 1f - _distance);
             // Emission scales with closeness. At _distance 0.25 this gives 3000 − 750 = 2250.
-            _rainEmitter.maxEmission = 3000f - (3000 * _distance);
+            _rainEmitter.maxEmission = MAX_PARTICLES - (MAX_PARTICLES * _distance);
             // Works out to 0.3 × (1 − distance): 0.3 overhead and 0 at distance 1.
-            _splashEmitter.maxSize = 0.4f - (0.3f * _distance + 0.1f);
+            _splashEmitter.maxSize = MAX_SPLASH - (0.3f * _distance + MIN_SPLASH);
             // Distance moves back and forth between the ends. Direction flips only after crossing
             // 0 or 1, so it can overshoot slightly by about one frame's step.
-            if (_distance > 1)
+            if (_distance > MAX_DISTANCE)
                 _coming = true;
             else if (_distance < 0)
                 _coming = false;
