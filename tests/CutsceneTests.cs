@@ -2,8 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J37 conversations, J39-J41 the pub, lab and ending cutscenes, J42 the bonus finale, J43 weather and lights,
-/// J44 scene helpers.
+/// Conversations, the pub, lab and ending cutscenes, the bonus finale, weather and lights, scene helpers.
 /// </summary>
 public class CutsceneTests : EngineTest
 {

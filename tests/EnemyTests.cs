@@ -3,8 +3,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J29-J34: the ghosts of the host's "01. Digging 101", woken by digging up its first grave: their senses and roster,
-/// the guard, bride, lost soul, crone and innocent; J35: the boss fight in the host's "18. Pentergram".
+/// The ghosts of the host's "01. Digging 101", woken by digging up its first grave: their senses and roster,
+/// the guard, bride, lost soul, crone and innocent; the boss fight in the host's "18. Pentergram".
 /// </summary>
 public class EnemyTests : EngineTest
 {
@@ -28,7 +28,7 @@ public class EnemyTests : EngineTest
     }
 
     /// <summary>
-    /// J29: the ghosts hide at the load, fade in at the desecration and go back to sleep when Diggy leaves by the exit.
+    /// The ghosts hide at the load, fade in at the desecration and go back to sleep when Diggy leaves by the exit.
     /// </summary>
     [Fact]
     public void GhostsHideAtLoadWakeAtTheDesecrationAndSleepAtTheExit()
@@ -47,7 +47,7 @@ public class EnemyTests : EngineTest
     }
 
     /// <summary>
-    /// J29: the sleeping lost soul, which faces north, does not see Diggy behind it; ahead of it, it sees and chases
+    /// The sleeping lost soul, which faces north, does not see Diggy behind it; ahead of it, it sees and chases
     /// him (the chase noise plays) until he stands in the lit beacon's safe area. Nearness: the crone and the innocent.
     /// </summary>
     [Fact]
@@ -68,7 +68,7 @@ public class EnemyTests : EngineTest
     }
 
     /// <summary>
-    /// J30: the guard patrols, halts Diggy who walks into its territory and runs him down, then looks around and
+    /// The guard patrols, halts Diggy who walks into its territory and runs him down, then looks around and
     /// marches on.
     /// </summary>
     [Fact]
@@ -95,7 +95,7 @@ public class EnemyTests : EngineTest
     }
 
     /// <summary>
-    /// J31: the patrolling bride screams when she sees Diggy and runs him down.
+    /// The patrolling bride screams when she sees Diggy and runs him down.
     /// </summary>
     [Fact]
     public void BrideScreamsAndRunsDownDiggy()
@@ -116,7 +116,7 @@ public class EnemyTests : EngineTest
     }
 
     /// <summary>
-    /// J32: the lost soul sleeps by its anchor until it sees Diggy, runs him down, then wanders near where the chase
+    /// The lost soul sleeps by its anchor until it sees Diggy, runs him down, then wanders near where the chase
     /// ended.
     /// </summary>
     [Fact]
@@ -143,7 +143,7 @@ public class EnemyTests : EngineTest
     }
 
     /// <summary>
-    /// J33: the crone, which hears Diggy run near it, follows him to where he was last sensed and stops three seconds
+    /// The crone, which hears Diggy run near it, follows him to where he was last sensed and stops three seconds
     /// after.
     /// </summary>
     [Fact]
@@ -173,7 +173,7 @@ public class EnemyTests : EngineTest
     }
 
     /// <summary>
-    /// J34: the innocent backs away from Diggy, screams and calls the ghosts to him (the crone sets off too), and
+    /// The innocent backs away from Diggy, screams and calls the ghosts to him (the crone sets off too), and
     /// whimpers once he is out of its sight.
     /// </summary>
     [Fact]

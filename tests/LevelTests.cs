@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J13, J14, J17-J24, J37: playing a level in the host's plain cemetery ("01. Digging 101"): the start and its intro talk,
+/// Playing a level in the host's plain cemetery ("01. Digging 101"): the start and its intro talk,
 /// moving, digging, inventory and HUD, map pieces and the lost key, death and respawn, the exit, god mode, the pause menu
 /// and music.
 /// </summary>

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J25-J28, J36, J38: the props of the host's plain cemetery ("01. Digging 101"): switches and gates, the stone
+/// The props of the host's plain cemetery ("01. Digging 101"): switches and gates, the stone
 /// coffin, beacons, looking at a headstone, help books, the zoom zone and see-through trees.
 /// </summary>
 public class PropTests : EngineTest

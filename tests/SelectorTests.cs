@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J11 Level selector and J12 Saved progress: the levels file, the slot's save file, the grid, its locks and picks.
+/// The level selector and saved progress: the levels file, the slot's save file, the grid, its locks and picks.
 /// </summary>
 public class SelectorTests : EngineTest
 {

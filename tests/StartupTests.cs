@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J1 Launch: the saved size is kept between 800x600 and the desktop, then "Logo" loads.
+/// Launch: the saved size is kept between 800x600 and the desktop, then "Logo" loads.
 /// </summary>
 public class StartupTests : EngineTest
 {

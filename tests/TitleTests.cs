@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J2-J10, J15, J16: the splash, the title cutscene and its menu (new game, load game, options, handbook, credits,
+/// The splash, the title cutscene and its menu (new game, load game, options, handbook, credits,
 /// quit, difficulty), screen fades and the frame-rate strip, on the host's "Logo", "Intro" and "Credits" scenes.
 /// </summary>
 public class TitleTests : EngineTest
