@@ -26,8 +26,8 @@ public class Conductor : MonoBehaviour
 		// Fetched in Start, so Digging or StopDigging called before Start skip the sound through
 		// the null checks.
 		_audioSource = transform.GetComponent<AudioSource>();
-		_lightningBolt.Parent.StartingStriking += new LightningBolt.EventHandler (ChargeMonster);
-		_lightningBolt.Parent.FinishedStriking += new LightningBolt.EventHandler (StopLightning);
+		_lightningBolt.Parent.StartingStriking += ChargeMonster;
+		_lightningBolt.Parent.FinishedStriking += StopLightning;
 	}
 	
 	void Awake () {	}
