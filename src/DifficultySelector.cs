@@ -77,9 +77,9 @@ public class DifficultySelector : MonoBehaviour, ISelector
     #region Unity Overrides
 	private void Start()
 	{
-		// Starts on the last chosen difficulty; the cast assumes its value is a valid index into
-		// the level names.
-		_selectedDifficultyIndex = (int) GameController.LastDifficultySelected;
+		// Starts on the last chosen difficulty; its value is assumed to be a valid index into the
+		// level names.
+		_selectedDifficultyIndex = GameController.LastDifficultySelected;
 		_difficultyLevels = DifficultyLevelController.GetDifficultyLevelNames();
 		
 		_titleStyle = new GUIStyle();
