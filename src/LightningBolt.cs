@@ -132,7 +132,7 @@ public class LightningBolt : MonoBehaviour
         if(StartingStriking != null) 
             StartingStriking();
 
-        _lightningBolt = true;
+        _striking = true;
         _audioSource.Play();
 
         // The end time is absolute on Time.time; Update compares against it every frame.
@@ -154,13 +154,13 @@ public class LightningBolt : MonoBehaviour
             {
                 // Lights with no matching target stay lit whenever a strike is active, while
                 // lights whose target is null or inactive are switched off.
-                if(_lightningBolt && (i >= targets.Length || targets[i] != null && targets[i].gameObject.activeSelf)) 
+                if(_striking && (i >= targets.Length || targets[i] != null && targets[i].gameObject.activeSelf)) 
                     endLights[i].enabled = true;
                 else 
                     endLights[i].enabled = false;
             }
 
-            if(_lightningBolt)
+            if(_striking)
             {
                 if(noise == null) noise = new Perlin();
 
@@ -216,7 +216,7 @@ public class LightningBolt : MonoBehaviour
                     particleEmitter.particles = new Particle[0];
                     // Clearing the flag halts drawing until the scheduled coroutine starts the
                     // next strike.
-                    _lightningBolt = false;
+                    _striking = false;
                     _audioSource.Stop();
 
                     if(FinishedStriking != null)
@@ -241,13 +241,13 @@ public class LightningBolt : MonoBehaviour
         else
         {
             // Stop's effect is applied here on every frame the bolt is disabled.
-            bool wasStriking = _lightningBolt;
+            bool wasStriking = _striking;
             foreach(var l in endLights)
             {
                 l.enabled = false;
             }
             particleEmitter.particles = new Particle[0];
-            _lightningBolt = false;
+            _striking = false;
             _audioSource.Stop();
 
             // Raised only when a strike was still on, so once per strike and not on every disabled
@@ -263,7 +263,7 @@ public class LightningBolt : MonoBehaviour
     private Perlin noise;
     private float oneOverZigs;
     private float _endTime;
-    private bool _lightningBolt;
+    private bool _striking;
     private Particle[][] particles;
     private AudioSource _audioSource;
     private bool _enabled;
