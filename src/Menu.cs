@@ -366,7 +366,7 @@ public class Menu : MonoBehaviour, IDifficultySelectorCaller
         MenuItem videoOptionsMenuItem = new MenuItem(MenuItemType.Standard, MenuItemAction.OpenChild, "Video Options");
         MenuItem resolutionMenuItem = new MenuItem(MenuItemType.Option, MenuItemAction.Resolution, "Resolution");
         MenuItem qualityMenuItem = new MenuItem(MenuItemType.Option, MenuItemAction.Quality, "Quality");
-        MenuItem showFPSMenuItem = new MenuItem(MenuItemType.Option, MenuItemAction.Fullscreen, "fullscreen");
+        MenuItem fullscreenMenuItem = new MenuItem(MenuItemType.Option, MenuItemAction.Fullscreen, "fullscreen");
         MenuItem audioOptionsMenuItem = new MenuItem(MenuItemType.Standard, MenuItemAction.OpenChild, "Audio Options");
         MenuItem musicVolumeMenuItem = new MenuItem(MenuItemType.Option, MenuItemAction.MusicVolume, "Music Volume");
         MenuItem effectsVolumeMenuItem = new MenuItem(MenuItemType.Option, MenuItemAction.EffectsVolume, "Effects Volume");
@@ -465,10 +465,10 @@ public class Menu : MonoBehaviour, IDifficultySelectorCaller
         }
         qualityMenuItem.OptionIndex = QualitySettings.GetQualityLevel();
 
-        showFPSMenuItem.Options = new string[2];
-        showFPSMenuItem.Options[0] = "NO";
-        showFPSMenuItem.Options[1] = "YES";
-        showFPSMenuItem.OptionIndex = Screen.fullScreen ? 1 : 0;
+        fullscreenMenuItem.Options = new string[2];
+        fullscreenMenuItem.Options[0] = "NO";
+        fullscreenMenuItem.Options[1] = "YES";
+        fullscreenMenuItem.OptionIndex = Screen.fullScreen ? 1 : 0;
 
         audioOptionsMenuItem.Enabled = true;
 
@@ -510,7 +510,7 @@ public class Menu : MonoBehaviour, IDifficultySelectorCaller
 
         videoOptionsMenuItem.Items = new MenuItem[5];
         videoOptionsMenuItem.Items[0] = resolutionMenuItem;
-        videoOptionsMenuItem.Items[1] = showFPSMenuItem;
+        videoOptionsMenuItem.Items[1] = fullscreenMenuItem;
         videoOptionsMenuItem.Items[2] = qualityMenuItem;
         videoOptionsMenuItem.Items[3] = new MenuItem(MenuItemType.Spacer);
         videoOptionsMenuItem.Items[4] = new MenuItem(MenuItemType.Standard, MenuItemAction.Back, "Back");
