@@ -899,7 +899,7 @@ public class Menu : MonoBehaviour, IDifficultySelectorCaller
         _bookController.Trigger();
 
         // Change cameras
-        this.camera.enabled = false;
+        camera.enabled = false;
         _bookController.Parent.camera.enabled = true;
 
         // Turn off fog!
@@ -971,7 +971,7 @@ public class Menu : MonoBehaviour, IDifficultySelectorCaller
 
             _bookController.Reset();
             _bookController.Parent.camera.enabled = false;
-            this.camera.enabled = true;
+            camera.enabled = true;
         }
         else
         {
