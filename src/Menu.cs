@@ -1275,7 +1275,7 @@ public class Menu : MonoBehaviour, IDifficultySelectorCaller
                             GUILayout.BeginHorizontal(GUILayout.Width(32));
                             GUILayout.Label(_leftArrowIcon, _leftArrowStyle);
                             GUILayout.EndHorizontal();
-                            (_displayingMenuItem.Items[i].OverLeftArrow) = GUILayoutUtility.GetLastRect().Contains(Event.current.mousePosition);
+                            _displayingMenuItem.Items[i].OverLeftArrow = GUILayoutUtility.GetLastRect().Contains(Event.current.mousePosition);
                         }
                         else
                         {
@@ -1294,14 +1294,14 @@ public class Menu : MonoBehaviour, IDifficultySelectorCaller
                             GUILayout.Label(_displayingMenuItem.Items[i].Options[_displayingMenuItem.Items[i].OptionIndex], _menuOptionTextStyle);
                         }
                         GUILayout.EndHorizontal();
-                        (_displayingMenuItem.Items[i].OverOption) = GUILayoutUtility.GetLastRect().Contains(Event.current.mousePosition);
+                        _displayingMenuItem.Items[i].OverOption = GUILayoutUtility.GetLastRect().Contains(Event.current.mousePosition);
 
                         if (_displayingMenuItem.Items[i].OptionIndex < _displayingMenuItem.Items[i].Options.Length - 1)
                         {
                             GUILayout.BeginHorizontal(GUILayout.Width(32));
                             GUILayout.Label(_rightArrowIcon, _rightArrowStyle);
                             GUILayout.EndHorizontal();
-                            (_displayingMenuItem.Items[i].OverRightArrow) = GUILayoutUtility.GetLastRect().Contains(Event.current.mousePosition);
+                            _displayingMenuItem.Items[i].OverRightArrow = GUILayoutUtility.GetLastRect().Contains(Event.current.mousePosition);
                         }
                         else
                         {
