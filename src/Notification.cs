@@ -41,47 +41,47 @@ public class Notification : MonoBehaviour
 
     public void ShowNotifcation(string text)
     {
-        this.InternalShowNotification(new string[] { text }, 1f, null, Color.white, false);
+        InternalShowNotification(new string[] { text }, 1f, null, Color.white, false);
     }
 
     public void ShowNotifcation(string text, float displayTime)
     {
-        this.InternalShowNotification(new string[] { text }, displayTime, null, Color.white, false);
+        InternalShowNotification(new string[] { text }, displayTime, null, Color.white, false);
     }
 
     public void ShowNotifcation(string text, float displayTime, Color color)
     {
-        this.InternalShowNotification(new string[] { text }, displayTime, null, color, false);
+        InternalShowNotification(new string[] { text }, displayTime, null, color, false);
     }
 
     public void ShowNotifcation(string line1, string line2, float displayTime, AudioClip sound)
     {
-        this.InternalShowNotification(new string[] { line1, line2 }, displayTime, sound, Color.white, false);
+        InternalShowNotification(new string[] { line1, line2 }, displayTime, sound, Color.white, false);
     }
 
     public void ShowNotifcation(string line1, string line2, float displayTime)
     {
-        this.InternalShowNotification(new string[] { line1, line2 }, displayTime, null, Color.white, false);
+        InternalShowNotification(new string[] { line1, line2 }, displayTime, null, Color.white, false);
     }
 
     public void ShowNotifcation(string line1, string line2, float displayTime, Color color)
     {
-        this.InternalShowNotification(new string[] { line1, line2 }, displayTime, null, color, false);
+        InternalShowNotification(new string[] { line1, line2 }, displayTime, null, color, false);
     }
 
     public void ShowNotifcation(string text, float displayTime, AudioClip sound)
     {
-        this.InternalShowNotification(new string[] { text }, displayTime, sound, Color.white, false);
+        InternalShowNotification(new string[] { text }, displayTime, sound, Color.white, false);
     }
 
     public void ShowNotifcation(string[] lines, float displayTime, bool special)
     {
-        this.InternalShowNotification(lines, displayTime, null, Color.white, special);
+        InternalShowNotification(lines, displayTime, null, Color.white, special);
     }
 
     public void ShowNotifcation(string[] lines, float displayTime, bool special, AudioClip sound)
     {
-        this.InternalShowNotification(lines, displayTime, sound, Color.white, special);
+        InternalShowNotification(lines, displayTime, sound, Color.white, special);
     }
 
     private void InternalShowNotification(string[] lines, float displayTime, AudioClip sound, Color color, bool special)
@@ -94,7 +94,7 @@ public class Notification : MonoBehaviour
             {
                 // Stops the running FadeOut so it cannot keep lowering alpha while the new FadeIn
                 // raises it.
-                this.StopAllCoroutines();
+                StopAllCoroutines();
             }
 
             _color = Color.white;
@@ -105,7 +105,7 @@ public class Notification : MonoBehaviour
         {
             // Message already fully shown: restarting FadeOut extends its display by the new
             // displayTime rather than fading in again.
-            this.StopAllCoroutines();
+            StopAllCoroutines();
             StartCoroutine(FadeOut(displayTime));
         }
 
@@ -136,7 +136,7 @@ public class Notification : MonoBehaviour
 
         // Stops this coroutine itself along with any other, so only the FadeOut started next keeps
         // running.
-        this.StopAllCoroutines();
+        StopAllCoroutines();
         StartCoroutine(FadeOut(displayTime));
     }
 
