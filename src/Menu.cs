@@ -366,7 +366,7 @@ public class Menu : MonoBehaviour, IDifficultySelectorCaller
         MenuItem videoOptionsMenuItem = new MenuItem(MenuItemType.Standard, MenuItemAction.OpenChild, "Video Options");
         MenuItem resolutionMenuItem = new MenuItem(MenuItemType.Option, MenuItemAction.Resolution, "Resolution");
         MenuItem qualityMenuItem = new MenuItem(MenuItemType.Option, MenuItemAction.Quality, "Quality");
-        MenuItem showFPSMenuItem = new MenuItem(MenuItemType.Option, MenuItemAction.Fullscreen, "fullscreen");
+        MenuItem fullscreenMenuItem = new MenuItem(MenuItemType.Option, MenuItemAction.Fullscreen, "fullscreen");
         MenuItem audioOptionsMenuItem = new MenuItem(MenuItemType.Standard, MenuItemAction.OpenChild, "Audio Options");
         MenuItem musicVolumeMenuItem = new MenuItem(MenuItemType.Option, MenuItemAction.MusicVolume, "Music Volume");
         MenuItem effectsVolumeMenuItem = new MenuItem(MenuItemType.Option, MenuItemAction.EffectsVolume, "Effects Volume");
@@ -465,10 +465,10 @@ public class Menu : MonoBehaviour, IDifficultySelectorCaller
         }
         qualityMenuItem.OptionIndex = QualitySettings.GetQualityLevel();
 
-        showFPSMenuItem.Options = new string[2];
-        showFPSMenuItem.Options[0] = "NO";
-        showFPSMenuItem.Options[1] = "YES";
-        showFPSMenuItem.OptionIndex = Screen.fullScreen ? 1 : 0;
+        fullscreenMenuItem.Options = new string[2];
+        fullscreenMenuItem.Options[0] = "NO";
+        fullscreenMenuItem.Options[1] = "YES";
+        fullscreenMenuItem.OptionIndex = Screen.fullScreen ? 1 : 0;
 
         audioOptionsMenuItem.Enabled = true;
 
@@ -510,7 +510,7 @@ public class Menu : MonoBehaviour, IDifficultySelectorCaller
 
         videoOptionsMenuItem.Items = new MenuItem[5];
         videoOptionsMenuItem.Items[0] = resolutionMenuItem;
-        videoOptionsMenuItem.Items[1] = showFPSMenuItem;
+        videoOptionsMenuItem.Items[1] = fullscreenMenuItem;
         videoOptionsMenuItem.Items[2] = qualityMenuItem;
         videoOptionsMenuItem.Items[3] = new MenuItem(MenuItemType.Spacer);
         videoOptionsMenuItem.Items[4] = new MenuItem(MenuItemType.Standard, MenuItemAction.Back, "Back");
@@ -899,7 +899,7 @@ public class Menu : MonoBehaviour, IDifficultySelectorCaller
         _bookController.Trigger();
 
         // Change cameras
-        this.camera.enabled = false;
+        camera.enabled = false;
         _bookController.Parent.camera.enabled = true;
 
         // Turn off fog!
@@ -971,7 +971,7 @@ public class Menu : MonoBehaviour, IDifficultySelectorCaller
 
             _bookController.Reset();
             _bookController.Parent.camera.enabled = false;
-            this.camera.enabled = true;
+            camera.enabled = true;
         }
         else
         {
@@ -1275,7 +1275,7 @@ public class Menu : MonoBehaviour, IDifficultySelectorCaller
                             GUILayout.BeginHorizontal(GUILayout.Width(32));
                             GUILayout.Label(_leftArrowIcon, _leftArrowStyle);
                             GUILayout.EndHorizontal();
-                            (_displayingMenuItem.Items[i].OverLeftArrow) = GUILayoutUtility.GetLastRect().Contains(Event.current.mousePosition);
+                            _displayingMenuItem.Items[i].OverLeftArrow = GUILayoutUtility.GetLastRect().Contains(Event.current.mousePosition);
                         }
                         else
                         {
@@ -1294,14 +1294,14 @@ public class Menu : MonoBehaviour, IDifficultySelectorCaller
                             GUILayout.Label(_displayingMenuItem.Items[i].Options[_displayingMenuItem.Items[i].OptionIndex], _menuOptionTextStyle);
                         }
                         GUILayout.EndHorizontal();
-                        (_displayingMenuItem.Items[i].OverOption) = GUILayoutUtility.GetLastRect().Contains(Event.current.mousePosition);
+                        _displayingMenuItem.Items[i].OverOption = GUILayoutUtility.GetLastRect().Contains(Event.current.mousePosition);
 
                         if (_displayingMenuItem.Items[i].OptionIndex < _displayingMenuItem.Items[i].Options.Length - 1)
                         {
                             GUILayout.BeginHorizontal(GUILayout.Width(32));
                             GUILayout.Label(_rightArrowIcon, _rightArrowStyle);
                             GUILayout.EndHorizontal();
-                            (_displayingMenuItem.Items[i].OverRightArrow) = GUILayoutUtility.GetLastRect().Contains(Event.current.mousePosition);
+                            _displayingMenuItem.Items[i].OverRightArrow = GUILayoutUtility.GetLastRect().Contains(Event.current.mousePosition);
                         }
                         else
                         {
